@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CampaignCollectableProgressAlertView : Syreza.MessageChoiceAlertView
+{
+	[SerializeField]
+	private Image m_progressImage;
+
+	[SerializeField]
+	private Sprite m_noProgressSprite;
+
+	[SerializeField]
+	[Tooltip("The sprites indicating the collectable progress from lowest to highest.")]
+	private Sprite[] m_progressSprites;
+
+	public override void Init(AlertViewData dta)
+	{
+		base.Init(dta);
+
+		CampaignCollectableProgressData data = dta as CampaignCollectableProgressData;
+		if (data != null)
+		{
+			if (!data.CurrentRank.HasValue)
+			{
+				m_progressImage.sprite = m_noProgressSprite;
+            }
+			else
+			{
+				// Ranks above the last sprite are clamped to the highest sprite. A negative rank
+				// would throw.
+				m_progressImage.sprite = m_progressSprites[Mathf.Min(data.CurrentRank.Value, m_progressSprites.Length-1)];
+            }
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using Fenlera;
+
+using DavinciConnector;
+
+
+[ConditionIdentifierStub("GameNotPlayed")]
+public class GameNotPlayedCondition : IConditionEvaluator {
+
+  /// <summary>
+  /// False only when the player's applications list contains the given id; with no player or list
+  /// it passes.
+  /// </summary>
+  public bool Evaluate(string operatr, object value) {
+    var user = Spitfire.UserMethods.Player;
+
+    if (user != null) {       
+      if (user.applications != null) {
+        var intValue = System.Convert.ToInt32(value);
+        
+        for (var i = 0; i < user.applications.Count; ++i) {
+          var app = user.applications[i];
+          
+          if (app == intValue) {
+            return false;
+          }
+        }
+      }
+    }
+
+    return true;
+  }
+}
