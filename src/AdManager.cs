@@ -5,7 +5,6 @@ using UniRx;
 using Newtonsoft.Json;
 
 using Fenlera;
-using Spitfire;
 using Syreza;
 
 #pragma warning disable 612
@@ -45,6 +44,7 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
 
     void Awake()
     {
+        Singleton<SystemLoader>.Instance.RegisterLoadable(this, "AdManager");
         m_adStatistics = GetComponent<AdStatistics>();
     }
 
@@ -54,7 +54,7 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
         // it; an empty config leaves the ad SDK uninitialized.
         MessageBroker.Default.Receive<DavinciConnector.Settings>().Subscribe(
             settings => {
-                string adConfig = Common.AdConfig;
+                string adConfig = Spitfire.Common.AdConfig;
                 Debug.Log("AdConfig: " + adConfig);
 
                 if (!string.IsNullOrEmpty(adConfig))
@@ -275,7 +275,7 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
     	// Log Pop up window below board with buttons/options to watch video or not watch to get a hint
         if (NavigationManager.Instance.CurrentView is WBViewController viewController)
         {
-			DavinciEvents.LogEvent(DavinciEventType.GuiShown, viewController.Screen.ToString(), "RewardedVideoPopup");
+			Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiShown, viewController.Screen.ToString(), "RewardedVideoPopup");
         }
     }
 
@@ -286,7 +286,7 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
 
         if (NavigationManager.Instance.CurrentView is WBViewController viewController)
         {
-			DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, viewController.Screen.ToString(), "RewardedVideoPopup", "Watch");
+			Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, viewController.Screen.ToString(), "RewardedVideoPopup", "Watch");
         }
     }
 
@@ -295,7 +295,7 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
         // User doesn't want to watch a video; log this
         if (NavigationManager.Instance.CurrentView is WBViewController viewController)
         {
-			DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, viewController.Screen.ToString(), "RewardedVideoPopup", "Cancel");
+			Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, viewController.Screen.ToString(), "RewardedVideoPopup", "Cancel");
         }
     }
 
@@ -303,7 +303,7 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
     {
         if (NavigationManager.Instance.CurrentView is WBViewController viewController)
         {
-			DavinciEvents.LogEvent(DavinciEventType.GuiLeft, viewController.Screen.ToString(), "RewardedVideoPopup");
+			Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiLeft, viewController.Screen.ToString(), "RewardedVideoPopup");
         }
     }
 
@@ -390,12 +390,12 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
 
     void LogInterstitialEvent(string action)
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, "interstitial", action, m_logInterstitialEventPlacement);
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, "interstitial", action, m_logInterstitialEventPlacement);
     }
 
     void LogRewardedVideoEvent(string action, string placement)
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, "rewardedvideo", action, placement);
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, "rewardedvideo", action, placement);
     }
 
     #region Interstitial Handling
@@ -470,7 +470,7 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
         RewardedVideoConfig config = RewardedVideoConfig.GetConfig();
         int rewardAmount = config.RewardAmount;
 
-        WordBrainMethods.GiveHints(rewardAmount, "rewarded_video");
+        Spitfire.WordBrainMethods.GiveHints(rewardAmount, "rewarded_video");
 
         SnackbarHelper.ShowNewHintsEarned(rewardAmount);
 

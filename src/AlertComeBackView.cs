@@ -1,6 +1,5 @@
 using Syreza;
 using Fenlera;
-using Spitfire;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -46,12 +45,12 @@ public class CampaignComeBackAlertView : ChoiceAlertViewNew
         // can check it.
         if (m_emailInput.text.IsNullOrEmpty())
         {
-            DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "NewsletterDone", "Empty email");
+            Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "NewsletterDone", "Empty email");
             m_emailInput.transform.parent.gameObject.SetActive(false);
         }
         else
         {
-            DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "NewsletterDone", m_emailInput.text);
+            Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "NewsletterDone", m_emailInput.text);
         }
     }
 
@@ -69,14 +68,14 @@ public class CampaignComeBackAlertView : ChoiceAlertViewNew
             snackBarData.message = Singleton<Localization>.Instance.GetUpperCaseString("news_over_email");
             snackBarData.type = SnackbarType.Info;
 
-            DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "NewsletterSend", m_emailInput.text);
+            Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "NewsletterSend", m_emailInput.text);
         }
         else
         {
             snackBarData.message = Singleton<Localization>.Instance.GetString("invalid_email");
             snackBarData.type = SnackbarType.Error;
 
-            DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "NewsletterSend", "Invalid email");
+            Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "NewsletterSend", "Invalid email");
         }
 
         Singleton<SnackbarManager>.Instance.Show(snackBarData);
@@ -106,7 +105,7 @@ public class CampaignComeBackAlertView : ChoiceAlertViewNew
     //=========================================================================
     public void NewsletterSignUp()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "NewsletterButton", "click");
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "NewsletterButton", "click");
         m_emailInput.transform.parent.gameObject.SetActive(true);
         m_emailInput.ActivateInputField();
     }
@@ -114,21 +113,21 @@ public class CampaignComeBackAlertView : ChoiceAlertViewNew
     //=========================================================================
     public void OpenFacebookPage()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "FacebookFollowButton", "click");
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "FacebookFollowButton", "click");
         SocialManager.OpenFacebookPage();
     }
 
     //=========================================================================
     public void OpenTwitterPage()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "TwitterFollowButton", "click");
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "TwitterFollowButton", "click");
         SocialManager.OpenTwitterPage();
     }
 
     //=========================================================================
     public void ShareOnTwitter()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "TwitterShareButton", "click");
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.ComeBackAlertEvent, "TwitterShareButton", "click");
 
         CampaignManager campaign = Singleton<CampaignManager>.Instance;
         string tweet = campaign.GetLocalizedString("campaign_twitter_share", false);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Spitfire;
 using UniRx;
 using Zenject;
 using Syreza;

@@ -1,6 +1,5 @@
 using Syreza;
 using Fenlera;
-using Spitfire;
 using System;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -119,7 +118,7 @@ public class CampaignFormAlertView : ChoiceAlertViewNew
         if (ValidateState(FormState.Message))
         {
             string name = m_nameNativeInputField.text + "|" + m_emailNativeInputField.text;
-            DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.FormEvent, name, m_messageNativeInputField.text);
+            Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.FormEvent, name, m_messageNativeInputField.text);
             SaveUserData();
             Confirm();
         }

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Fenlera;
-using Spitfire;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
@@ -101,7 +100,7 @@ public class CampaignMainButton : CustomActivator
         // it is already active, the callback runs at once.
         if (!gameObject.activeInHierarchy)
         {
-            DavinciEvents.LogEvent(DavinciEventType.GuiShown, CampaignManager.MainButtonEvent, string.Empty, string.Empty);
+            Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiShown, CampaignManager.MainButtonEvent, string.Empty, string.Empty);
             // Kill without completing drops a running hide tween, so its OnComplete does not
             // deactivate the button mid-show.
             DOTween.Kill(transform, false);
@@ -125,7 +124,7 @@ public class CampaignMainButton : CustomActivator
     //=========================================================================
     public override void Hide(float? delay, Action callback)
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiLeft, CampaignManager.MainButtonEvent, string.Empty, string.Empty);
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiLeft, CampaignManager.MainButtonEvent, string.Empty, string.Empty);
 
         m_particleSystem.Stop();
         // Drops any running show tween before shrinking.

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Fenlera;
 using System;
-using Spitfire;
 using Syreza;
 
 /// <summary>
@@ -217,7 +216,7 @@ public class CampaignManager : Singleton<CampaignManager>
     #region Main Button Events
     public void ComeBackClick()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, MainButtonEvent, "ComeBackButton", "click");
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, MainButtonEvent, "ComeBackButton", "click");
         // Reads as (form enabled and already submitted today) or form disabled, so the form alert
         // appears only while it is enabled and not yet submitted today.
         if(m_showFormAlert && HasSubmittedFormToday() || !m_showFormAlert)
@@ -232,13 +231,13 @@ public class CampaignManager : Singleton<CampaignManager>
 
     public void PlayGameClick()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, MainButtonEvent, "PlayButton", "click");
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, MainButtonEvent, "PlayButton", "click");
         ShowPlayAlert();
     }
 
     public void CollectClick()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, MainButtonEvent, "ConvertStampsButton", UserProperties.Instance.playerProgress.stamps.ToString());
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, MainButtonEvent, "ConvertStampsButton", UserProperties.Instance.playerProgress.stamps.ToString());
         // Rounds up, so any nonzero stamp count yields at least one hint when the modifier is
         // positive; 7 stamps at 0.5 gives 4 hints.
         int hintAmountToGive = Mathf.CeilToInt(ChallengeManager.Instance.CurrentStamps() * ChallengeManager.Instance.GetCollectableToHintModifier());
@@ -248,7 +247,7 @@ public class CampaignManager : Singleton<CampaignManager>
         // before the stamps are reset below.
         animation.Animate(m_collectAnimationTarget.position, () =>
             {
-                WordBrainMethods.GiveHints(hintAmountToGive, DepositHintsRequest.STAMPS_CONVERTION, null);
+                Spitfire.WordBrainMethods.GiveHints(hintAmountToGive, DepositHintsRequest.STAMPS_CONVERTION, null);
                 SnackbarHelper.ShowNewHintsEarned(hintAmountToGive);
             }
         );
@@ -275,23 +274,23 @@ public class CampaignManager : Singleton<CampaignManager>
         };
 
         AlertViewManagerNew.Instance.Show(m_campaignGenericAlertPrefab, data);
-        DavinciEvents.LogEvent(DavinciEventType.GuiShown, IntroAlertEvent, string.Empty, string.Empty);
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiShown, IntroAlertEvent, string.Empty, string.Empty);
     }
 
     private void PlayCampaignGame()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, IntroAlertEvent, "PlayButton", "click");
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, IntroAlertEvent, "PlayButton", "click");
         LevelDataSource.Open(ChallengeManager.Instance, null);
     }
 
     private void IntroAlertDismissed()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, IntroAlertEvent, "CloseButton", "click");
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, IntroAlertEvent, "CloseButton", "click");
     }
 
     private void IntroAlertHidden()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiLeft, IntroAlertEvent, string.Empty, string.Empty);
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiLeft, IntroAlertEvent, string.Empty, string.Empty);
     }
     #endregion
 
@@ -312,7 +311,7 @@ public class CampaignManager : Singleton<CampaignManager>
         {
             OnConfirm = () =>
             {
-                DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, FormEvent, "SubmitButton", "");
+                Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, FormEvent, "SubmitButton", "");
                 // Every path out of the form alert refreshes the button and then opens the
                 // come-back alert, passing on the caller's matching callback.
                 UpdateButtonState();
@@ -320,7 +319,7 @@ public class CampaignManager : Singleton<CampaignManager>
             },
             OnCancel = () =>
             {
-                DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, FormEvent, "CloseButton", "");
+                Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, FormEvent, "CloseButton", "");
                 UpdateButtonState();
                 ShowComeBackAlert(onCancel);
             },
@@ -339,12 +338,12 @@ public class CampaignManager : Singleton<CampaignManager>
 
         AlertViewManagerNew.Instance.Show(m_campaignFormAlertPrefab, data);
 
-        DavinciEvents.LogEvent(DavinciEventType.GuiShown, FormEvent, string.Empty, string.Empty);
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiShown, FormEvent, string.Empty, string.Empty);
     }
 
     private void FormAlertHidden()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiLeft, FormEvent, string.Empty, string.Empty);
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiLeft, FormEvent, string.Empty, string.Empty);
     }
     #endregion
 
@@ -390,23 +389,23 @@ public class CampaignManager : Singleton<CampaignManager>
         };
 
         AlertViewManagerNew.Instance.Show(m_campaignComeBackAlertPrefab, data);
-        DavinciEvents.LogEvent(DavinciEventType.GuiShown, ComeBackAlertEvent, string.Empty, string.Empty);
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiShown, ComeBackAlertEvent, string.Empty, string.Empty);
     }
 
     #region EVENT LOGS
     private void ComeBackOkayClick()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, ComeBackAlertEvent, "OkayButton", "");
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, ComeBackAlertEvent, "OkayButton", "");
     }
 
     private void ComeBackCloseClick()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, ComeBackAlertEvent, "CloseButton", "");
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, ComeBackAlertEvent, "CloseButton", "");
     }
 
     private void ComeBackHidden()
     {
-        DavinciEvents.LogEvent(DavinciEventType.GuiLeft, ComeBackAlertEvent, string.Empty, string.Empty);
+        Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiLeft, ComeBackAlertEvent, string.Empty, string.Empty);
     }
     #endregion
     /// <summary>

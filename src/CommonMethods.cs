@@ -56,7 +56,7 @@ public class CommonMethods
     /// A platform-specific key ("key@android", "key@ios" or "key@webgl") takes precedence over the
     /// plain key. Values are JSON-decoded into T.
     /// </summary>
-    public T GetClientProperty<T>(string key, T def)
+    public T GetClientProperty<T>(string key, T def = default(T))
     {
         Dictionary<string, string> properties = ClientProperties;
         if (properties != null)

@@ -24,7 +24,7 @@ public class FacebookConnectAlertController : MonoBehaviour
     {
         // Re-evaluated on every Settings message; the PlayerPrefs flag checked later keeps repeats
         // from showing the alert again.
-        MessageBroker.Default.Receive<Settings>().Subscribe((Settings settings) =>
+        MessageBroker.Default.Receive<DavinciConnector.Settings>().Subscribe((DavinciConnector.Settings settings) =>
         {
             // Falls back to a default config when the client property is absent.
             FacebookConnectConfig config = Spitfire.Common.GetClientProperty<FacebookConnectConfig>(FACEBOOK_CONNECT_SERVER_KEY, new FacebookConnectConfig());

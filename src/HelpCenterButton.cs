@@ -1,5 +1,4 @@
 using Syreza;
-using Spitfire;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -81,7 +81,7 @@ public class LevelCell : TableViewCell
     void UpdateState(Level level, int row)
     {
         // In the tutorial every row is playable whatever the saved progress.
-        if (Syreza.Environment.CurrentEnvironmentType == Syreza.Environment.EnvironmentType.Tutorial)
+        if (Syreza.Environment.CurrentEnvironmentType == Syreza.EnvironmentType.Tutorial)
         {
             this.SetLayoutUnlocked(level, row);
             return;

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System;
 using UniRx;
-using Spitfire;
 
 /// <summary>
 /// Loads the level set for the current language and keeps pack and level progress; loaded after the
@@ -84,7 +83,7 @@ public class LevelManager : Fenlera.Singleton<LevelManager>, ILevelManager, Fenl
             String language = localization.language.value;
             // Server counts are matched to levels by index; extra entries are ignored and levels
             // past the returned length keep their old count.
-            WordBrainMethods.GetSolvedCountsForPack(packNumber, numLevels, language, (int[] solvedCounts) => {
+            Spitfire.WordBrainMethods.GetSolvedCountsForPack(packNumber, numLevels, language, (int[] solvedCounts) => {
                 int count = Mathf.Min(numLevels, solvedCounts.Length);
                 for (int i = 0; i < count; i++) {
                     pack.Levels[i].SolvedCount = solvedCounts[i];

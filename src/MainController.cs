@@ -1,6 +1,5 @@
 using UnityEngine;
 using Fenlera;
-using Spitfire;
 using Syreza;
 using UnityEngine.SceneManagement;
 
@@ -59,7 +58,7 @@ public class MainController : MonoBehaviour {
 		// The local time string serves as the session id. The same value goes to the logged event
 		// and to StoreController, which ties the two together.
 		string storeSessionId = System.DateTime.Now.ToString();
-		DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, "store_main", string.Empty, storeSessionId);
+		Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, "store_main", string.Empty, storeSessionId);
 		StoreController.StoreSessionId = storeSessionId;
 		StoreController.OpenFrom("store_main");
 	}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Fenlera;
-using Spitfire;
 using System;
 using System.Collections;
 using UnityEngine.UI;
@@ -221,7 +220,7 @@ public class PackCompletedController : MonoBehaviour {
             hintsEarned = hintsEarned * 2;
         }
 
-        WordBrainMethods.GiveHints(hintsEarned, DepositHintsRequest.PACK_COMPLETE, null);
+        Spitfire.WordBrainMethods.GiveHints(hintsEarned, DepositHintsRequest.PACK_COMPLETE, null);
 
         SnackbarHelper.ShowNewHintsEarned(hintsEarned);
     }
@@ -244,7 +243,7 @@ public class PackCompletedController : MonoBehaviour {
         yield return new WaitForSeconds(2f);
 
         NavigationManager.Instance.Pop();
-        gameController.Initialize(nextPackId);
+        gameController.Initialize(nextPackId, 0);
     }
     /// <summary>
     /// Sets the individual game object visibility

@@ -4,7 +4,6 @@ using UnityEngine;
 using Fenlera;
 using Syreza;
 using Fenlera.Privacy;
-using Spitfire;
 using UnityEngine.UI;
 
 public class RateUsController : MonoBehaviour
@@ -43,7 +42,7 @@ public class RateUsController : MonoBehaviour
                 // rate.
                 PlayerPrefs.SetInt("RatePopupShown", 99);
                 int hintsGained = 10;
-                WordBrainMethods.GiveHints(hintsGained, DepositHintsRequest.RATE_APP, null);
+                Spitfire.WordBrainMethods.GiveHints(hintsGained, DepositHintsRequest.RATE_APP, null);
                 SnackbarHelper.ShowNewHintsEarned(hintsGained);
                 Singleton<SocialManager>.Instance.OpenAppStorePage();
 		    };

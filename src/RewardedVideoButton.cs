@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Spitfire;
 using Syreza;
 using System;
 using UniRx;
@@ -137,7 +136,7 @@ public class RewardedVideoButton : MonoBehaviour
 				if (DateTime.Now >= watchDueTime) {
 					m_stateMachine.ChangeState (ButtonState.ReadyToWatch);
 
-					if (m_currentView.Screen == Screen.WBHome) {
+					if (m_currentView.Screen == WBViewController.ScreenName.Main) {
 						m_tooltip.Show ();
 					} else {
 						m_tooltip.Hide ();
@@ -151,7 +150,7 @@ public class RewardedVideoButton : MonoBehaviour
 			} else {
 				m_stateMachine.ChangeState (ButtonState.ReadyToWatch);
 
-				if (m_currentView.Screen == Screen.WBHome) {
+				if (m_currentView.Screen == WBViewController.ScreenName.Main) {
 					m_tooltip.Show ();
 				} else {
 					m_tooltip.Hide ();
@@ -197,7 +196,7 @@ public class RewardedVideoButton : MonoBehaviour
 
 	void OnTimerClick()
 	{
-		DavinciEvents.LogEvent (DavinciEventType.GuiInteraction, m_currentView.Screen.ToString(), "RewardedVideoButton", "TimerClicked");
+		Spitfire.DavinciEvents.LogEvent (DavinciEventType.GuiInteraction, m_currentView.Screen.ToString(), "RewardedVideoButton", "TimerClicked");
 
 		SnackbarData data = new SnackbarData
 		{
@@ -216,7 +215,7 @@ public class RewardedVideoButton : MonoBehaviour
 			return;
 		}
 
-		DavinciEvents.LogEvent (DavinciEventType.GuiInteraction, m_currentView.Screen.ToString (), "RewardedVideoButton", "PopupShown");
+		Spitfire.DavinciEvents.LogEvent (DavinciEventType.GuiInteraction, m_currentView.Screen.ToString (), "RewardedVideoButton", "PopupShown");
 
 		if (m_strokePulse != null) {
 			m_strokePulse.StopAndReset ();

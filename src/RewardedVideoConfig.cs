@@ -1,6 +1,5 @@
 using System;
 using Fenlera;
-using Spitfire;
 using Newtonsoft.Json;
 
 [Serializable]
@@ -175,6 +174,6 @@ public class RewardedVideoConfig
     {
         // A fresh default config, in which everything is off, is used when no "RewardedVideos"
         // property exists.
-        return Common.GetClientProperty("RewardedVideos", new RewardedVideoConfig());
+        return Spitfire.Common.GetClientProperty("RewardedVideos", new RewardedVideoConfig());
     }
 }

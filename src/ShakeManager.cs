@@ -1,6 +1,5 @@
 using Syreza;
 using Fenlera;
-using Spitfire;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Fenlera;
-using Spitfire;
 using Syreza;
 
 /// <summary> Supplemental to SettingsController Class. </summary>

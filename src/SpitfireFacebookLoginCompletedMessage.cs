@@ -1,7 +1,6 @@
 using Facebook.Unity;
 using Fenlera;
 using UnityEngine;
-using Spitfire;
 using DavinciConnector;
 
 /// <summary>

@@ -31,7 +31,7 @@ public class WBConsoleWindow : ConsoleWindow {
     _buttonWidth = Screen.width / NumButtonsPerRow;
     ShowConsoleWindow(false);
     
-    MessageBroker.Default.Receive<Settings>().Subscribe(settings => {      
+    MessageBroker.Default.Receive<DavinciConnector.Settings>().Subscribe(settings => {      
       // Each Settings message starts another polling coroutine.
       StartCoroutine(CheckAds());
     });
@@ -44,7 +44,7 @@ public class WBConsoleWindow : ConsoleWindow {
   private IEnumerator CheckAds(){
     yield return new WaitForSeconds(2);
 
-    if (ObvoTec.AdSupport.IsInitialized) {
+    if (LANSAVANAdSupport.AdSupport.IsInitialized) {
       AdManager.Instance.LoadInterstitial(AdPlacement.SessionMilestone);
       yield return new WaitForSeconds(10);
 
@@ -85,12 +85,12 @@ public class WBConsoleWindow : ConsoleWindow {
     rect = new Rect(0, 2 * 100, _buttonWidth, 100);
     // The ad buttons are disabled until the ad is ready; GUI.enabled is reset to true afterwards
     // so later controls stay usable.
-    GUI.enabled = ObvoTec.AdSupport.IsInitialized && AdManager.Instance.IsInterstitialReady(AdPlacement.SessionMilestone);
+    GUI.enabled = LANSAVANAdSupport.AdSupport.IsInitialized && AdManager.Instance.IsInterstitialReady(AdPlacement.SessionMilestone);
     if(GUI.Button(rect, "SHOW INTERSTITIAL AD")) {
       AdManager.Instance.TryToShowInterstitial(AdPlacement.SessionMilestone);
     }
 
-    GUI.enabled = ObvoTec.AdSupport.IsInitialized && AdManager.Instance.IsRewardedVideoReady();
+    GUI.enabled = LANSAVANAdSupport.AdSupport.IsInitialized && AdManager.Instance.IsRewardedVideoReady();
     rect = new Rect(_buttonWidth, 2 * 100, _buttonWidth, 100);
     if (GUI.Button(rect, "SHOW VIDEO AD")) {
       AdManager.Instance.TryToShowRewardedVideo();

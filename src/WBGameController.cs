@@ -4,7 +4,6 @@ using DavinciConnector;
 using DG.Tweening;
 using Fabric.Answers;
 using Fenlera;
-using Spitfire;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -190,7 +189,7 @@ public class WBGameController : MonoBehaviourBase
 		{
 			case Level.LevelType.Challenge:
 				{
-					WordBrainMethods.LevelStarted (CurrentPackId, CurrentLevelId, m_userProperties.playerProgress.hints, m_localisation.language.value);
+					Spitfire.WordBrainMethods.LevelStarted (CurrentPackId, CurrentLevelId, m_userProperties.playerProgress.hints, m_localisation.language.value);
 
 					ParsedUsedHints parsedUsedHints = ((ChallengeManager)m_levelManager).GetParsedUsedHints(CurrentLevelId);
 					// Hints the player already spent are applied again, so revealed letters come
@@ -208,7 +207,7 @@ public class WBGameController : MonoBehaviourBase
 				{
 					boardStatusText.ShowSolvedByStatus(m_currentLevelData);
 
-					WordBrainMethods.LevelStarted (CurrentPackId, CurrentLevelId, m_userProperties.playerProgress.hints, m_localisation.language.value);
+					Spitfire.WordBrainMethods.LevelStarted (CurrentPackId, CurrentLevelId, m_userProperties.playerProgress.hints, m_localisation.language.value);
 
 					ParsedUsedHints parsedUsedHints = m_userProperties.playerProgress.ParsedUsedHintsOnLevel(m_currentLevelData);
 					for (int wi = 0; wi < answerController.WordCount; wi++) 
@@ -398,7 +397,7 @@ public class WBGameController : MonoBehaviourBase
 
 	protected bool IsFirstTimePackCompleted()
 	{
-		if (Syreza.Environment.CurrentEnvironmentType == Syreza.Environment.Type.QA)
+		if (Syreza.Environment.CurrentEnvironmentType == Syreza.EnvironmentType.QA)
 		{
 			return true;
 		}
@@ -549,7 +548,7 @@ public class WBGameController : MonoBehaviourBase
 				// Send to server
 				if (IsDefaultLevel) 
 				{
-                    WordBrainMethods.UseHints(1, m_currentLevelData, letter, m_localisation.language.value, OnUseHintsResponse);
+                    Spitfire.WordBrainMethods.UseHints(1, m_currentLevelData, letter, m_localisation.language.value, OnUseHintsResponse);
 				}
 				else if (IsChallengeLevel)
 				{
@@ -557,7 +556,7 @@ public class WBGameController : MonoBehaviourBase
 				}
 				else if (IsUserCreatedLevel)
 				{
-					WordBrainMethods.UseHints(1, m_currentLevelData, letter, m_localisation.language.value, OnUseHintsResponse);
+					Spitfire.WordBrainMethods.UseHints(1, m_currentLevelData, letter, m_localisation.language.value, OnUseHintsResponse);
 				}
 
 				hintController.UpdateHintText ();
@@ -581,7 +580,7 @@ public class WBGameController : MonoBehaviourBase
 
 			StoreController.OpenFrom("store_level");
 
-			DavinciEvents.LogEvent (DavinciEventType.GuiInteraction, "store_level", levelId.ToString(), sessionId);
+			Spitfire.DavinciEvents.LogEvent (DavinciEventType.GuiInteraction, "store_level", levelId.ToString(), sessionId);
 		}
 	}
 
@@ -632,7 +631,7 @@ public class WBGameController : MonoBehaviourBase
 		{
 			StartCoroutine (StartBrainSwipeWithDelay (1.6f));
 
-            DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, "UserPuzzle", "Completed", m_currentLevelData.UserPuzzleId);
+            Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, "UserPuzzle", "Completed", m_currentLevelData.UserPuzzleId);
         } 
 		else 
 		{
@@ -657,7 +656,7 @@ public class WBGameController : MonoBehaviourBase
 				}
             }
 
-			WordBrainMethods.LevelCompleted (CurrentPackId, CurrentLevelId, Singleton<UserProperties>.Instance.playerProgress.hints, Singleton<Localization>.Instance.language.value, m_usedHintsForSession, Mathf.RoundToInt((float)boardController.levelTimer.duration), brainSize);
+			Spitfire.WordBrainMethods.LevelCompleted (CurrentPackId, CurrentLevelId, Singleton<UserProperties>.Instance.playerProgress.hints, Singleton<Localization>.Instance.language.value, m_usedHintsForSession, Mathf.RoundToInt((float)boardController.levelTimer.duration), brainSize);
 			boardController.levelTimer.Reset();
 
 			StartCoroutine (StartBrainSwipeWithDelay (1.6f));
@@ -747,15 +746,15 @@ public class WBGameController : MonoBehaviourBase
 			else if (IsChallengeLevel)
 			{
 				// Log analytic
-				DavinciEvents.LogEvent (DavinciEventType.GuiInteraction, "Easter2017", "DailyChallengeCompleted", Singleton<Localization>.Instance.language.value);
+				Spitfire.DavinciEvents.LogEvent (DavinciEventType.GuiInteraction, "Easter2017", "DailyChallengeCompleted", Singleton<Localization>.Instance.language.value);
 
 				// Display alert
 				Singleton<CampaignManager> .Instance.ShowDailyChallengeCompletedAlert(
-					onOkayAction: () => 
+					onConfirm: () => 
 					{
 						StartCoroutine (BackToMainView ());
 					},
-					onViewHidden: () =>
+					onCancel: () =>
 					{
                         StartCoroutine (BackToMainView ());
 					}

@@ -27,7 +27,7 @@ public class WBNavigationManager : NavigationManager {
 		WBViewController wbViewController = pushedViewController as WBViewController;
 
 		if (wbViewController != null) {
-			if (wbViewController.Screen == Screen.Campaign) {
+			if (wbViewController.Screen == WBViewController.ScreenName.Campaign) {
 				m_headerViewThemedGroup.ApplyTheme(Singleton<CampaignManager>.Instance.DefaultTheme());
 			}
 

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Security;
-using VelronoConnector;
+using DavinciConnector;
 
 namespace Fenlera
 {

@@ -1,5 +1,5 @@
 using UnityEngine.Purchasing;
-using VelronoConnector;
+using DavinciConnector;
 
 namespace Fenlera
 {

@@ -1,4 +1,3 @@
-using Spitfire;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -22,7 +21,7 @@ namespace Syreza
             var environment = Environment.Instance;
 
             var device = SystemInfo.deviceModel + " - " + SystemInfo.operatingSystem + " - " + Application.systemLanguage.ToString();
-            var body = string.Format("U:{0}\n V:{1}\n D:{2}\n\n {3}\n\n", UserMethods.Player.userId, Application.version, device, "Please, describe your request (in English) below\n(type here):\n");
+            var body = string.Format("U:{0}\n V:{1}\n D:{2}\n\n {3}\n\n", Spitfire.UserMethods.Player.userId, Application.version, device, "Please, describe your request (in English) below\n(type here):\n");
             body = Escape(body);
             var subject = Escape("WordBrain - Support request");
             var email = string.Format("mailto:{0}?subject={1}&body={2}", environment.SupportEmail, subject, body);

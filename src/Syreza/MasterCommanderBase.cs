@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using Fenlera;
 using Fabric.Answers;
-using Spitfire;
 using System;
 using System.Collections.Generic;
 
@@ -42,19 +41,19 @@ namespace Syreza {
             // Runs only on resume. Settings and products are refreshed at most once an hour, while
             // AppStart is logged on every resume.
             if (pauseStatus == false) {
-                if (UserMethods.IsLoggedIn) {
+                if (Spitfire.UserMethods.IsLoggedIn) {
                     TimeSpan onePerHour = new TimeSpan(1, 0, 0);
                     
                     if (DateTime.Now > lastRequestsOnAppResumed + onePerHour) {
                         // These two request methods should only be called when there is a logged in user! :)
-                        Common.ReadClientSettings();
-                        Commerce.RequestProducts(null);
+                        Spitfire.Common.ReadClientSettings();
+                        Spitfire.Commerce.RequestProducts(null);
 
                         lastRequestsOnAppResumed = DateTime.Now;
                     }
                 }
 
-                DavinciEvents.LogEvent(DavinciEventType.AppStart, string.Empty, string.Empty, string.Empty);
+                Spitfire.DavinciEvents.LogEvent(DavinciEventType.AppStart, string.Empty, string.Empty, string.Empty);
             }
         }
 
@@ -62,7 +61,7 @@ namespace Syreza {
         /// Polls every half second until a login exists, then reports it once.
         /// </summary>
         private IEnumerator CheckForLoginCoroutine() {
-            while (UserMethods.IsLoggedIn == false) {
+            while (Spitfire.UserMethods.IsLoggedIn == false) {
                 yield return new WaitForSeconds(0.5f);
             }
 
@@ -71,10 +70,10 @@ namespace Syreza {
         }
 
         private void OnDavinciLogin() {
-            if (UserMethods.IsLoggedIn) {
-                Debug.Log("Davinci login successful! username = " + UserMethods.Player.username);
+            if (Spitfire.UserMethods.IsLoggedIn) {
+                Debug.Log("Davinci login successful! username = " + Spitfire.UserMethods.Player.username);
                 Answers.LogLogin("Davinci", true, new Dictionary<string, object> {
-                    { "UserId", string.Empty + UserMethods.Player.userId },
+                    { "UserId", string.Empty + Spitfire.UserMethods.Player.userId },
                     { "AmazonUser", (Environment.Instance.AndroidInstalledFrom == AndroidStore.Amazon).ToString() },
                 });
 

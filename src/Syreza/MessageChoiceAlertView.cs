@@ -1,5 +1,4 @@
 using Fenlera;
-using Spitfire;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -4,11 +4,11 @@ using DavinciConnector;
 using UnityEngine;
 using Fenlera;
 using System.IO;
+using SimpleJSON;
 using System.Collections.Generic;
 using System;
 using System.Linq;
 using Fabric.Answers;
-using Spitfire;
 
 
 [System.Serializable]
@@ -387,8 +387,8 @@ public class UserProperties : Singleton<UserProperties>, ILoadableSystem
     private static readonly int DEFAULT_STORE_SHARE_HINT_REWARD = 10;
 
     protected IPersistence dataPersistence;
-    private readonly string settingsKey;
-    private readonly string playerProgressKey;
+    private readonly string settingsKey = "settings";
+    private readonly string playerProgressKey = "playerProgress";
 
     public Syreza.Settings settings;
     public PlayerProgress playerProgress;

@@ -8,7 +8,7 @@ namespace Syreza {
 	/// </summary>
 	public class WBViewController : ViewController {
 
-		public enum ScreenName { Main, LevelList, PackList, Board, PackComplete, GameComplete, CreatePuzzle, PuzzleCreated, Settings, Language, FetchPuzzle, Tutorial, LevelComplete, Store }
+		public enum ScreenName { Main, LevelList, PackList, Board, PackComplete, GameComplete, CreatePuzzle, PuzzleCreated, Settings, Language, FetchPuzzle, Tutorial, LevelComplete, Store, Campaign }
 
                 [Tooltip("Should this screen show the back header button?")]
                 [SerializeField]

@@ -43,6 +43,7 @@ namespace DavinciConnector
         public string facebookAccessToken;
         public string facebookTokenForBusiness;
         public List<string> facebookIdsForBusiness;
+        public List<int> applications;
     }
 
     public class Settings : Response

@@ -19,9 +19,6 @@ namespace UnityEngine
         /// <summary>Raised at the end of each frame, after LateUpdate.</summary>
         public static event Action EndOfFrame;
 
-        /// <summary>Raised on the device back button (the engine's Escape key).</summary>
-        public static bool BackPressed { get; internal set; }
-
         /// <summary>Clears every scene, object, timer and preference so a new run starts fresh.</summary>
         public static void Reset()
         {
@@ -32,6 +29,8 @@ namespace UnityEngine
             GameObject.ForgetAll();
             SceneManager.Reset();
             Time.Reset();
+            Input.Reset();
+            AndroidDevice.Reset();
             PlayerPrefs.Reset();
             Resources.Reset();
             Frame = null;
@@ -74,6 +73,7 @@ namespace UnityEngine
         public static void Step()
         {
             Time.Advance(FrameTime);
+            Input.BeginFrame();
             SceneManager.ProcessLoads();
             RunStarts();
             foreach (MonoBehaviour mb in Behaviours())
@@ -92,7 +92,6 @@ namespace UnityEngine
             Scheduler.RunCoroutines(true);
             Safe(EndOfFrame);
             RunDestroys();
-            BackPressed = false;
         }
 
         /// <summary>Runs frames until the given game time has passed.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for the engine's immediate-mode GUI: OnGUI runs once a frame; a button answers true in
 // the frame the player's `tap` names its label, and labels are kept for the player's `screen`.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -50,5 +51,26 @@ namespace UnityEngine
         }
 
         public static void Label(Rect position, string text) { s_drawing.Add(text); }
+    }
+
+    public class GUIContent
+    {
+        public string text;
+        public GUIContent(string text) { this.text = text; }
+    }
+
+    /// <summary>A plain measure: each character is 0.55 of the font size wide, each line 1.2 high.</summary>
+    public class GUIStyle
+    {
+        public Font font { get; set; }
+        public int fontSize { get; set; } = 14;
+
+        public Vector2 CalcSize(GUIContent content)
+        {
+            string[] lines = (content.text ?? string.Empty).Split('\n');
+            int longest = 0;
+            foreach (string line in lines) { longest = Math.Max(longest, line.Length); }
+            return new Vector2(longest * fontSize * 0.55f, lines.Length * fontSize * 1.2f);
+        }
     }
 }

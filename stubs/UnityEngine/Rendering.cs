@@ -31,13 +31,17 @@ namespace UnityEngine
     }
 
     public enum RenderTextureFormat { ARGB32, Default }
+    public enum FilterMode { Point, Bilinear, Trilinear }
 
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
         public static RenderTexture active { get; set; }
+        public bool autoGenerateMips { get; set; } = true;
+        public FilterMode filterMode { get; set; }
         public bool Create() { return true; }
+        public void DiscardContents() { }
         public void Release() { }
         public static RenderTexture GetTemporary(int width, int height, int depth = 0) { return new RenderTexture(width, height, depth); }
         public static void ReleaseTemporary(RenderTexture temp) { }
@@ -158,6 +162,7 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public Color startColor { get { return m_startColor.color; } set { m_startColor = value; } }
         public float startSize { get { return m_startSize.constant; } set { m_startSize = value; } }
+        public float startLifetime { get; set; } = 1f;
         public int particleCount { get; private set; }
         public void Play() { isPlaying = true; }
         public void Play(bool withChildren) { isPlaying = true; }

@@ -73,6 +73,7 @@ namespace UnityEngine
     {
         public Texture2D texture { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 100, 100);
+        public Rect textureRect { get { return rect; } }
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0)); } }
         public float pixelsPerUnit { get { return 100f; } }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect, name = texture?.name }; }
@@ -171,6 +172,8 @@ namespace UnityEngine.UI
         public bool preserveAspect { get; set; }
         public override Texture mainTexture { get { return sprite?.texture; } }
         public void SetNativeSize() { }
+        public float preferredWidth { get { return sprite == null ? 0f : sprite.rect.width; } }
+        public float preferredHeight { get { return sprite == null ? 0f : sprite.rect.height; } }
     }
 
     public class RawImage : MaskableGraphic
@@ -180,7 +183,7 @@ namespace UnityEngine.UI
         public override Texture mainTexture { get { return texture; } }
     }
 
-    public class Selectable : MonoBehaviour
+    public class Selectable : EventSystems.UIBehaviour
     {
         [SerializeField] private bool m_Interactable = true;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
@@ -247,6 +250,7 @@ namespace UnityEngine.UI
         public Graphic placeholder { get; set; }
         public Text textComponent { get; set; }
         public bool isFocused { get; set; }
+        public bool shouldHideMobileInput { get; set; }
         public string text
         {
             get { return m_Text; }
@@ -310,7 +314,14 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public class UIBehaviour : MonoBehaviour { }
+    public class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+    }
 
     public class EventSystem : UIBehaviour
     {

@@ -1,0 +1,9 @@
+namespace Syreza
+{
+	public enum SnackbarType
+	{
+		Info,
+		Gift,
+		Error
+	}
+}
