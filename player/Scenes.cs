@@ -13,15 +13,30 @@ namespace Player
         public static void Register()
         {
             SceneManager.RegisterBuilder(StartScene, BuildStart);
-            SceneManager.RegisterBuilder("MainScene", BuildMain);
+            SceneManager.RegisterBuilder("MainScene", MainScene.Build);
+            LevelScenes.Register();
         }
 
         private static void BuildStart()
         {
             SceneKit.Make<SystemLoader>("SystemLoader");
+            SceneKit.Make<UserProperties>("UserProperties");
+            SceneKit.Make<Localization>("Localization");
+            Spitfire spitfire = SceneKit.Make<Spitfire>("Spitfire");
+            SpitfireMobile mobile = spitfire.gameObject.AddComponent<SpitfireMobile>();
+            spitfire.Set("m_providers", new SpitfireProvider[] { mobile }).Set("m_useProduction", true);
+            SceneKit.Make<LevelManager>("LevelManager");
+            SceneKit.Make<ChallengeManager>("ChallengeManager");
+            SceneKit.Make<AdManager>("AdManager").gameObject.AddComponent<AdStatistics>();
+            SceneKit.Make<FacebookManager>("FacebookManager");
+            GameObject firebase = SceneKit.Make("Firebase");
+            firebase.AddComponent<FirebaseMessaging>();
+            firebase.AddComponent<FirebaseMessagingInitializer>();
+            firebase.AddComponent<FirebaseMessagingTokenUpdater>();
 
             GameObject splashCanvas = SceneKit.Make("SplashCanvas");
             GameObject splashView = SceneKit.Make("SplashView", splashCanvas.transform, false);
+            SceneKit.Label("SplashTitle", splashView.transform, "WORD GAME");
             GameObject splashCamera = SceneKit.Make("SplashCamera");
 
             SceneKit.Make<InitialLoader>("InitialLoader")
@@ -29,11 +44,6 @@ namespace Player
                 .Set("m_objectsToDestroy", new[] { splashCanvas, splashCamera })
                 .Set("m_shouldArtificallyDelay", true)
                 .Set("m_artificalDelayDuration", 1f);
-        }
-
-        private static void BuildMain()
-        {
-            SceneKit.Make("MainCanvas");
         }
     }
 }

@@ -1,11 +1,14 @@
 // The device: starts the game's first scene, runs the frame loop and carries out the player's
 // typed commands (see README.md), writing what the player sees to the given output.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -29,7 +32,7 @@ namespace Player
             Engine.Step();
         }
 
-        /// <summary>Carries out one input line; false for an unknown command.</summary>
+        /// <summary>Carries out one input line; false for an unknown or impossible command.</summary>
         public bool Execute(string line)
         {
             int hash = line.IndexOf('#');
@@ -42,6 +45,7 @@ namespace Player
             {
                 return true;
             }
+            bool done;
             switch (words[0])
             {
                 case "wait":
@@ -53,10 +57,47 @@ namespace Player
                 case "quit":
                     Quit();
                     return true;
+                case "tap":
+                    done = Tap(words[1], words.Length > 2 ? int.Parse(words[2]) : 1);
+                    break;
+                case "trace":
+                    done = Trace(words.Skip(1).ToArray());
+                    break;
+                case "type":
+                    done = Type(words[1], string.Join(" ", words.Skip(2)));
+                    break;
+                case "back":
+                    Input.Press(KeyCode.Escape);
+                    done = true;
+                    break;
+                case "pause":
+                case "resume":
+                    bool paused = words[0] == "pause";
+                    Engine.Broadcast("OnApplicationPause", paused);
+                    Engine.Broadcast("OnApplicationFocus", !paused);
+                    done = true;
+                    break;
+                case "offline":
+                case "online":
+                    Application.internetReachability = words[0] == "online" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+                    done = true;
+                    break;
+                case "shake":
+                    Input.acceleration = new Vector3(4f, 4f, 4f);
+                    Wait(0.5f);
+                    Input.acceleration = new Vector3(0f, 0f, -1f);
+                    done = true;
+                    break;
                 default:
                     m_output.WriteLine("unknown command: " + words[0]);
                     return false;
             }
+            if (!done)
+            {
+                m_output.WriteLine("cannot: " + line.Trim());
+            }
+            Wait(Engine.FrameTime);
+            return done;
         }
 
         /// <summary>Runs frames for the given game time, stopping early if the game quits.</summary>
@@ -88,6 +129,106 @@ namespace Player
             Engine.Broadcast("OnApplicationQuit");
             PlayerPrefs.Save();
             Ended = true;
+            m_output.WriteLine("quit");
+        }
+
+        private static List<GameObject> Named(string name)
+        {
+            return Engine.AllObjects()
+                .Where(g => g.activeInHierarchy && g.name.Replace("(Clone)", "") == name)
+                .OrderBy(Order)
+                .ToList();
+        }
+
+        /// <summary>Hierarchy order: the path of sibling indexes from the root.</summary>
+        private static string Order(GameObject go)
+        {
+            var path = new List<string>();
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                path.Insert(0, t.GetSiblingIndex().ToString("D4"));
+            }
+            return go.scene.buildIndex.ToString("D2") + "/" + string.Join("/", path);
+        }
+
+        private bool Tap(string name, int n)
+        {
+            var targets = new List<Action>();
+            foreach (GameObject go in Named(name))
+            {
+                Button button = go.GetComponent<Button>();
+                Toggle toggle = go.GetComponent<Toggle>();
+                EventTrigger trigger = go.GetComponent<EventTrigger>();
+                if (button != null && button.IsInteractable())
+                {
+                    targets.Add(button.onClick.Invoke);
+                }
+                else if (toggle != null && toggle.IsInteractable())
+                {
+                    targets.Add(() => toggle.isOn = !toggle.isOn);
+                }
+                else if (trigger != null && trigger.isActiveAndEnabled && trigger.triggers.Any(e => e.eventID == EventTriggerType.PointerClick))
+                {
+                    targets.Add(() => trigger.Fire(EventTriggerType.PointerClick, new PointerEventData()));
+                }
+            }
+            if (targets.Count >= n)
+            {
+                targets[n - 1]();
+                return true;
+            }
+            if (GUI.HasButton(name))
+            {
+                GUI.Tap(name);
+                return true;
+            }
+            return false;
+        }
+
+        private bool Trace(string[] cells)
+        {
+            var tiles = new List<TileController>();
+            foreach (string cell in cells)
+            {
+                string[] rc = cell.Split(',');
+                int row = int.Parse(rc[0]);
+                int column = int.Parse(rc[1]);
+                TileController tile = UnityEngine.Object.FindObjectsOfType<TileController>().FirstOrDefault(t => !t.found && t.row == row && t.column == column);
+                if (tile == null)
+                {
+                    m_output.WriteLine("no tile at " + cell);
+                    continue;
+                }
+                tiles.Add(tile);
+            }
+            if (tiles.Count == 0)
+            {
+                return false;
+            }
+            var data = new PointerEventData();
+            for (int i = 0; i < tiles.Count; i++)
+            {
+                tiles[i].GetComponent<EventTrigger>().Fire(i == 0 ? EventTriggerType.PointerDown : EventTriggerType.PointerEnter, data);
+            }
+            tiles[tiles.Count - 1].GetComponent<EventTrigger>().Fire(EventTriggerType.PointerUp, data);
+            return true;
+        }
+
+        private bool Type(string name, string text)
+        {
+            InputField field = Named(name).Select(g => g.GetComponent<InputField>()).FirstOrDefault(f => f != null);
+            if (field == null)
+            {
+                return false;
+            }
+            if (field is IPointerDownHandler native)
+            {
+                native.OnPointerDown(new PointerEventData());
+                return AndroidDevice.Type(text);
+            }
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+            return true;
         }
     }
 }

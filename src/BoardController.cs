@@ -7,8 +7,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Lays a level's letters out as tiles, grows the traced selection one neighbouring tile at a
-/// time, and on release either sends the found word's tiles to the answer row, dropping the tiles
-/// above into the gaps, or shakes the selection back.
+/// time, and on release either sends the found word's tiles to the answer row (where they stay
+/// until the board is cleared), dropping the tiles above into the gaps, or shakes the selection
+/// back.
 /// </summary>
 public class BoardController : MonoBehaviour
 {
@@ -175,7 +176,6 @@ public class BoardController : MonoBehaviour
 					tile.AnimateToAnswerTile(delay, answerTile);
 				}
 				m_board[tile.row, tile.column] = null;
-				Destroy(tile.gameObject, delay + TileController.animateToAnswerDuration);
 			}
 			DropTiles(selection);
 		}

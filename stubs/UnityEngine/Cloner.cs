@@ -79,6 +79,40 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// As the engine's serializer does for a script, gives each serialized field that is empty
+        /// a value: an empty array, list or string, or a new serializable object (events included).
+        /// </summary>
+        internal static void FillSerializedDefaults(Component component)
+        {
+            if (IsEngineType(component.GetType()))
+            {
+                return;
+            }
+            foreach (FieldInfo f in Fields(component.GetType()))
+            {
+                if (f.GetValue(component) != null)
+                {
+                    continue;
+                }
+                Type t = f.FieldType;
+                if (t == typeof(string))
+                {
+                    f.SetValue(component, string.Empty);
+                }
+                else if (t.IsArray)
+                {
+                    f.SetValue(component, Array.CreateInstance(t.GetElementType(), 0));
+                }
+                else if (!typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t)
+                    && (t.IsDefined(typeof(SerializableAttribute), false) || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
+                    && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                {
+                    f.SetValue(component, Activator.CreateInstance(t, true));
+                }
+            }
+        }
+
         private static bool IsEngineType(Type t) { return t.Namespace != null && t.Namespace.StartsWith("UnityEngine"); }
 
         private static IEnumerable<FieldInfo> Fields(Type type)
@@ -147,7 +181,13 @@ namespace UnityEngine
             foreach (Delegate single in d.GetInvocationList())
             {
                 Delegate part = single;
-                if (single.Target != null && map.TryGetValue(single.Target, out object target))
+                object target = single.Target;
+                if (target != null && !map.TryGetValue(target, out target))
+                {
+                    // A serializable holder of a call (an adapter) is copied with its own references remapped.
+                    target = !(single.Target is Object) && single.Target.GetType().IsDefined(typeof(SerializableAttribute), false) ? Copy(single.Target, map) : single.Target;
+                }
+                if (target != null && !ReferenceEquals(target, single.Target))
                 {
                     part = Delegate.CreateDelegate(single.GetType(), target, single.Method);
                 }

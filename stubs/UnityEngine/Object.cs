@@ -193,6 +193,7 @@ namespace UnityEngine
                 return transform;
             }
             var component = (Component)Activator.CreateInstance(type, true);
+            Cloner.FillSerializedDefaults(component);
             component.m_gameObject = this;
             m_components.Add(component);
             Lifecycle.Added(component);
