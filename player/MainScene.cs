@@ -8,18 +8,6 @@ using UnityEngine.UI;
 
 namespace Player
 {
-    /// <summary>The parts of MainScene the view builders hang their objects on.</summary>
-    public class MainUi
-    {
-        public Transform Canvas;
-        public Transform Views;
-        public Transform Header;
-        public WBNavigationManager Navigation;
-        public WBViewController MainView;
-        public MessageChoiceAlertView ChoiceAlertPrefab;
-        public CampaignManager Campaign;
-    }
-
     public static class MainScene
     {
         public static void Build()
@@ -37,6 +25,15 @@ namespace Player
             BuildAlerts(ui);
             BuildSnackbars(ui);
             BuildCampaign(ui);
+
+            ListViews.Build(ui);
+            BoardView.Build(ui);
+            StoreView.Build(ui);
+            CampaignViews.Build(ui);
+            SettingsViews.Build(ui);
+            Popups.Build(ui);
+            PuzzleViews.Build(ui);
+            ConsoleView.Build(ui);
         }
 
         private static void BuildManagers(MainUi ui)

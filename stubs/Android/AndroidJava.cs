@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject : IDisposable
+    public partial class AndroidJavaObject : IDisposable
     {
         internal readonly string m_className;
 
@@ -52,7 +52,7 @@ namespace UnityEngine
         }
     }
 
-    public class AndroidJavaClass : AndroidJavaObject
+    public partial class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className) : base(className)
         {
@@ -63,7 +63,7 @@ namespace UnityEngine
     /// The device: its native keyboard and its permissions (none granted at first; a request is
     /// granted and answered on the object that asked).
     /// </summary>
-    public static class AndroidDevice
+    public static partial class AndroidDevice
     {
         private static readonly HashSet<string> s_granted = new HashSet<string>();
 

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace DavinciConnector
 {
-    public static class Encryption
+    public static partial class Encryption
     {
         /// <summary>
         /// "0a1B..." to its bytes. Throws on an odd length or a non-hex character.

@@ -6,7 +6,7 @@ namespace DavinciConnector
     /// A request that failed: no connection, a bad answer, or (as ServerError) a refusal by the
     /// server.
     /// </summary>
-    public class Error
+    public partial class Error
     {
         private readonly string m_message;
 
@@ -29,7 +29,7 @@ namespace DavinciConnector
     /// <summary>
     /// The server answered with an error status and message, e.g. "unknown username".
     /// </summary>
-    public class ServerError : Error
+    public partial class ServerError : Error
     {
         private readonly int m_statusCode;
         private readonly string m_serverMessage;

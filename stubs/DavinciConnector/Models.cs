@@ -10,11 +10,11 @@ namespace DavinciConnector
     /// <summary>
     /// Base of every answer. Game-side answers subclass it.
     /// </summary>
-    public class Response
+    public partial class Response
     {
     }
 
-    public class User : Response
+    public partial class User : Response
     {
         public long userId;
         public string username;
@@ -30,7 +30,7 @@ namespace DavinciConnector
     /// The signed-in user as the client keeps it: credentials, the session, device and push ids
     /// and the linked Facebook account.
     /// </summary>
-    public class SessionUser : User
+    public partial class SessionUser : User
     {
         public string password;
         public string session;
@@ -46,15 +46,15 @@ namespace DavinciConnector
         public List<int> applications;
     }
 
-    public class Settings : Response
+    public partial class Settings : Response
     {
-        public class Property
+        public partial class Property
         {
             public string key;
             public string value;
         }
 
-        public class BannerCampaign
+        public partial class BannerCampaign
         {
             public string name;
             public string imageUrl;
@@ -68,19 +68,19 @@ namespace DavinciConnector
         public string adConfig;
     }
 
-    public class CommercePrice
+    public partial class CommercePrice
     {
         public string currency;
         public float amount;
     }
 
-    public class CommerceAmount
+    public partial class CommerceAmount
     {
         public string currency;
         public float amount;
     }
 
-    public class CommerceProduct
+    public partial class CommerceProduct
     {
         public long productId;
         public int applicationId;
@@ -111,7 +111,7 @@ namespace DavinciConnector
     /// A sale campaign on some products. offerEnds is a unix time in seconds; 0 means it does not
     /// end.
     /// </summary>
-    public class CommerceProductOffer
+    public partial class CommerceProductOffer
     {
         public string campaignKey;
         public long offerEnds;
@@ -141,7 +141,7 @@ namespace DavinciConnector
         }
     }
 
-    public class CommerceDetails : Response
+    public partial class CommerceDetails : Response
     {
         public List<CommerceProduct> products = new List<CommerceProduct>();
         public List<CommerceProductOffer> offers = new List<CommerceProductOffer>();
@@ -185,7 +185,7 @@ namespace DavinciConnector
         }
     }
 
-    public class CommerceWallet : Response
+    public partial class CommerceWallet : Response
     {
         public string currency;
         public float amount;
@@ -196,9 +196,9 @@ namespace DavinciConnector
         }
     }
 
-    public class PurchaseHistory : Response
+    public partial class PurchaseHistory : Response
     {
-        public class HistoricPurchase
+        public partial class HistoricPurchase
         {
             public string ProductName;
             public int NumProductPurchases;
@@ -217,7 +217,7 @@ namespace DavinciConnector
     /// <summary>
     /// How many units of currency one US dollar buys.
     /// </summary>
-    public class ExchangeRate : Response
+    public partial class ExchangeRate : Response
     {
         public string currency;
         public float rate;

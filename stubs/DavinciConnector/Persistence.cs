@@ -30,7 +30,7 @@ namespace DavinciConnector
     /// <summary>
     /// One AES-encrypted JSON file a key, under the folder.
     /// </summary>
-    public class FilePersistence : IPersistence
+    public partial class FilePersistence : IPersistence
     {
         private readonly string m_folder;
         private readonly byte[] m_key;
@@ -136,7 +136,7 @@ namespace DavinciConnector
     /// <summary>
     /// Keeps the values as JSON in memory, for one run only.
     /// </summary>
-    public class MemoryPersistence : IPersistence
+    public partial class MemoryPersistence : IPersistence
     {
         private readonly Dictionary<string, string> m_values = new Dictionary<string, string>();
 

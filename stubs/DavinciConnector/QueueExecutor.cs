@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 
 namespace DavinciConnector
 {
-    public class QueueExecutor
+    public partial class QueueExecutor
     {
         private const string PersistenceWaitingRequests = "queue_executor_waiting_requests";
 

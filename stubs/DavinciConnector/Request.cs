@@ -11,7 +11,7 @@ namespace DavinciConnector
     /// defaults do not fit). The public fields and properties of the subclass form the JSON body,
     /// unless GetBody is overridden.
     /// </summary>
-    public abstract class Request
+    public abstract partial class Request
     {
         /// <summary>
         /// Path below the API url, e.g. "user/login" or "game/state".
@@ -71,7 +71,7 @@ namespace DavinciConnector
     /// <summary>
     /// A request whose answer is parsed into TResponse.
     /// </summary>
-    public abstract class Request<TResponse> : Request where TResponse : Response
+    public abstract partial class Request<TResponse> : Request where TResponse : Response
     {
         [JsonIgnore]
         public override Type ResponseType

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace DavinciConnector
 {
-    public class RequestDeviceLogin : Request<SessionUser>
+    public partial class RequestDeviceLogin : Request<SessionUser>
     {
         public SessionUser user;
         public string advertisingId;
@@ -13,7 +13,7 @@ namespace DavinciConnector
         public override bool RequiresSession { get { return false; } }
     }
 
-    public class RequestAutoRegister : Request<SessionUser>
+    public partial class RequestAutoRegister : Request<SessionUser>
     {
         public bool applicationSpecific;
         public SessionUser user;
@@ -22,7 +22,7 @@ namespace DavinciConnector
         public override bool RequiresSession { get { return false; } }
     }
 
-    public class RequestLogin : Request<SessionUser>
+    public partial class RequestLogin : Request<SessionUser>
     {
         public SessionUser user;
         public string advertisingId;
@@ -31,7 +31,7 @@ namespace DavinciConnector
         public override bool RequiresSession { get { return false; } }
     }
 
-    public class RequestRegister : Request<SessionUser>
+    public partial class RequestRegister : Request<SessionUser>
     {
         public SessionUser user;
         public string advertisingId;
@@ -40,7 +40,7 @@ namespace DavinciConnector
         public override bool RequiresSession { get { return false; } }
     }
 
-    public class RequestFacebookLogin : Request<SessionUser>
+    public partial class RequestFacebookLogin : Request<SessionUser>
     {
         public SessionUser user;
         public string advertisingId;
@@ -49,7 +49,7 @@ namespace DavinciConnector
         public override bool RequiresSession { get { return false; } }
     }
 
-    public class RequestUpdateUser : Request<SessionUser>
+    public partial class RequestUpdateUser : Request<SessionUser>
     {
         public SessionUser user;
 
@@ -57,14 +57,14 @@ namespace DavinciConnector
         public override bool Persistent { get { return false; } }
     }
 
-    public class RequestRegisterPushId : Request<SessionUser>
+    public partial class RequestRegisterPushId : Request<SessionUser>
     {
         public SessionUser user;
 
         public override string Endpoint { get { return "user/push-id"; } }
     }
 
-    public class RequestSettings : Request<Settings>
+    public partial class RequestSettings : Request<Settings>
     {
         public SessionUser user;
         public string adConfigId;
@@ -73,13 +73,13 @@ namespace DavinciConnector
         public override bool RequiresSession { get { return false; } }
     }
 
-    public class RequestCommerceDetails : Request<CommerceDetails>
+    public partial class RequestCommerceDetails : Request<CommerceDetails>
     {
         public override string Endpoint { get { return "commerce/details"; } }
         public override bool Persistent { get { return false; } }
     }
 
-    public class RequestPurchase : Request<User>
+    public partial class RequestPurchase : Request<User>
     {
         public CommerceProduct product;
         public string receipt;
@@ -93,7 +93,7 @@ namespace DavinciConnector
         public override string Endpoint { get { return "commerce/purchase"; } }
     }
 
-    public class RequestGetBalance : Request<CommerceWallet>
+    public partial class RequestGetBalance : Request<CommerceWallet>
     {
         public string currency;
         public int localAmount;
@@ -102,13 +102,13 @@ namespace DavinciConnector
         public override bool Persistent { get { return false; } }
     }
 
-    public class RequestPurchaseHistory : Request<PurchaseHistory>
+    public partial class RequestPurchaseHistory : Request<PurchaseHistory>
     {
         public override string Endpoint { get { return "commerce/purchase-history"; } }
         public override bool Persistent { get { return false; } }
     }
 
-    public class RequestExchangeRate : Request<ExchangeRate>
+    public partial class RequestExchangeRate : Request<ExchangeRate>
     {
         public string purchaseCurrency;
 
@@ -119,7 +119,7 @@ namespace DavinciConnector
     /// <summary>
     /// Moves the hint wallet of SyncSourceUserId into the wallet of the session's user.
     /// </summary>
-    public class SyncWalletsRequest : Request<CommerceWallet>
+    public partial class SyncWalletsRequest : Request<CommerceWallet>
     {
         public long SyncSourceUserId;
         public string currency = "7";
@@ -131,7 +131,7 @@ namespace DavinciConnector
     /// <summary>
     /// A batch of analytics lines in CSV form, with the Header naming the columns.
     /// </summary>
-    public class EventRequest : Request<Response>
+    public partial class EventRequest : Request<Response>
     {
         public string Header;
         public List<string> Events;
@@ -139,7 +139,7 @@ namespace DavinciConnector
         public override string Endpoint { get { return "events/log"; } }
     }
 
-    public class RequestRegisterCustomEvent : Request<Response>
+    public partial class RequestRegisterCustomEvent : Request<Response>
     {
         public string eventName;
         public Dictionary<string, string> vars = new Dictionary<string, string>();
@@ -165,7 +165,7 @@ namespace DavinciConnector
     /// <summary>
     /// Named values attached to a custom event.
     /// </summary>
-    public class TrackVars
+    public partial class TrackVars
     {
         private readonly Dictionary<string, string> m_vars = new Dictionary<string, string>();
 

@@ -9,7 +9,7 @@ namespace DavinciConnector
     /// <summary>
     /// One call to the server: the request envelope as JSON (see GameServer for its fields).
     /// </summary>
-    public class HttpCall
+    public partial class HttpCall
     {
         public string Url;
         public string Method;
@@ -19,7 +19,7 @@ namespace DavinciConnector
     /// <summary>
     /// The server's JSON answer envelope, or a NetworkError when the server could not be reached.
     /// </summary>
-    public class HttpAnswer
+    public partial class HttpAnswer
     {
         public string Json;
         public string NetworkError;
@@ -30,7 +30,7 @@ namespace DavinciConnector
         HttpAnswer Execute(HttpCall call);
     }
 
-    public class UnityHttpExecutor : IHttpExecutor
+    public partial class UnityHttpExecutor : IHttpExecutor
     {
         /// <summary>
         /// Asked before each call; the device is offline when it answers false. Null means the

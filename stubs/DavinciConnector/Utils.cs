@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 
 namespace DavinciConnector
 {
-    public static class Utils
+    public static partial class Utils
     {
         /// <summary>
         /// JSON settings for bodies, answers and persisted values. Lists and objects that a

@@ -66,7 +66,7 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServerStandIn
 {
-    public class GameServer
+    public partial class GameServer
     {
         public const string StateFileName = "server_state.json";
         public const string SettingsFileName = "server_settings.json";

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace GameServerStandIn
 {
-    public class ServerState
+    public partial class ServerState
     {
         public long nextUserId = 1;
         public long nextPuzzleId = 1000;
@@ -21,7 +21,7 @@ namespace GameServerStandIn
         public List<PuzzleRecord> puzzles = new List<PuzzleRecord>();
     }
 
-    public class Account
+    public partial class Account
     {
         public long userId;
         public string username;
@@ -59,7 +59,7 @@ namespace GameServerStandIn
     /// <summary>
     /// The last level completed in a language (the client moves on to the next one).
     /// </summary>
-    public class ProgressRecord
+    public partial class ProgressRecord
     {
         public string Language;
         public int CurrentPack;
@@ -69,7 +69,7 @@ namespace GameServerStandIn
     /// <summary>
     /// Hints used on one level, per word: "0,2,1".
     /// </summary>
-    public class UsedHintsRecord
+    public partial class UsedHintsRecord
     {
         public string Language;
         public int Pack;
@@ -77,14 +77,14 @@ namespace GameServerStandIn
         public string UsedHints;
     }
 
-    public class DepositRecord
+    public partial class DepositRecord
     {
         public int amount;
         public string reason;
         public long time;
     }
 
-    public class PurchaseRecord
+    public partial class PurchaseRecord
     {
         public long productId;
         public string productName;
@@ -97,7 +97,7 @@ namespace GameServerStandIn
         public long time;
     }
 
-    public class PuzzleRecord
+    public partial class PuzzleRecord
     {
         public string PuzzleId;
         public string Board;

@@ -17,7 +17,7 @@ namespace UnityEngine.Purchasing.Extension
     }
 
     /// <summary>Base for modules: Configure registers the module's stores through RegisterStore.</summary>
-    public abstract class AbstractPurchasingModule : IPurchasingModule
+    public abstract partial class AbstractPurchasingModule : IPurchasingModule
     {
         protected IPurchasingBinder m_Binder;
 
@@ -57,7 +57,7 @@ namespace UnityEngine.Purchasing.Extension
     }
 
     /// <summary>A product as a store describes it.</summary>
-    public class ProductDescription
+    public partial class ProductDescription
     {
         public ProductDescription(string id, ProductMetadata metadata) : this(id, metadata, null, null)
         {
@@ -78,7 +78,7 @@ namespace UnityEngine.Purchasing.Extension
     }
 
     /// <summary>A failed purchase as a store reports it.</summary>
-    public class PurchaseFailureDescription
+    public partial class PurchaseFailureDescription
     {
         public PurchaseFailureDescription(string productId, PurchaseFailureReason reason, string message)
         {

@@ -72,7 +72,7 @@ namespace UnityEngine.Purchasing
         void InitiatePurchase(string productId);
     }
 
-    public class ProductDefinition
+    public partial class ProductDefinition
     {
         public ProductDefinition(string id, string storeSpecificId, ProductType type)
         {
@@ -100,7 +100,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    public class ProductMetadata
+    public partial class ProductMetadata
     {
         public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
         {
@@ -118,7 +118,7 @@ namespace UnityEngine.Purchasing
         public decimal localizedPrice { get; internal set; }
     }
 
-    public class Product
+    public partial class Product
     {
         internal Product(ProductDefinition definition, ProductMetadata metadata)
         {
@@ -135,7 +135,7 @@ namespace UnityEngine.Purchasing
         public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
-    public class ProductCollection
+    public partial class ProductCollection
     {
         private readonly List<Product> m_products;
 
@@ -158,7 +158,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    public class PurchaseEventArgs
+    public partial class PurchaseEventArgs
     {
         internal PurchaseEventArgs(Product purchasedProduct)
         {
@@ -169,7 +169,7 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>The products to ask the store for, and the modules that configure it.</summary>
-    public class ConfigurationBuilder
+    public partial class ConfigurationBuilder
     {
         private readonly List<ProductDefinition> m_products = new List<ProductDefinition>();
         private readonly List<IPurchasingModule> m_modules = new List<IPurchasingModule>();
@@ -214,7 +214,7 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>The module of the platform's own app store.</summary>
-    public class StandardPurchasingModule : AbstractPurchasingModule
+    public partial class StandardPurchasingModule : AbstractPurchasingModule
     {
         private static StandardPurchasingModule s_instance;
 
@@ -233,7 +233,7 @@ namespace UnityEngine.Purchasing
     }
 
     /// <summary>Starts the billing system: the listener hears OnInitialized on the next frame.</summary>
-    public static class UnityPurchasing
+    public static partial class UnityPurchasing
     {
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {

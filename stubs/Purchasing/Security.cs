@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine.Purchasing.Security
 {
-    public class IAPSecurityException : Exception
+    public partial class IAPSecurityException : Exception
     {
         public IAPSecurityException()
         {
@@ -17,7 +17,7 @@ namespace UnityEngine.Purchasing.Security
     }
 
     /// <summary>The receipt is not the store's JSON, or misses a part.</summary>
-    public class InvalidReceiptDataException : IAPSecurityException
+    public partial class InvalidReceiptDataException : IAPSecurityException
     {
         public InvalidReceiptDataException(string message) : base(message)
         {
@@ -25,7 +25,7 @@ namespace UnityEngine.Purchasing.Security
     }
 
     /// <summary>The receipt's signature is not the store's, or the store never issued it.</summary>
-    public class InvalidSignatureException : IAPSecurityException
+    public partial class InvalidSignatureException : IAPSecurityException
     {
         public InvalidSignatureException(string message) : base(message)
         {
@@ -33,7 +33,7 @@ namespace UnityEngine.Purchasing.Security
     }
 
     /// <summary>The receipt was issued to another app.</summary>
-    public class InvalidBundleIdException : IAPSecurityException
+    public partial class InvalidBundleIdException : IAPSecurityException
     {
         public InvalidBundleIdException(string message) : base(message)
         {
@@ -41,7 +41,7 @@ namespace UnityEngine.Purchasing.Security
     }
 
     /// <summary>The receipt names a store this validator does not check.</summary>
-    public class StoreNotSupportedException : IAPSecurityException
+    public partial class StoreNotSupportedException : IAPSecurityException
     {
         public StoreNotSupportedException(string message) : base(message)
         {
@@ -62,7 +62,7 @@ namespace UnityEngine.Purchasing.Security
         DateTime purchaseDate { get; }
     }
 
-    public class GooglePlayReceipt : IPurchaseReceipt
+    public partial class GooglePlayReceipt : IPurchaseReceipt
     {
         public GooglePlayReceipt(string productID, string transactionID, string packageName, string purchaseToken, DateTime purchaseTime, GooglePurchaseState purchaseState)
         {
@@ -83,7 +83,7 @@ namespace UnityEngine.Purchasing.Security
     }
 
     /// <summary>An Apple in-app receipt; the stand-in store never issues one.</summary>
-    public class AppleInAppPurchaseReceipt : IPurchaseReceipt
+    public partial class AppleInAppPurchaseReceipt : IPurchaseReceipt
     {
         public string productID { get; internal set; }
         public string transactionID { get; internal set; }
@@ -97,7 +97,7 @@ namespace UnityEngine.Purchasing.Security
     /// Checks a unified receipt locally. The key data is not read: a receipt is valid when the
     /// stand-in store signed and issued it for this app. Anything else throws an IAPSecurityException.
     /// </summary>
-    public class CrossPlatformValidator
+    public partial class CrossPlatformValidator
     {
         private readonly string m_googleBundleId;
 
@@ -162,7 +162,7 @@ namespace UnityEngine.Purchasing.Security
     }
 
     /// <summary>The generated Google Play key class the validator is built with; it holds no key.</summary>
-    public static class GooglePlayTangle
+    public static partial class GooglePlayTangle
     {
         public static byte[] Data()
         {
@@ -171,7 +171,7 @@ namespace UnityEngine.Purchasing.Security
     }
 
     /// <summary>The generated Apple root certificate class the validator is built with; it holds no key.</summary>
-    public static class AppleTangle
+    public static partial class AppleTangle
     {
         public static byte[] Data()
         {

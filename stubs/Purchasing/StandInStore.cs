@@ -13,7 +13,7 @@ namespace UnityEngine.Purchasing
     /// The app store of this device. Purchases answer unpaid (OnPurchaseFailed with FailureReason)
     /// unless a test has set Paid, when the store issues a signed receipt and calls ProcessPurchase.
     /// </summary>
-    public static class StandInStore
+    public static partial class StandInStore
     {
         /// <summary>The name the receipts give as their store.</summary>
         public const string StoreName = "GooglePlay";

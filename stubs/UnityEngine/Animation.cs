@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
-    public class AnimationEvent
+    public partial class AnimationEvent
     {
         public float time;
         public string functionName;
@@ -19,7 +19,7 @@ namespace UnityEngine
         public AnimationEvent(float time, string functionName) { this.time = time; this.functionName = functionName; }
     }
 
-    public class AnimationClip : Object
+    public partial class AnimationClip : Object
     {
         private readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
         public float length { get; set; } = 1f;
@@ -29,7 +29,7 @@ namespace UnityEngine
         public void AddEvent(AnimationEvent evt) { m_events.Add(evt); m_events.Sort((a, b) => a.time.CompareTo(b.time)); }
     }
 
-    public class AnimationState
+    public partial class AnimationState
     {
         public AnimationClip clip { get; internal set; }
         public string name { get; internal set; }
@@ -42,7 +42,7 @@ namespace UnityEngine
         public float normalizedTime { get { return length == 0 ? 1f : time / length; } set { time = value * length; } }
     }
 
-    public class Animation : Behaviour, IEnumerable
+    public partial class Animation : Behaviour, IEnumerable
     {
         private static readonly List<Animation> s_playing = new List<Animation>();
         private readonly List<AnimationState> m_states = new List<AnimationState>();
@@ -135,7 +135,7 @@ namespace UnityEngine
         }
     }
 
-    public class AnimationCurve
+    public partial class AnimationCurve
     {
         private readonly float m_timeStart, m_valueStart, m_timeEnd, m_valueEnd;
 

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public static class GUI
+    public static partial class GUI
     {
         private static readonly List<string> s_pendingTaps = new List<string>();
         private static string s_tapThisFrame;
@@ -53,14 +53,14 @@ namespace UnityEngine
         public static void Label(Rect position, string text) { s_drawing.Add(text); }
     }
 
-    public class GUIContent
+    public partial class GUIContent
     {
         public string text;
         public GUIContent(string text) { this.text = text; }
     }
 
     /// <summary>A plain measure: each character is 0.55 of the font size wide, each line 1.2 high.</summary>
-    public class GUIStyle
+    public partial class GUIStyle
     {
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13, Menu = 319 }
 
-    public static class Input
+    public static partial class Input
     {
         private static readonly HashSet<KeyCode> s_pressed = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> s_thisFrame = new HashSet<KeyCode>();

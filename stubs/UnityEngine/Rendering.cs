@@ -9,12 +9,12 @@ using UnityEngine.UI;
 
 namespace UnityEngine
 {
-    public class Shader : Object
+    public partial class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
     }
 
-    public class Material : Object
+    public partial class Material : Object
     {
         private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
         public Material(Shader shader) { this.shader = shader; }
@@ -33,7 +33,7 @@ namespace UnityEngine
     public enum RenderTextureFormat { ARGB32, Default }
     public enum FilterMode { Point, Bilinear, Trilinear }
 
-    public class RenderTexture : Texture
+    public partial class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
@@ -47,7 +47,7 @@ namespace UnityEngine
         public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
-    public static class Graphics
+    public static partial class Graphics
     {
         public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
@@ -56,7 +56,7 @@ namespace UnityEngine
 
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
-    public class Camera : Behaviour
+    public partial class Camera : Behaviour
     {
         public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.tag == "MainCamera") ?? FindObjectOfType<Camera>(); } }
         public RenderTexture targetTexture { get; set; }
@@ -74,7 +74,7 @@ namespace UnityEngine
         public Vector3 WorldToViewportPoint(Vector3 p) { return p; }
     }
 
-    public class CanvasRenderer : Component
+    public partial class CanvasRenderer : Component
     {
         private float m_alpha = 1f;
         public void SetAlpha(float alpha) { m_alpha = alpha; }
@@ -99,7 +99,7 @@ namespace UnityEngine
         public static UIVertex simpleVert { get { return new UIVertex { color = new Color32(255, 255, 255, 255), normal = Vector3.back }; } }
     }
 
-    public class Mesh : Object
+    public partial class Mesh : Object
     {
         public Vector3[] vertices { get; set; }
         public int[] triangles { get; set; }
@@ -109,7 +109,7 @@ namespace UnityEngine
         public void RecalculateBounds() { }
     }
 
-    public class Renderer : Component
+    public partial class Renderer : Component
     {
         public bool enabled { get; set; } = true;
         public Material material { get; set; }
@@ -118,19 +118,19 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
     }
 
-    public class MeshRenderer : Renderer { }
-    public class MeshFilter : Component
+    public partial class MeshRenderer : Renderer { }
+    public partial class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
     }
 
-    public class SpriteRenderer : Renderer
+    public partial class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
     }
 
-    public class ParticleSystem : Component
+    public partial class ParticleSystem : Component
     {
         public struct MainModule
         {
@@ -174,12 +174,12 @@ namespace UnityEngine
         public void Simulate(float t) { }
     }
 
-    public class AudioClip : Object
+    public partial class AudioClip : Object
     {
         public float length { get; set; } = 1f;
     }
 
-    public class AudioSource : Behaviour
+    public partial class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
@@ -194,7 +194,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
-    public class AudioListener : Behaviour
+    public partial class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }

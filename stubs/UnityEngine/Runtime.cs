@@ -11,7 +11,7 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    public static class Time
+    public static partial class Time
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
@@ -47,12 +47,12 @@ namespace UnityEngine
         bool logEnabled { get; set; }
     }
 
-    public class Logger : ILogger
+    public partial class Logger : ILogger
     {
         public bool logEnabled { get; set; } = true;
     }
 
-    public static class Debug
+    public static partial class Debug
     {
         public static ILogger logger { get; } = new Logger();
         public static ILogger unityLogger { get { return logger; } }
@@ -95,7 +95,7 @@ namespace UnityEngine
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
-    public static class Application
+    public static partial class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
@@ -172,7 +172,7 @@ namespace UnityEngine
         }
     }
 
-    public static class PlayerPrefs
+    public static partial class PlayerPrefs
     {
         private static Dictionary<string, JToken> s_values;
 
@@ -215,7 +215,7 @@ namespace UnityEngine
         public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Values, Formatting.Indented)); }
     }
 
-    public class TextAsset : Object
+    public partial class TextAsset : Object
     {
         public TextAsset() { }
         public TextAsset(string text) { this.text = text; }
@@ -223,7 +223,7 @@ namespace UnityEngine
         public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text ?? ""); } }
     }
 
-    public static class Resources
+    public static partial class Resources
     {
         private static readonly Dictionary<string, Func<Object>> s_registered = new Dictionary<string, Func<Object>>();
         private static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
@@ -301,7 +301,7 @@ namespace UnityEngine
         }
     }
 
-    public static class SystemInfo
+    public static partial class SystemInfo
     {
         public static string deviceModel { get { return "Stand-in Phone"; } }
         public static string deviceName { get { return "stand-in"; } }
@@ -322,7 +322,7 @@ namespace UnityEngine
 
     public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 
-    public static class Screen
+    public static partial class Screen
     {
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
@@ -335,7 +335,7 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; }
     }
 
-    public static class Random
+    public static partial class Random
     {
         private static System.Random s_random = new System.Random();
         public static void InitState(int seed) { s_random = new System.Random(seed); }
@@ -344,59 +344,59 @@ namespace UnityEngine
         public static int Range(int min, int max) { return max <= min ? min : s_random.Next(min, max); }
     }
 
-    public class UnityException : Exception
+    public partial class UnityException : Exception
     {
         public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 
-    public class MissingComponentException : Exception
+    public partial class MissingComponentException : Exception
     {
         public MissingComponentException(string message) : base(message) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
+    public sealed partial class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
-    public sealed class HideInInspector : Attribute { }
+    public sealed partial class HideInInspector : Attribute { }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public class PropertyAttribute : Attribute { }
+    public partial class PropertyAttribute : Attribute { }
 
-    public sealed class TooltipAttribute : PropertyAttribute
+    public sealed partial class TooltipAttribute : PropertyAttribute
     {
         public readonly string tooltip;
         public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
     }
 
-    public sealed class HeaderAttribute : PropertyAttribute
+    public sealed partial class HeaderAttribute : PropertyAttribute
     {
         public readonly string header;
         public HeaderAttribute(string header) { this.header = header; }
     }
 
-    public sealed class RangeAttribute : PropertyAttribute
+    public sealed partial class RangeAttribute : PropertyAttribute
     {
         public RangeAttribute(float min, float max) { }
     }
 
-    public sealed class SpaceAttribute : PropertyAttribute
+    public sealed partial class SpaceAttribute : PropertyAttribute
     {
         public SpaceAttribute() { }
         public SpaceAttribute(float height) { }
     }
 
-    public sealed class TextAreaAttribute : PropertyAttribute
+    public sealed partial class TextAreaAttribute : PropertyAttribute
     {
         public TextAreaAttribute() { }
         public TextAreaAttribute(int minLines, int maxLines) { }
     }
 
-    public sealed class MultilineAttribute : PropertyAttribute { }
+    public sealed partial class MultilineAttribute : PropertyAttribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CreateAssetMenuAttribute : Attribute
+    public sealed partial class CreateAssetMenuAttribute : Attribute
     {
         public string fileName { get; set; }
         public string menuName { get; set; }
@@ -404,7 +404,7 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
+    public sealed partial class RequireComponent : Attribute
     {
         public Type m_Type0;
         public Type m_Type1;
@@ -415,19 +415,19 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute { }
+    public sealed partial class DisallowMultipleComponent : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute { }
+    public sealed partial class ExecuteInEditMode : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute
+    public sealed partial class AddComponentMenu : Attribute
     {
         public AddComponentMenu(string menuName) { }
     }
 
     [AttributeUsage(AttributeTargets.Method)]
-    public sealed class ContextMenu : Attribute
+    public sealed partial class ContextMenu : Attribute
     {
         public ContextMenu(string itemName) { }
     }

@@ -8,7 +8,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
 
-    public class Scene
+    public partial class Scene
     {
         public string name { get; internal set; }
         public bool isLoaded { get; internal set; }
@@ -20,7 +20,7 @@ namespace UnityEngine.SceneManagement
         }
     }
 
-    public static class SceneManager
+    public static partial class SceneManager
     {
         private static readonly Dictionary<string, Action> s_builders = new Dictionary<string, Action>();
         private static readonly List<Scene> s_loaded = new List<Scene>();

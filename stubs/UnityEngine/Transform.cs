@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public partial class Transform : Component, IEnumerable
     {
         internal Transform m_parent;
         internal readonly List<Transform> m_children = new List<Transform>();
@@ -121,7 +121,7 @@ namespace UnityEngine
         public void DetachChildren() { foreach (Transform c in m_children.ToList()) { c.SetParent(null); } }
     }
 
-    public class RectTransform : Transform
+    public partial class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
         public enum Edge { Left, Right, Top, Bottom }

@@ -13,7 +13,7 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
-    public class UnityEventBase
+    public partial class UnityEventBase
     {
         protected readonly List<Delegate> m_listeners = new List<Delegate>();
 
@@ -37,7 +37,7 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent : UnityEventBase
+    public partial class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { m_listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_listeners.Remove(call); }
@@ -45,7 +45,7 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
+    public partial class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { m_listeners.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { m_listeners.Remove(call); }
@@ -55,13 +55,13 @@ namespace UnityEngine.Events
 
 namespace UnityEngine
 {
-    public class Texture : Object
+    public partial class Texture : Object
     {
         public virtual int width { get; set; } = 256;
         public virtual int height { get; set; } = 256;
     }
 
-    public class Texture2D : Texture
+    public partial class Texture2D : Texture
     {
         public Texture2D() { }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
@@ -69,7 +69,7 @@ namespace UnityEngine
         public void Apply() { }
     }
 
-    public class Sprite : Object
+    public partial class Sprite : Object
     {
         public Texture2D texture { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 100, 100);
@@ -87,7 +87,7 @@ namespace UnityEngine
         public Vector3 extents { get { return size * 0.5f; } }
     }
 
-    public class Font : Object { }
+    public partial class Font : Object { }
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -95,7 +95,7 @@ namespace UnityEngine
     public enum VerticalWrapMode { Truncate, Overflow }
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
-    public class CanvasGroup : Behaviour
+    public partial class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
@@ -103,7 +103,7 @@ namespace UnityEngine
         public bool ignoreParentGroups { get; set; }
     }
 
-    public class Canvas : Behaviour
+    public partial class Canvas : Behaviour
     {
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
@@ -118,7 +118,7 @@ namespace UnityEngine
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
-    public class Graphic : MonoBehaviour
+    public partial class Graphic : MonoBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
@@ -139,9 +139,9 @@ namespace UnityEngine.UI
         protected virtual void OnPopulateMesh(VertexHelper vh) { }
     }
 
-    public class MaskableGraphic : Graphic { }
+    public partial class MaskableGraphic : Graphic { }
 
-    public class Text : MaskableGraphic
+    public partial class Text : MaskableGraphic
     {
         [SerializeField] private string m_Text = "";
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
@@ -158,7 +158,7 @@ namespace UnityEngine.UI
         public float preferredHeight { get { return fontSize * 1.2f * (1 + (text ?? "").Split('\n').Length - 1); } }
     }
 
-    public class Image : MaskableGraphic
+    public partial class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
@@ -176,14 +176,14 @@ namespace UnityEngine.UI
         public float preferredHeight { get { return sprite == null ? 0f : sprite.rect.height; } }
     }
 
-    public class RawImage : MaskableGraphic
+    public partial class RawImage : MaskableGraphic
     {
         public Texture texture { get; set; }
         public Rect uvRect { get; set; } = new Rect(0, 0, 1, 1);
         public override Texture mainTexture { get { return texture; } }
     }
 
-    public class Selectable : EventSystems.UIBehaviour
+    public partial class Selectable : EventSystems.UIBehaviour
     {
         [SerializeField] private bool m_Interactable = true;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
@@ -204,19 +204,19 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable
+    public partial class Button : Selectable
     {
         [Serializable]
-        public class ButtonClickedEvent : UnityEvent { }
+        public partial class ButtonClickedEvent : UnityEvent { }
 
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
         public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
     }
 
-    public class Toggle : Selectable
+    public partial class Toggle : Selectable
     {
         [Serializable]
-        public class ToggleEvent : UnityEvent<bool> { }
+        public partial class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;
         [SerializeField] private ToggleEvent m_OnValueChanged = new ToggleEvent();
@@ -233,14 +233,14 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable
+    public partial class InputField : Selectable
     {
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 
         [Serializable]
-        public class SubmitEvent : UnityEvent<string> { }
+        public partial class SubmitEvent : UnityEvent<string> { }
         [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
+        public partial class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] private string m_Text = "";
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
@@ -264,7 +264,7 @@ namespace UnityEngine.UI
         public void DeactivateInputField() { isFocused = false; }
     }
 
-    public class ScrollRect : MonoBehaviour
+    public partial class ScrollRect : MonoBehaviour
     {
         public RectTransform content { get; set; }
         public RectTransform viewport { get; set; }
@@ -277,7 +277,7 @@ namespace UnityEngine.UI
         public void StopMovement() { velocity = Vector2.zero; }
     }
 
-    public class VertexHelper : IDisposable
+    public partial class VertexHelper : IDisposable
     {
         public int currentVertCount { get; private set; }
         public void Clear() { currentVertCount = 0; }
@@ -289,12 +289,12 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.EventSystems
 {
-    public class BaseEventData
+    public partial class BaseEventData
     {
         public GameObject selectedObject { get; set; }
     }
 
-    public class PointerEventData : BaseEventData
+    public partial class PointerEventData : BaseEventData
     {
         public Vector2 position { get; set; }
         public GameObject pointerEnter { get; set; }
@@ -314,7 +314,7 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public class UIBehaviour : MonoBehaviour
+    public partial class UIBehaviour : MonoBehaviour
     {
         protected virtual void Awake() { }
         protected virtual void OnEnable() { }
@@ -323,18 +323,18 @@ namespace UnityEngine.EventSystems
         protected virtual void OnDestroy() { }
     }
 
-    public class EventSystem : UIBehaviour
+    public partial class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
     }
 
-    public class EventTrigger : MonoBehaviour
+    public partial class EventTrigger : MonoBehaviour
     {
         [Serializable]
-        public class TriggerEvent : UnityEvent<BaseEventData> { }
+        public partial class TriggerEvent : UnityEvent<BaseEventData> { }
 
         [Serializable]
-        public class Entry
+        public partial class Entry
         {
             public EventTriggerType eventID = EventTriggerType.PointerClick;
             public TriggerEvent callback = new TriggerEvent();
