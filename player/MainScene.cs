@@ -44,6 +44,7 @@ namespace Player
             commander.Set("m_serverSyncIndicator", indicator);
             SceneKit.Make<DavinciExceptionHandler>("DavinciExceptionHandler");
             SceneKit.Make<AutoGC>("AutoGC");
+            SceneKit.Make<NativeKeyboardManager>("NativeKeyboardManager");
         }
 
         private static void BuildMainView(MainUi ui)

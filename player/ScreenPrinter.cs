@@ -79,18 +79,19 @@ namespace Player
 
         private static string Describe(GameObject go)
         {
-            Selectable selectable = go.GetComponent<Button>() ?? (Selectable)go.GetComponent<Toggle>() ?? go.GetComponent<InputField>();
             string name = go.name.Replace("(Clone)", "");
+            InputField field = go.GetComponent<InputField>();
+            if (field != null)
+            {
+                return name + " \"" + field.text + "\"";
+            }
+            Selectable selectable = go.GetComponent<Button>() ?? (Selectable)go.GetComponent<Toggle>();
             if (selectable != null)
             {
                 string state = selectable.IsInteractable() ? "[" + name + "]" : "(" + name + " locked)";
                 if (selectable is Toggle toggle)
                 {
                     state += toggle.isOn ? " on" : " off";
-                }
-                if (selectable is InputField field)
-                {
-                    state += " \"" + field.text + "\"";
                 }
                 return state;
             }

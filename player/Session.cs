@@ -58,7 +58,10 @@ namespace Player
                     Quit();
                     return true;
                 case "tap":
-                    done = Tap(words[1], words.Length > 2 ? int.Parse(words[2]) : 1);
+                    // The name may have spaces (an IMGUI label); a last word that is a number is N.
+                    int n;
+                    bool counted = words.Length > 2 && int.TryParse(words[words.Length - 1], out n);
+                    done = Tap(string.Join(" ", words.Skip(1).Take(words.Length - (counted ? 2 : 1))), counted ? int.Parse(words[words.Length - 1]) : 1);
                     break;
                 case "trace":
                     done = Trace(words.Skip(1).ToArray());

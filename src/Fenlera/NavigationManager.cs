@@ -29,8 +29,18 @@ namespace Fenlera
             return CurrentView == viewController;
         }
 
+        /// <summary>
+        /// The views wake with the scene; all but the root are put away until pushed.
+        /// </summary>
         private void Start()
         {
+            foreach (ViewController view in FindObjectsOfType<ViewController>())
+            {
+                if (view != m_rootViewController && !m_stack.Contains(view))
+                {
+                    view.gameObject.SetActive(false);
+                }
+            }
             if (m_rootViewController != null && m_stack.Count == 0)
             {
                 Push(m_rootViewController);

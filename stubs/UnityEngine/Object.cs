@@ -143,7 +143,16 @@ namespace UnityEngine
         {
             return s_all.Where(g => !g.m_destroyed && g.scene != null && g.scene.isLoaded).ToList();
         }
-        internal static void ForgetAll() { s_all.Clear(); }
+        internal static void ForgetAll()
+        {
+            // A new run: the old run's objects count as destroyed, so no cached reference (a singleton's) outlives it.
+            foreach (GameObject go in s_all)
+            {
+                go.m_destroyed = true;
+                go.m_components.ForEach(c => c.m_destroyed = true);
+            }
+            s_all.Clear();
+        }
         internal static void Forget(GameObject go) { s_all.Remove(go); }
 
         internal void SetScene(SceneManagement.Scene scene) { m_scene = scene; }

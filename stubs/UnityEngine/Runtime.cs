@@ -187,7 +187,7 @@ namespace UnityEngine
                 if (s_values == null)
                 {
                     s_values = File.Exists(FilePath)
-                        ? JsonConvert.DeserializeObject<Dictionary<string, JToken>>(File.ReadAllText(FilePath)) ?? new Dictionary<string, JToken>()
+                        ? JsonConvert.DeserializeObject<Dictionary<string, JToken>>(File.ReadAllText(FilePath), new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }) ?? new Dictionary<string, JToken>()
                         : new Dictionary<string, JToken>();
                 }
                 return s_values;
