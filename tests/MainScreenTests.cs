@@ -12,7 +12,7 @@ namespace Tests
         {
             using (var game = new TestGame())
             {
-                string screen = game.Run("wait 6", "screen");
+                string screen = game.Run("wait 6", "back", "wait 2", "screen");
 
                 Assert.Contains("view: MainView", screen);
                 Assert.Contains("[PlayButton]", screen);
@@ -28,7 +28,7 @@ namespace Tests
         {
             using (var game = new TestGame())
             {
-                string screen = game.Run("wait 6", "back", "screen");
+                string screen = game.Run("wait 6", "back", "back", "screen");
                 Assert.Contains("alert MessageChoiceAlertView", screen);
                 Assert.Contains("Title: QUIT", screen);
 
@@ -46,7 +46,7 @@ namespace Tests
         {
             using (var game = new TestGame())
             {
-                game.Run("wait 6");
+                game.Run("wait 6", "back");
                 NavigationManager navigation = NavigationManager.Instance;
                 ViewController root = navigation.CurrentView;
                 var plain = new GameObject("Plain").AddComponent<ViewController>();
@@ -74,7 +74,7 @@ namespace Tests
         {
             using (var game = new TestGame())
             {
-                game.Run("wait 6");
+                game.Run("wait 6", "back");
                 AlertViewManagerNew alerts = AlertViewManagerNew.Instance;
                 AlertViewNew prefab = (AlertViewNew)Player.SceneKit.Get(AlertViewHelper.Instance, "m_confirmationAlertViewPrefab");
                 string calls = "";
