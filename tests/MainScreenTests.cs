@@ -10,7 +10,7 @@ namespace Tests
         [Fact]
         public void TheMainScreenShowsAfterStartUpWithTheSignedInUser()
         {
-            using (var game = new TestGame())
+            using (var game = TestGame.Quiet())
             {
                 string screen = game.Run("wait 6", "back", "wait 2", "screen");
 
@@ -26,7 +26,7 @@ namespace Tests
         [Fact]
         public void TheBackButtonAsksBeforeQuitting()
         {
-            using (var game = new TestGame())
+            using (var game = TestGame.Quiet())
             {
                 string screen = game.Run("wait 6", "back", "back", "screen");
                 Assert.Contains("alert MessageChoiceAlertView", screen);
@@ -44,7 +44,7 @@ namespace Tests
         [Fact]
         public void NavigationKeepsItsRootAndShowsTheViewUnderAModal()
         {
-            using (var game = new TestGame())
+            using (var game = TestGame.Quiet())
             {
                 game.Run("wait 6", "back");
                 NavigationManager navigation = NavigationManager.Instance;
@@ -72,7 +72,7 @@ namespace Tests
         [Fact]
         public void ShowFirstGoesBeforeQueuedAlertsAndEachChoiceRunsItsCallbackThenHidden()
         {
-            using (var game = new TestGame())
+            using (var game = TestGame.Quiet())
             {
                 game.Run("wait 6", "back");
                 AlertViewManagerNew alerts = AlertViewManagerNew.Instance;

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using Player;
 using UnityEngine;
 
@@ -26,6 +28,22 @@ namespace Tests
             Console.SetError(m_log);
             Session = new Session(m_output);
             Session.Start();
+        }
+
+        /// <summary>
+        /// A game on a device where the start-up questions were answered before: the storage
+        /// permission is granted and the server's settings hold no Facebook-connect or
+        /// cross-promotion popup. The tutorial still opens on the first start (`back` closes it).
+        /// </summary>
+        public static TestGame Quiet()
+        {
+            string folder = Directory.CreateTempSubdirectory("game-test").FullName;
+            File.WriteAllText(Path.Combine(folder, "device_permissions"), "android.permission.WRITE_EXTERNAL_STORAGE");
+            string seed = Path.Combine(AppContext.BaseDirectory, "GameServer", "Data", "server_settings.json");
+            JObject settings = JObject.Parse(File.ReadAllText(seed));
+            settings["properties"] = new JArray(settings["properties"].Where(p => (string)p["key"] != "FacebookConnect" && (string)p["key"] != "CrossPromoPopups"));
+            File.WriteAllText(Path.Combine(folder, "server_settings.json"), settings.ToString());
+            return new TestGame(folder);
         }
 
         public string Log { get { return m_log.ToString(); } }

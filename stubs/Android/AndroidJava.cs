@@ -61,7 +61,7 @@ namespace UnityEngine
 
     /// <summary>
     /// The device: its native keyboard and its permissions (none granted at first; a request is
-    /// granted and answered on the object that asked).
+    /// granted, kept, and answered on the object that asked).
     /// </summary>
     public static partial class AndroidDevice
     {
@@ -112,7 +112,7 @@ namespace UnityEngine
                     KeyboardTarget = null;
                     return null;
                 case "hasPermission":
-                    return s_granted.Contains((string)args[0]);
+                    return IsGranted((string)args[0]);
                 case "scheduleNotification":
                     Notifications.Add(((long)args[0], (string)args[1], (string)args[2]));
                     return null;
@@ -134,7 +134,7 @@ namespace UnityEngine
         {
             if (GrantsPermissions)
             {
-                s_granted.Add(permission);
+                KeepGrant(permission);
             }
             string answer = GrantsPermissions ? "OnPermissionGranted" : "OnPermissionDenied";
             foreach (GameObject go in GameObject.AllLoaded().Where(g => g.m_components.OfType<MonoBehaviour>().Any(c => Lifecycle.Find(c.GetType(), answer, 1) != null)).ToList())
