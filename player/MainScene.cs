@@ -16,7 +16,7 @@ namespace Player
             var ui = new MainUi();
             ui.Canvas = SceneKit.Make<Canvas>("MainCanvas").transform;
             ((RectTransform)ui.Canvas).sizeDelta = new Vector2(Screen.width, Screen.height);
-            ui.Views = SceneKit.Make("Views", ui.Canvas).transform;
+            ui.Views = SceneKit.Make("ScreenSpaceViews", ui.Canvas).transform;
             ui.Header = SceneKit.Make("Header", ui.Canvas).transform;
 
             BuildManagers(ui);
@@ -34,6 +34,7 @@ namespace Player
             Popups.Build(ui);
             PuzzleViews.Build(ui);
             ConsoleView.Build(ui);
+            Decorations.Build(ui);
         }
 
         private static void BuildManagers(MainUi ui)
@@ -140,7 +141,7 @@ namespace Player
             CampaignMainButton eventButton = SceneKit.Make<CampaignMainButton>("EventButton", ui.MainView.transform, false);
             Transform t = eventButton.transform;
             CollectableTextController stamps = SceneKit.Make<CollectableTextController>("EventStamps", t);
-            stamps.Set("m_collectableText", stamps.gameObject.AddComponent<Text>());
+            stamps.Set("m_collectableText", stamps.GetComponent<Text>() ?? stamps.gameObject.AddComponent<Text>());
             eventButton.Set("m_particleSystem", SceneKit.Make<ParticleSystem>("Particles", t))
                 .Set("m_titleText", SceneKit.Label("EventTitle", t))
                 .Set("m_descriptionText", SceneKit.Label("EventDescription", t))

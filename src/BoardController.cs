@@ -26,6 +26,9 @@ public class BoardController : MonoBehaviour
 	[SerializeField]
 	private GameObject m_collectablePrefab;
 
+	[SerializeField]
+	private CollectableButton m_collectableButton;
+
 	[Tooltip("Delay between the intro animations of two tiles.")]
 	[SerializeField]
 	private float m_introDelayStep = 0.04f;
@@ -169,6 +172,11 @@ public class BoardController : MonoBehaviour
 			{
 				TileController tile = selection[i];
 				tile.found = true;
+				if (m_collectableButton != null && m_level.HasCollectableAtPosition(tile.origColumn, tile.origRow))
+				{
+					m_collectableButton.ShowCollectEffect();
+					m_collectableButton.TextController.AddCachedStampAndUpdate();
+				}
 				Transform answerTile = gameController.GetAnswerTileTransformForLetter(tile.letter);
 				float delay = i * m_flyDelayStep;
 				if (answerTile != null)

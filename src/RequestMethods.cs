@@ -29,11 +29,16 @@ public class WordBrainMethods
     }
 
     /// <summary>
-    /// The hints are already taken from the local count; the server records them against the word
-    /// and answers with the user state and the hint wallet after the spend.
+    /// Takes the hints from the local count against the word and saves; the server records them
+    /// against the word and answers with the user state and the hint wallet after the spend.
     /// </summary>
     public void UseHints(int amount, Level level, int wordIndex, string language, Action<ServerUserStateModel, CommerceWallet> callback)
     {
+        for (int i = 0; i < amount; i++)
+        {
+            Singleton<UserProperties>.Instance.playerProgress.UseHintOnLevel(level, wordIndex);
+        }
+        Singleton<UserProperties>.Instance.Save();
         Spitfire.QueueExecutor.QueueRequest<UseHintResponse>(new UseHintRequest
         {
             Amount = amount,

@@ -79,7 +79,7 @@ namespace Fenlera
         }
 
         /// <summary>
-        /// Shows the pushed view; subclasses add their own work around it.
+        /// Shows the pushed view, or the one a pop uncovers; subclasses add their own work around it.
         /// </summary>
         protected virtual void InvokePushOnViewController(ViewController pushedViewController)
         {
@@ -105,7 +105,7 @@ namespace Fenlera
             top.Hide();
             if (!top.isModal)
             {
-                CurrentView.Show();
+                InvokePushOnViewController(CurrentView);
             }
         }
 

@@ -1,6 +1,6 @@
 // Stands in for the server connector library's request queue (DavinciConnector.QueueExecutor):
 // requests are queued, sent on the next Update through the executor, and their answers delivered
-// on the Update after that to the callback and to the listeners of the request type.
+// on the Update after that to the callback and then to the listeners of the request type.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -326,11 +326,8 @@ namespace DavinciConnector
             {
                 UnityEngine.Debug.Log("QueueExecutor: " + entry.Request.GetType().Name + " failed: " + error);
             }
-            else
-            {
-                NotifyListeners(entry.Request.GetType(), response);
-            }
 
+            // The callback first: listeners read what it stored (the commerce details, for one).
             if (entry.Callback != null)
             {
                 try
@@ -341,6 +338,11 @@ namespace DavinciConnector
                 {
                     UnityEngine.Debug.LogError(e.ToString());
                 }
+            }
+
+            if (error == null)
+            {
+                NotifyListeners(entry.Request.GetType(), response);
             }
         }
 

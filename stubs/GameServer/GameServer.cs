@@ -20,7 +20,8 @@
 //   user/update (S)       {user} -> SessionUser        user/push-id (S) {user} -> SessionUser
 //   client/settings       {user, adConfigId} -> {properties:[{key,value}], bannerCampaigns, adConfig}
 //   commerce/details (S)  {} -> {products:[CommerceProduct], offers:[CommerceProductOffer]}
-//   commerce/purchase (S) {product, receipt, receiptTransactionId, ...} -> {userId, username, payer}
+//   commerce/purchase (S) {product, receipt, receiptTransactionId, ...} -> {userId, username, payer};
+//                         only receipts the store stand-in issued (Receipts.cs)
 //   commerce/balance (S)  {currency, localAmount} -> {currency, amount}
 //   commerce/purchase-history (S) {} -> {IsOrganicUser, HistoricPurchases:[{ProductName, NumProductPurchases}]}
 //   commerce/exchange-rate {purchaseCurrency} -> {currency, rate}
@@ -54,6 +55,7 @@
 //   [CommerceProduct], "exchangeRates": {"EUR": 0.92}}; server_offers.json {"offers": [{"campaignKey",
 //   "productNames" | "productIds", "offerEnds" (unix s) | "durationSeconds" (from server start)}]};
 //   server_daily_boards.json {"<language>": [{"Boards", "StampsGivenByLevel"}, ...]} (set = day % count).
+//   server_solved_counts.json {"<language>": [[per level of pack 0], ...]}: solves before this server's own.
 //
 // A game-side request: class StateRequest : DavinciConnector.Request<StateResponse>
 //   { public override string Endpoint { get { return "game/state"; } } } with its body as public fields.
@@ -73,6 +75,7 @@ namespace GameServerStandIn
         public const string ProductsFileName = "server_products.json";
         public const string OffersFileName = "server_offers.json";
         public const string DailyBoardsFileName = "server_daily_boards.json";
+        public const string SolvedCountsFileName = "server_solved_counts.json";
 
         public const string HintsCurrency = "7";
         private const int ChallengePackOffset = 1000;
@@ -502,6 +505,7 @@ namespace GameServerStandIn
             {
                 throw new ServerException(400, "invalid receipt");
             }
+            VerifyReceipt(Str(call.Body, "receipt"), product);
             string transactionId = Str(call.Body, "receiptTransactionId");
             if (!string.IsNullOrEmpty(transactionId))
             {
@@ -742,11 +746,19 @@ namespace GameServerStandIn
             {
                 int count;
                 call.State.solvedCounts.TryGetValue(LevelKey(language, pack, level), out count);
-                counts.Add(count);
+                counts.Add(count + SeedSolvedCount(language, pack, level));
             }
             JObject answer = new JObject();
             answer["SolvedCounts"] = counts;
             return answer;
+        }
+
+        /// <summary>Those who solved a level before this server kept count: server_solved_counts.json {"en": [[pack 0's levels], ...]}.</summary>
+        private int SeedSolvedCount(string language, int pack, int level)
+        {
+            JArray packs = (ReadData(SolvedCountsFileName) as JObject)?.GetValue(language ?? string.Empty, StringComparison.OrdinalIgnoreCase) as JArray;
+            JArray levels = packs != null && pack >= 0 && pack < packs.Count ? packs[pack] as JArray : null;
+            return levels != null && level >= 0 && level < levels.Count ? (int)levels[level] : 0;
         }
 
         private JToken DailyBoards(Call call)

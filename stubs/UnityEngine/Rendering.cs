@@ -130,6 +130,9 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
     }
 
+    public partial class ParticleSystemRenderer : Renderer { }
+
+    [RequireComponent(typeof(ParticleSystemRenderer))]
     public partial class ParticleSystem : Component
     {
         public struct MainModule

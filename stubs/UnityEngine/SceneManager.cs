@@ -85,7 +85,14 @@ namespace UnityEngine.SceneManagement
             foreach (var pending in s_pending.ToList())
             {
                 s_pending.Remove(pending);
-                Load(pending.name, pending.mode);
+                try
+                {
+                    Load(pending.name, pending.mode);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
                 pending.op.Complete();
             }
         }
