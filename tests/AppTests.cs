@@ -123,5 +123,29 @@ namespace Tests
                 Assert.Equal(0, next.currentLevelInPack);
             }
         }
+
+        [Fact]
+        public void ProgressHintsSoundAndLanguageSurviveARestart()
+        {
+            string folder;
+            using (var game = TestGame.Quiet())
+            {
+                folder = game.DataFolder;
+                PlayBoardTests.Open(game, 1);
+                game.Run("trace 1,1 0,0 0,1 1,0", "wait 10", "tap HintButton", "wait 1", "back", "back", "back", "tap SettingsButton", "tap SoundToggle", "quit");
+            }
+            using (var game = new TestGame(folder))
+            {
+                game.Run("wait 6");
+                PlayerProgress before = UserProperties.Instance.playerProgress;
+                Assert.Equal(1, before.GetCurrentLevelInPack());
+                Assert.Equal(2, before.brainSize);
+                Assert.Equal(9, before.hints);
+                Assert.Equal("1", before.usedHints.Single().usedHints.Split(',')[0]);
+                Assert.False(UserProperties.Instance.settings.IsSoundOn());
+                Assert.Equal("en", Localization.Instance.language.value);
+                Assert.Contains("BrainSize: 2", game.Run("wait 2", "screen"));
+            }
+        }
     }
 }
