@@ -1,7 +1,8 @@
 // MainScene's components that only animate or decorate, where the game's scene places them: the
 // spinner of the sync indicator, the canvas whose sorting layer changes, the background gradient,
 // the blur behind modals, the particles sized to the views, the header's candy cane, the divider,
-// the floating and randomly paced decorations, and the motion-blurred sprite.
+// the floating and randomly paced decorations, the motion-blurred sprite and the validation
+// feedback of the campaign form's fields. (The previews' camera is with the lists.)
 using Syreza;
 using UnityEngine;
 using UnityEngine.UI;
@@ -54,6 +55,16 @@ namespace Player
             blurred.sourceImage = SceneKit.Image("LogoImage", blurred.transform);
             blurred.sourceImage.sprite = new Sprite { texture = new Texture2D(256, 128) };
             blurred.motionBlurMaterial = new Material(Shader.Find("UI/MotionBlur"));
+
+            foreach (Fenlera.NativeInputField field in SceneKit.PrefabHolder.GetComponentsInChildren<Fenlera.NativeInputField>(true))
+            {
+                if (field.GetComponentInParent<CampaignFormAlertView>(true) != null)
+                {
+                    field.gameObject.AddComponent<NativeInputFieldValidationFeedback>()
+                        .Set("m_validationGraphic", field.textComponent)
+                        .Set("m_useColorFeedback", true);
+                }
+            }
         }
     }
 }

@@ -76,6 +76,7 @@ namespace Player
         {
             BoardPreview preview = SceneKit.Make<BoardPreview>("BoardPreview");
             Camera camera = SceneKit.Make<Camera>("PreviewCamera", preview.transform);
+            camera.gameObject.AddComponent<PreviewCameraController>();
             camera.targetTexture = new RenderTexture(512, 512, 0);
             Canvas canvas = SceneKit.Make<Canvas>("TileCanvas", preview.transform, false);
             RectTransform container = (RectTransform)SceneKit.Make("Tiles", canvas.transform).transform;
