@@ -12,7 +12,14 @@ namespace Player
             string line;
             while (!session.Ended && (line = Console.ReadLine()) != null)
             {
-                session.Execute(line);
+                try
+                {
+                    session.Execute(line);
+                }
+                catch (Exception e)
+                {
+                    UnityEngine.Debug.LogException(e);
+                }
             }
             session.Quit();
             return 0;
