@@ -1,5 +1,6 @@
 // What the player sees, as text: the top view, the texts and buttons of what is shown, the open
-// alert and snackbar, the IMGUI console, the board as a letter grid and the answer row.
+// alert and snackbar, the IMGUI console, the board as a letter grid ('*' marks a stamp) and the
+// answer row.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -124,7 +125,8 @@ namespace Player
                 for (int column = 0; column < level.Width; column++)
                 {
                     TileController tile = tiles.FirstOrDefault(t => t.row == row && t.column == column);
-                    line.Append(tile == null ? "." : tile.letter).Append(' ');
+                    // A tile that carries a stamp is marked with '*'.
+                    line.Append(tile == null ? "." : tile.letter + (tile.GetComponentInChildren<Stamp>() != null ? "*" : "")).Append(' ');
                 }
                 sb.AppendLine(line.ToString().TrimEnd());
             }
