@@ -173,6 +173,7 @@ namespace DavinciConnector
                 }
             }
 
+            UnityEngine.Debug.Log("QueueExecutor: logged in, sending " + (restored.Count + m_waiting.Count) + " requests held until now");
             m_toSend.AddRange(restored);
             m_toSend.AddRange(m_waiting);
             m_waiting.Clear();
