@@ -46,6 +46,7 @@ namespace Player
             SceneKit.Make<DavinciExceptionHandler>("DavinciExceptionHandler");
             SceneKit.Make<AutoGC>("AutoGC");
             SceneKit.Make<NativeKeyboardManager>("NativeKeyboardManager");
+            SceneKit.Make<Social>("Social");
         }
 
         private static void BuildMainView(MainUi ui)

@@ -15,10 +15,6 @@ namespace Player
         public static void Build(MainUi ui)
         {
             Transform root = SceneKit.Make("Popups").transform;
-            if (Object.FindObjectOfType<SocialManager>() == null)
-            {
-                SceneKit.Make<Social>("Social", root);
-            }
 
             AndroidPermissions permissions = SceneKit.Make<AndroidPermissions>("Permissions", root);
             SceneKit.Make<AskForExternalStoragePermission>("StoragePermission", root)

@@ -17,10 +17,6 @@ namespace Player
             WBIAPManager iap = SceneKit.Make<WBIAPManager>("IAPManager");
             ProductConfigManager configs = SceneKit.Make<ProductConfigManager>("ProductConfigManager");
             SceneKit.Make<PurchaseCompleteHandler>("PurchaseCompleteHandler");
-            if (Object.FindObjectOfType<SocialManager>() == null)
-            {
-                SceneKit.Make<Social>("Social");
-            }
 
             SaleBadgeController badge = SaleBadge();
             Resources.Register("Prefabs/SaleBadge", () => badge.gameObject);
