@@ -14,10 +14,11 @@ namespace Player
     {
         public static void Build(MainUi ui)
         {
-            WBViewController settings = SceneKit.View("SettingsView", ui.Views, WBViewController.ScreenName.Settings);
+            WBViewController settings = SceneKit.View("SettingsView", ui.Views, WBViewController.ScreenName.Settings, true);
             Transform t = settings.transform;
             SceneKit.Image("Background", t).gameObject.AddComponent<NightModeImage>();
             Localized(SceneKit.Label("Title", t), "settings");
+            SceneKit.Button("CloseButton", t, ui.Navigation, "Pop", "CLOSE");
 
             Toggle sound = SceneKit.Make<Toggle>("SoundToggle", t);
             Localized(SceneKit.Label("Text", sound.transform), "sound");

@@ -22,9 +22,10 @@ namespace Player
             Resources.Register("Prefabs/SaleBadge", () => badge.gameObject);
             Resources.Register("Sprites/SaleBadge", () => Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), Vector2.zero));
 
-            WBViewController view = SceneKit.View("StoreView", ui.Views, WBViewController.ScreenName.Store);
+            WBViewController view = SceneKit.View("StoreView", ui.Views, WBViewController.ScreenName.Store, true);
             StoreController store = view.gameObject.AddComponent<StoreController>();
             Transform t = view.transform;
+            SceneKit.Button("CloseButton", t, ui.Navigation, "Pop", "CLOSE");
             store.preloader = SceneKit.Label("Preloader", t, "LOADING", false).gameObject;
             store.contentView = (RectTransform)SceneKit.Make("Products", t).transform;
             store.shareView = (RectTransform)SceneKit.Make("ShareView", t).transform;

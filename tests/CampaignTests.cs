@@ -39,10 +39,13 @@ namespace Tests
 
         private static TestGame Settle(TestGame game)
         {
-            game.Run("wait 3", "back", "wait 3");
-            for (int i = 0; i < 3 && game.Run("screen").Contains("  alert "); i++)
+            foreach (string close in new[] { "wait 3", "back", "wait 3" })
             {
-                game.Run("tap ConfirmButton", "wait 1");
+                for (int i = 0; i < 3 && game.Run("screen").Contains("  alert "); i++)
+                {
+                    game.Run("tap ConfirmButton", "wait 1");
+                }
+                game.Run(close);
             }
             return game;
         }

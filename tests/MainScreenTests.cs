@@ -28,7 +28,7 @@ namespace Tests
         {
             using (var game = TestGame.Quiet())
             {
-                string screen = game.Run("wait 6", "back", "back", "screen");
+                string screen = game.Run("wait 6", "back", "back", "back", "screen");
                 Assert.Contains("alert MessageChoiceAlertView", screen);
                 Assert.Contains("Title: QUIT", screen);
 

@@ -132,7 +132,9 @@ namespace Tests
             using (var game = TestGame.Quiet())
             {
                 Open(game, 1);
-                string complete = game.Run("trace 1,1 0,0 0,1 1,0", "wait 2.5", "screen");
+                UserProperties.Instance.playerProgress.hints = 0;
+                Assert.Contains("view: StoreView", game.Run("tap SettingsButton", "back", "tap HintButton", "wait 0.5", "screen"));
+                string complete = game.Run("back", "trace 1,1 0,0 0,1 1,0", "wait 2.5", "screen");
                 Assert.Contains("view: LevelCompleteView", complete);
                 Assert.Contains("BrainSize: 2\n", complete);
                 string next = game.Run("wait 4", "screen");

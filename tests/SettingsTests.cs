@@ -70,7 +70,7 @@ namespace Tests
         [Fact]
         public void TheTutorialShowsOnceOnTheFirstStartTurnsItsPagesAndOpensAgainOnDemand()
         {
-            using (var game = new TestGame())
+            using (var game = TestGame.Quiet())
             {
                 Assert.Contains("view: MainView", game.Run("wait 0.5", "screen"));
                 string screen = game.Run("wait 3", "screen");

@@ -25,9 +25,13 @@ namespace Tests
             }
             var game = new TestGame(folder);
             game.Run("wait 6");
-            for (int i = 0; i < 3 && NavigationManager.Instance.CurrentView.name != "MainView"; i++)
+            for (int i = 0; i < 6 && (NavigationManager.Instance.CurrentView.name != "MainView" || AlertViewManagerNew.Instance.IsShowingAlert); i++)
             {
-                game.Run("back", "wait 1");
+                if (!AlertViewManagerNew.Instance.IsShowingAlert || game.Run("tap CancelButton").StartsWith("cannot"))
+                {
+                    game.Run(AlertViewManagerNew.Instance.IsShowingAlert ? "tap ConfirmButton" : "back");
+                }
+                game.Run("wait 1");
             }
             return game;
         }

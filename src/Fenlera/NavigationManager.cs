@@ -7,7 +7,7 @@ namespace Fenlera
     /// <summary>
     /// A stack of views over the root view. A pushed view is shown and the one under it hidden,
     /// unless the pushed view is modal; a pop shows the view under it again. The device back
-    /// button goes to the top view.
+    /// button goes to the top view, unless an alert is shown.
     /// </summary>
     public class NavigationManager : Singleton<NavigationManager>
     {
@@ -49,7 +49,7 @@ namespace Fenlera
 
         private void Update()
         {
-            if (Input.GetKeyDown(KeyCode.Escape) && CurrentView != null)
+            if (Input.GetKeyDown(KeyCode.Escape) && CurrentView != null && !Singleton<AlertViewManagerNew>.Instance.IsShowingAlert)
             {
                 CurrentView.BackPressed();
             }
