@@ -15,7 +15,7 @@ namespace Player
             WBGameController game = view.gameObject.AddComponent<WBGameController>();
             view.gameObject.AddComponent<AudioSource>();
             DiscoveredWordsController discovered = view.gameObject.AddComponent<DiscoveredWordsController>();
-            Text wordToFind = SceneKit.Label("WordToFind", t, "FIND THE WORDS");
+            Text wordToFind = SceneKit.Localized(SceneKit.Label("WordToFind", t, "FIND THE WORDS"), "find_the_words");
             BoardStatusText status = SceneKit.Make<BoardStatusText>("Status", t);
 
             BoardController board = SceneKit.Make<BoardController>("Board", t);
@@ -97,7 +97,7 @@ namespace Player
             LevelCompleteController controller = view.gameObject.AddComponent<LevelCompleteController>();
             controller.messageLabel = SceneKit.Label("Cheer", t);
             controller.brain = SceneKit.Image("Brain", t).gameObject;
-            controller.brainSizeTitleLabel = SceneKit.Label("BrainSizeTitle", t, "BRAIN SIZE");
+            controller.brainSizeTitleLabel = SceneKit.Localized(SceneKit.Label("BrainSizeTitle", t, "BRAIN SIZE"), "brain_size");
             controller.brainSizeLabel = SceneKit.Label("BrainSize", t);
             controller.particleSystem = Particles("Stars", SceneKit.PrefabHolder.transform);
 
@@ -126,9 +126,9 @@ namespace Player
             controller.bonusText = SceneKit.Label("Bonus", t).gameObject;
             controller.shareBonus = Faded(SceneKit.Make("ShareBonus", t));
             controller.shareBonusInfoText = SceneKit.Label("ShareInfo", controller.shareBonus.transform);
-            SceneKit.Button("FacebookShareButton", controller.shareBonus.transform, controller, "ShareOnFacebookAction", "SHARE");
-            controller.twitterShareButton = SceneKit.Button("TwitterShareButton", controller.shareBonus.transform, controller, "ShareOnTwitterAction", "TWEET").gameObject;
-            controller.nextButton = Faded(SceneKit.Button("NextButton", t, controller, "DisplayNextPack", "NEXT").gameObject);
+            SceneKit.Localized(SceneKit.Button("FacebookShareButton", controller.shareBonus.transform, controller, "ShareOnFacebookAction", "SHARE"), "share");
+            controller.twitterShareButton = SceneKit.Localized(SceneKit.Button("TwitterShareButton", controller.shareBonus.transform, controller, "ShareOnTwitterAction", "TWEET"), "tweet").gameObject;
+            controller.nextButton = Faded(SceneKit.Localized(SceneKit.Button("NextButton", t, controller, "DisplayNextPack", "NEXT"), "next").gameObject);
             controller.particleEmitter = Particles("Particles", t).GetComponent<ParticleSystem>();
             controller.canvasGroup = view.GetComponent<CanvasGroup>();
             controller.Set("gameController", game);
@@ -139,12 +139,12 @@ namespace Player
             WBViewController view = SceneKit.View("GameCompleteView", ui.Views, WBViewController.ScreenName.GameComplete, false, false);
             Transform t = view.transform;
             GameCompletedView controller = view.gameObject.AddComponent<GameCompletedView>();
-            SceneKit.Label("Title", t, "YOU SOLVED EVERY LEVEL!");
-            controller.Set("bonusMessageLabel", SceneKit.Label("BonusMessage", t, "SHARE TO DOUBLE YOUR BONUS HINTS"))
+            SceneKit.Localized(SceneKit.Label("Title", t, "YOU SOLVED EVERY LEVEL!"), "you_solved_every_level");
+            controller.Set("bonusMessageLabel", SceneKit.Localized(SceneKit.Label("BonusMessage", t, "SHARE TO DOUBLE YOUR BONUS HINTS"), "share_to_double_bonus"))
                 .Set("starsParticles", Particles("Stars", t).GetComponent<ParticleSystem>())
                 .Set("confettiParticles", Particles("Confetti", t).GetComponent<ParticleSystem>());
-            SceneKit.Button("StartOverButton", t, controller, "StartOverButton", "START OVER");
-            SceneKit.Button("TwitterShareButton", t, controller, "ShareOnTwitter", "TWEET");
+            SceneKit.Localized(SceneKit.Button("StartOverButton", t, controller, "StartOverButton", "START OVER"), "start_over");
+            SceneKit.Localized(SceneKit.Button("TwitterShareButton", t, controller, "ShareOnTwitter", "TWEET"), "tweet");
         }
     }
 }

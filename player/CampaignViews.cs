@@ -58,7 +58,7 @@ namespace Player
             return colors.Select((c, i) => new ThemeColor((ThemeModel.ColorType)i, c)).ToArray();
         }
 
-        /// <summary>A choice alert whose texts are its title and body: a close button, and a confirm button when labelled.</summary>
+        /// <summary>A choice alert whose texts are its title and body: a close button, and a confirm button when given its label's key.</summary>
         private static T Choice<T>(string name, string confirm) where T : ChoiceAlertViewNew
         {
             T alert = SceneKit.Prefab<T>(name);
@@ -66,16 +66,16 @@ namespace Player
             alert.Set("titleText", SceneKit.Label("Title", t)).Set("bodyText", SceneKit.Label("Body", t));
             if (confirm != null)
             {
-                SceneKit.Button("ConfirmButton", t, alert, "Confirm", confirm);
+                SceneKit.Localized(SceneKit.Button("ConfirmButton", t, alert, "Confirm", confirm.ToUpperInvariant()), confirm);
             }
-            SceneKit.Button("CancelButton", t, alert, "Cancel", "CLOSE");
+            SceneKit.Localized(SceneKit.Button("CancelButton", t, alert, "Cancel", "CLOSE"), "close");
             return alert;
         }
 
         /// <summary>The come-back alert: follow buttons, the Twitter share with its reward row, and the newsletter e-mail row.</summary>
         private static CampaignComeBackAlertView ComeBackAlert()
         {
-            CampaignComeBackAlertView alert = Choice<CampaignComeBackAlertView>("CampaignComeBackAlert", "DONE");
+            CampaignComeBackAlertView alert = Choice<CampaignComeBackAlertView>("CampaignComeBackAlert", "done");
             Transform t = alert.transform;
             alert.Set("m_followText", SceneKit.Label("Follow", t));
             SceneKit.Button("FacebookFollowButton", t, alert, "OpenFacebookPage", "FACEBOOK");
@@ -83,12 +83,12 @@ namespace Player
             alert.Set("m_shareText", SceneKit.Label("ShareReward", SceneKit.Make("ShareRow", t).transform));
             Button share = SceneKit.Button("TwitterShareButton", t, alert, "ShareOnTwitter");
             alert.Set("m_twitterShareButton", share.gameObject).Set("m_shareButtonText", SceneKit.Label("Text", share.transform));
-            SceneKit.Button("NewsletterButton", t, alert, "NewsletterSignUp", "NEWSLETTER");
+            SceneKit.Localized(SceneKit.Button("NewsletterButton", t, alert, "NewsletterSignUp", "NEWSLETTER"), "newsletter");
             Transform emailRow = SceneKit.Make("EmailRow", t).transform;
             InputField email = SceneKit.Make<InputField>("EmailInput", emailRow);
             email.textComponent = SceneKit.Label("Text", email.transform);
             email.contentType = InputField.ContentType.EmailAddress;
-            SceneKit.Button("SendEmailButton", emailRow, alert, "OnEmailInputSend", "SEND");
+            SceneKit.Localized(SceneKit.Button("SendEmailButton", emailRow, alert, "OnEmailInputSend", "SEND"), "send");
             return alert.Set("m_emailInput", email);
         }
 
@@ -102,9 +102,9 @@ namespace Player
             return alert.Set("m_nameNativeInputField", PuzzleViews.Field("NameField", SceneKit.Make("NameRow", t).transform))
                 .Set("m_emailNativeInputField", email)
                 .Set("m_messageNativeInputField", PuzzleViews.Field("MessageField", SceneKit.Make("MessageRow", t).transform))
-                .Set("m_previousButton", SceneKit.Button("PreviousButton", t, alert, "PreviousState", "BACK").transform)
-                .Set("m_nextButton", SceneKit.Button("NextButton", t, alert, "NextState", "NEXT").transform)
-                .Set("m_sendButton", SceneKit.Button("SendButton", t, alert, "Send", "SEND").transform);
+                .Set("m_previousButton", SceneKit.Localized(SceneKit.Button("PreviousButton", t, alert, "PreviousState", "BACK"), "back").transform)
+                .Set("m_nextButton", SceneKit.Localized(SceneKit.Button("NextButton", t, alert, "NextState", "NEXT"), "next").transform)
+                .Set("m_sendButton", SceneKit.Localized(SceneKit.Button("SendButton", t, alert, "Send", "SEND"), "send").transform);
         }
 
         /// <summary>The collect animation: shade, icon, pulse and particles, and the hints that fly to the target.</summary>

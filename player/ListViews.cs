@@ -38,7 +38,7 @@ namespace Player
         private static LockIcon Lock(Transform cell)
         {
             LockIcon icon = SceneKit.Make<LockIcon>("Lock", cell);
-            icon.Set("m_label", SceneKit.Label("Locked", icon.transform, "LOCKED"));
+            icon.Set("m_label", SceneKit.Localized(SceneKit.Label("Locked", icon.transform, "LOCKED"), "locked"));
             return icon;
         }
 

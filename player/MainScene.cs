@@ -41,7 +41,7 @@ namespace Player
         {
             MasterCommander commander = SceneKit.Make<MasterCommander>("MasterCommander");
             ServerSyncIndicator indicator = SceneKit.Make<ServerSyncIndicator>("ServerSyncIndicator", ui.Canvas);
-            indicator.Set("m_preLoader", SceneKit.Label("SyncPreloader", indicator.transform, "SYNCING").gameObject);
+            indicator.Set("m_preLoader", SceneKit.Localized(SceneKit.Label("SyncPreloader", indicator.transform, "SYNCING"), "syncing").gameObject);
             commander.Set("m_serverSyncIndicator", indicator);
             SceneKit.Make<DavinciExceptionHandler>("DavinciExceptionHandler");
             SceneKit.Make<AutoGC>("AutoGC");
@@ -62,11 +62,11 @@ namespace Player
             chart.infoText = SceneKit.Label("Percent", chart.transform);
             SceneKit.Make<VersionText>("Version", view.transform);
 
-            SceneKit.Button("PlayButton", view.transform, main, "PlayGame", "PLAY");
-            SceneKit.Button("StoreButton", view.transform, main, "ShowStore", "STORE");
-            SceneKit.Button("InstructionsButton", view.transform, main, "ShowInstructions", "HOW TO PLAY");
-            SceneKit.Button("FetchPuzzleButton", view.transform, main, "FetchPuzzle", "PLAY A PUZZLE");
-            Button create = SceneKit.Button("CreatePuzzleButton", view.transform, main, "CreatePuzzle", "CREATE A PUZZLE");
+            SceneKit.Localized(SceneKit.Button("PlayButton", view.transform, main, "PlayGame", "PLAY"), "play");
+            SceneKit.Localized(SceneKit.Button("StoreButton", view.transform, main, "ShowStore", "STORE"), "store");
+            SceneKit.Localized(SceneKit.Button("InstructionsButton", view.transform, main, "ShowInstructions", "HOW TO PLAY"), "how_to_play");
+            SceneKit.Localized(SceneKit.Button("FetchPuzzleButton", view.transform, main, "FetchPuzzle", "PLAY A PUZZLE"), "play_a_puzzle");
+            Button create = SceneKit.Localized(SceneKit.Button("CreatePuzzleButton", view.transform, main, "CreatePuzzle", "CREATE A PUZZLE"), "create_a_puzzle");
             main.Set("CreatePuzzleButton", create.gameObject);
 
             RequestReadStateListener stateListener = view.gameObject.AddComponent<RequestReadStateListener>();
@@ -82,7 +82,7 @@ namespace Player
             WBNavigationManager navigation = SceneKit.Make<WBNavigationManager>("Navigation", ui.Canvas);
             ui.Navigation = navigation;
             ThemedGroup headerTheme = ui.Header.gameObject.AddComponent<ThemedGroup>();
-            Button back = SceneKit.Button("BackButton", ui.Header, navigation, "Pop", "BACK");
+            Button back = SceneKit.Localized(SceneKit.Button("BackButton", ui.Header, navigation, "Pop", "BACK"), "back");
             GameObject right = SceneKit.Make("RightButton", ui.Header);
             navigation.Set("m_backButton", back.gameObject)
                 .Set("m_rightButton", right)

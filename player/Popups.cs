@@ -23,7 +23,7 @@ namespace Player
             SceneKit.Make<ForceUpdateController>("ForceUpdate", root)
                 .Set("forceUpdateAlertPrefab", Alert("ForceUpdateAlert", ""));
             SceneKit.Make<FacebookConnectAlertController>("FacebookConnect", root)
-                .Set("m_ConnectToFacebookAlertPrefab", Alert("FacebookConnectAlert", "NO THANKS"))
+                .Set("m_ConnectToFacebookAlertPrefab", Alert("FacebookConnectAlert", "no_thanks"))
                 .Set("m_DeclinedFacebookConnectAlertPrefab", Alert("FacebookDeclinedAlert", ""));
             SceneKit.Make<CrossPromoController>("CrossPromo", root).Set("m_crossPromoAlertPrefab", CrossPromoAlert());
             SceneKit.Make<RateUsController>("RateUs", root).Set("rateUsAlertPrefab", Alert("RateUsAlert", null));
@@ -32,7 +32,7 @@ namespace Player
             SceneKit.Make<ShakeDetector>("ShakeDetector", root);
             SceneKit.Make<ShakeManager>("Shake", root).Set("shakeAlertViewPrefab", Alert("ShakeAlert", ""));
 
-            Button promo = SceneKit.Button("CrossPromoButton", ui.MainView.transform, null, null, "NEW GAME");
+            Button promo = SceneKit.Localized(SceneKit.Button("CrossPromoButton", ui.MainView.transform, null, null, "NEW GAME"), "new_game");
             promo.gameObject.AddComponent<WBTCrossPromoButtonActivator>();
             promo.gameObject.SetActive(false);
             ui.MainView.gameObject.AddComponent<WBTCrossPromoButtonController>().Set("m_crossPromoButton", promo);
@@ -40,7 +40,7 @@ namespace Player
             RewardedVideoButton(ui.Header.Find("RightButton"));
         }
 
-        /// <summary>A choice alert; cancel: null takes the cancel label from the data, "" has no cancel button, else a fixed label.</summary>
+        /// <summary>A choice alert; cancel: null takes the cancel label from the data, "" has no cancel button, else the key of its fixed label.</summary>
         private static MessageChoiceAlertView Alert(string name, string cancel)
         {
             MessageChoiceAlertView alert = MainScene.ChoiceAlert<MessageChoiceAlertView>(name);
@@ -48,7 +48,7 @@ namespace Player
             {
                 Transform button = alert.transform.Find("CancelButton");
                 button.gameObject.SetActive(cancel.Length > 0);
-                button.Find("Text").GetComponent<Text>().text = cancel;
+                SceneKit.Localized(button.Find("Text").GetComponent<Text>(), cancel);
                 alert.Set("cancelButtonText", null);
             }
             return alert;
@@ -62,7 +62,7 @@ namespace Player
             alert.Set("titleText", SceneKit.Label("Title", t)).Set("adParentTransform", SceneKit.Make("Ad", t).transform);
             Button confirm = SceneKit.Button("ConfirmButton", t, alert, "Confirm");
             alert.Set("confirmButtonText", SceneKit.Label("Text", confirm.transform));
-            SceneKit.Button("CancelButton", t, alert, "Cancel", "MAYBE LATER");
+            SceneKit.Localized(SceneKit.Button("CancelButton", t, alert, "Cancel", "MAYBE LATER"), "maybe_later");
 
             AdTextController ad = SceneKit.Prefab<AdTextController>(CrossPromoAdName);
             ad.Set("m_text", SceneKit.Label("Body", ad.transform));
@@ -73,7 +73,7 @@ namespace Player
         /// <summary>The header's right button: the rewarded-video button with its countdown, pulse and tooltip.</summary>
         private static void RewardedVideoButton(Transform right)
         {
-            Button button = SceneKit.Button("WatchVideoButton", right, null, null, "FREE HINT");
+            Button button = SceneKit.Localized(SceneKit.Button("WatchVideoButton", right, null, null, "FREE HINT"), "free_hint");
             RewardedVideoTooltip tooltip = SceneKit.Make<RewardedVideoTooltip>("Tooltip", right);
             tooltip.Set("m_text", SceneKit.Label("TooltipText", tooltip.transform));
             right.gameObject.AddComponent<RewardedVideoButton>()

@@ -13,10 +13,10 @@ namespace Player
             WBViewController fetchView = SceneKit.View("FetchPuzzleView", ui.Views, WBViewController.ScreenName.FetchPuzzle);
             FetchPuzzleController fetch = fetchView.gameObject.AddComponent<FetchPuzzleController>();
             fetch.Set("m_puzzleIdField", Field("PuzzleIdField", fetchView.transform));
-            SceneKit.Button("FetchButton", fetchView.transform, fetch, "Fetch", "PLAY");
+            SceneKit.Localized(SceneKit.Button("FetchButton", fetchView.transform, fetch, "Fetch", "PLAY"), "play");
 
             WBViewController createdView = SceneKit.View("PuzzleCreatedView", ui.Views, WBViewController.ScreenName.PuzzleCreated);
-            SceneKit.Label("PuzzleCreatedTitle", createdView.transform, "PUZZLE CREATED");
+            SceneKit.Localized(SceneKit.Label("PuzzleCreatedTitle", createdView.transform, "PUZZLE CREATED"), "puzzle_created");
             Text puzzleId = SceneKit.Label("PuzzleId", createdView.transform);
 
             WBViewController createView = SceneKit.View("CreatePuzzleView", ui.Views, WBViewController.ScreenName.CreatePuzzle);
@@ -26,7 +26,7 @@ namespace Player
                 .Set("m_wordsField", Field("WordsField", createView.transform))
                 .Set("m_puzzleCreatedView", createdView)
                 .Set("m_puzzleIdText", puzzleId);
-            SceneKit.Button("CreateButton", createView.transform, create, "Create", "CREATE");
+            SceneKit.Localized(SceneKit.Button("CreateButton", createView.transform, create, "Create", "CREATE"), "create");
         }
 
         /// <summary>A text field the device's keyboard types into.</summary>

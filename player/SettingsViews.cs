@@ -17,19 +17,19 @@ namespace Player
             WBViewController settings = SceneKit.View("SettingsView", ui.Views, WBViewController.ScreenName.Settings, true);
             Transform t = settings.transform;
             SceneKit.Image("Background", t).gameObject.AddComponent<NightModeImage>();
-            Localized(SceneKit.Label("Title", t), "settings");
-            SceneKit.Button("CloseButton", t, ui.Navigation, "Pop", "CLOSE");
+            SceneKit.Localized(SceneKit.Label("Title", t), "settings");
+            SceneKit.Localized(SceneKit.Button("CloseButton", t, ui.Navigation, "Pop", "CLOSE"), "close");
 
             Toggle sound = SceneKit.Make<Toggle>("SoundToggle", t);
-            Localized(SceneKit.Label("Text", sound.transform), "sound");
+            SceneKit.Localized(SceneKit.Label("Text", sound.transform), "sound");
             SceneKit.Listen(sound, "m_OnValueChanged", sound.gameObject.AddComponent<SoundController>(), "SetSoundToggle");
 
             Button email = SceneKit.Button("EmailButton", t);
             email.gameObject.AddComponent<EmailSupportController>();
-            Localized(SceneKit.Label("Text", email.transform), "email_us");
+            SceneKit.Localized(SceneKit.Label("Text", email.transform), "email_us");
 
             Button language = SceneKit.Button("LanguageButton", t);
-            Text languageText = Localized(SceneKit.Label("Text", language.transform), "language");
+            Text languageText = SceneKit.Localized(SceneKit.Label("Text", language.transform), "language");
             languageText.gameObject.AddComponent<ResizeWidthToText>();
             Image flag = SceneKit.Image("Flag", language.transform);
             flag.gameObject.AddComponent<Align>().rightOf = languageText.gameObject;
@@ -40,7 +40,7 @@ namespace Player
             SceneKit.Label("EnvironmentInfo", t, "QA").gameObject.AddComponent<DestroyInProduction>();
 
             Button header = SceneKit.Button("SettingsButton", ui.Header);
-            Localized(SceneKit.Label("Text", header.transform), "settings");
+            SceneKit.Localized(SceneKit.Label("Text", header.transform), "settings");
             Open(header, settings);
 
             BuildTutorial(ui);
@@ -50,12 +50,12 @@ namespace Player
         /// <summary>A flag a language with level data; a tap picks it.</summary>
         private static ViewController BuildLanguageView(MainUi ui, Transform flagDestination)
         {
-            WBViewController view = SceneKit.View("LanguageView", ui.Views, WBViewController.ScreenName.Language);
+            WBViewController view = SceneKit.View("LanguageView", ui.Views, WBViewController.ScreenName.Language, true);
             view.gameObject.AddComponent<Animation>();
             SettingsLanguageController controller = view.gameObject.AddComponent<SettingsLanguageController>();
             controller.Set("canvasGroup", view.GetComponent<CanvasGroup>());
             controller.flagDestinationTransform = flagDestination;
-            Localized(SceneKit.Label("Title", view.transform), "choose_language");
+            SceneKit.Localized(SceneKit.Label("Title", view.transform), "choose_language");
             foreach (string file in Directory.GetFiles(Path.Combine(Resources.Folder, "levels"), "*.json"))
             {
                 string code = Path.GetFileNameWithoutExtension(file);
@@ -76,7 +76,7 @@ namespace Player
         {
             WBViewController view = SceneKit.View("TutorialView", ui.Views, WBViewController.ScreenName.Tutorial);
             Transform t = view.transform;
-            Text header = Localized(SceneKit.Label("Header", t), "intro_1h");
+            Text header = SceneKit.Localized(SceneKit.Label("Header", t), "intro_1h");
 
             ScrollRect scroll = SceneKit.Make<ScrollRect>("Pages", t);
             var content = (RectTransform)SceneKit.Make("Content", scroll.transform).transform;
@@ -86,7 +86,7 @@ namespace Player
             {
                 pages[i] = (RectTransform)SceneKit.Make("Page" + (i + 1), content).transform;
                 pages[i].gameObject.AddComponent<MatchRectTransformDimensions>().sourceRectTransform = (RectTransform)scroll.transform;
-                Localized(SceneKit.Label("Text", pages[i]), "intro_" + (i + 1)).GetComponent<LocalizedString>().Set("caps", false);
+                SceneKit.Localized(SceneKit.Label("Text", pages[i]), "intro_" + (i + 1)).GetComponent<LocalizedString>().Set("caps", false);
             }
             PagingScrollViewHandler paging = scroll.gameObject.AddComponent<PagingScrollViewHandler>();
             paging.Set("scrollRect", scroll).Set("parentRect", scroll.transform)
@@ -110,12 +110,6 @@ namespace Player
             TutorialController tutorial = view.gameObject.AddComponent<TutorialController>();
             tutorial.header = header;
             tutorial.Set("scrollView", paging).Set("pageIndicator", indicator);
-        }
-
-        private static Text Localized(Text text, string key)
-        {
-            text.gameObject.AddComponent<LocalizedString>().key = key;
-            return text;
         }
 
         private static void Open(Button button, ViewController view)

@@ -25,8 +25,8 @@ namespace Player
             WBViewController view = SceneKit.View("StoreView", ui.Views, WBViewController.ScreenName.Store, true);
             StoreController store = view.gameObject.AddComponent<StoreController>();
             Transform t = view.transform;
-            SceneKit.Button("CloseButton", t, ui.Navigation, "Pop", "CLOSE");
-            store.preloader = SceneKit.Label("Preloader", t, "LOADING", false).gameObject;
+            SceneKit.Localized(SceneKit.Button("CloseButton", t, ui.Navigation, "Pop", "CLOSE"), "close");
+            store.preloader = SceneKit.Localized(SceneKit.Label("Preloader", t, "LOADING", false), "loading").gameObject;
             store.contentView = (RectTransform)SceneKit.Make("Products", t).transform;
             store.shareView = (RectTransform)SceneKit.Make("ShareView", t).transform;
             store.shareText = SceneKit.Label("ShareText", store.shareView);

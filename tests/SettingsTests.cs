@@ -13,7 +13,7 @@ namespace Tests
         public void AnotherFlagSwitchesTheLanguageAndItsLevelsAndTheNextStartKeepsIt()
         {
             string folder;
-            using (var game = new TestGame())
+            using (var game = TestGame.Quiet())
             {
                 folder = game.DataFolder;
                 string screen = game.Run("wait 6", "back", "tap SettingsButton", "tap LanguageButton", "tap Flag_en", "screen");
@@ -24,6 +24,7 @@ namespace Tests
                 Assert.Contains("view: SettingsView", screen);
                 Assert.Contains("Title: EINSTELLUNGEN", screen);
                 Assert.Contains("Text: SPRACHE", screen);
+                Assert.Contains("Text: SPIELEN", screen);
                 Assert.Equal("uabm", LevelManager.Instance.GetLevel(0, 0).BoardString);
             }
             using (var game = new TestGame(folder))
