@@ -21,9 +21,9 @@ namespace Tests
         [Fact]
         public void TheDebugConsoleGivesHintsSwitchesTheLocksAndSchedulesANotification()
         {
-            using (var game = new TestGame())
+            using (var game = TestGame.Quiet())
             {
-                game.Run("wait 6", "tap CONSOLE");
+                game.Run("wait 6", "back", "tap CONSOLE");
                 int hints = UserProperties.Instance.playerProgress.hints;
 
                 string screen = game.Run("tap +10 HINTS", "wait 1", "tap UNLOCK ALL LEVELS", "tap (30s) LOCAL NOTIFICATION", "screen");
@@ -34,8 +34,10 @@ namespace Tests
                 Assert.Contains("gui (SHOW VIDEO AD)", screen);
                 Assert.Contains("gui Pack: 0", screen);
                 Assert.InRange(AndroidDevice.Notifications.Single().delayMs, 29000, 30000);
-                game.Run("tap RE-LOCK ALL LEVELS");
+                Assert.Contains("view: BoardView", game.Run("tap PlayButton", "tap PackCell 3", "tap LevelCell 3", "screen"));
+                game.Run("back", "back", "back", "tap RE-LOCK ALL LEVELS");
                 Assert.Equal(Syreza.EnvironmentType.Production, Syreza.Environment.Instance.Type);
+                Assert.Contains("view: PackListView", game.Run("tap PlayButton", "tap PackCell 3", "screen"));
             }
         }
 

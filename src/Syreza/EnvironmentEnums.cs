@@ -5,8 +5,9 @@ namespace Syreza
         Production,
         Development,
         QA,
-        Creator,
-        Tutorial
+        // The pack and level cells open every row under these names: the same environment as Development.
+        Creator = Development,
+        Tutorial = Development
     }
 
     public enum DebugLog
