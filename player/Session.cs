@@ -85,6 +85,16 @@ namespace Player
                     Application.internetReachability = words[0] == "online" ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
                     done = true;
                     break;
+                case "swipe":
+                    done = Swipe(words[1], float.Parse(words[2], CultureInfo.InvariantCulture));
+                    break;
+                case "permission":
+                    done = words.Length > 1 && (words[1] == "grant" || words[1] == "deny");
+                    if (done)
+                    {
+                        AndroidDevice.GrantsPermissions = words[1] == "grant";
+                    }
+                    break;
                 case "shake":
                     Input.acceleration = new Vector3(4f, 4f, 4f);
                     Wait(0.5f);
@@ -214,6 +224,21 @@ namespace Player
                 tiles[i].GetComponent<EventTrigger>().Fire(i == 0 ? EventTriggerType.PointerDown : EventTriggerType.PointerEnter, data);
             }
             tiles[tiles.Count - 1].GetComponent<EventTrigger>().Fire(EventTriggerType.PointerUp, data);
+            return true;
+        }
+
+        /// <summary>Presses on the object, moves the pointer dx pixels across and releases.</summary>
+        private bool Swipe(string name, float dx)
+        {
+            EventTrigger trigger = Named(name).Select(g => g.GetComponent<EventTrigger>()).FirstOrDefault(t => t != null && t.isActiveAndEnabled);
+            if (trigger == null)
+            {
+                return false;
+            }
+            var data = new PointerEventData();
+            trigger.Fire(EventTriggerType.PointerDown, data);
+            Input.mousePosition += new Vector3(dx, 0f, 0f);
+            trigger.Fire(EventTriggerType.PointerUp, data);
             return true;
         }
 

@@ -174,9 +174,15 @@ namespace Tests
         }
 
         [Fact]
-        public void TheStoragePermissionAlertClosesOnTheDevicesGrant()
+        public void TheStoragePermissionAlertClosesOnTheDevicesAnswerAndAsksAgainUntilGranted()
         {
             string dir = Folder("1.0.0");
+            using (var game = new TestGame(dir))
+            {
+                Assert.Contains(Storage, game.Run("permission deny", "wait 6", "screen"));
+                Assert.DoesNotContain(Storage, game.Run("tap ConfirmButton", "screen"));
+                Assert.Contains("android.permission.WRITE_EXTERNAL_STORAGE, OnPermissionDenied", game.Log);
+            }
             using (var game = new TestGame(dir))
             {
                 Assert.Contains(Storage, game.Run("wait 6", "screen"));

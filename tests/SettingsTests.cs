@@ -78,6 +78,8 @@ namespace Tests
                 Assert.Contains("view: TutorialView", screen);
                 Assert.Contains("Header: FIND THE HIDDEN WORDS", screen);
 
+                Assert.Contains("Header: LETTERS FALL DOWN", game.Run("swipe Pages -300", "screen"));
+                Assert.Contains("Header: FIND THE HIDDEN WORDS", game.Run("swipe Pages 300", "screen"));
                 Assert.Contains("Header: CLEAR THE BOARD", game.Run("tap PageDot 3", "screen"));
                 Assert.Contains("view: MainView", game.Run("back", "wait 3", "screen"));
 
