@@ -52,9 +52,9 @@ public class CreatePuzzleController : MonoBehaviour
 			return;
 		}
 		string board = string.Concat(m_lettersField.text.Split(Separators, StringSplitOptions.RemoveEmptyEntries)).ToLower();
-		if (board.Length != width * height)
+		if (board.Length != (long)width * height)
 		{
-			FetchPuzzleController.ShowError(localization.GetString("puzzle_bad_letters").Replace("%d", (width * height).ToString()));
+			FetchPuzzleController.ShowError(localization.GetString("puzzle_bad_letters").Replace("%d", ((long)width * height).ToString()));
 			return;
 		}
 		List<string> words = new List<string>(m_wordsField.text.ToLower().Split(Separators, StringSplitOptions.RemoveEmptyEntries));

@@ -99,12 +99,18 @@ public class WordBrainMethods
     }
 
     /// <summary>
-    /// Calls back with the puzzle, or null when the server does not know the id.
+    /// Calls back with the puzzle, or null when the server does not know the id; a request that
+    /// did not reach the server shows the no-network message instead.
     /// </summary>
     public void GetPuzzle(string puzzleId, Action<ServerPuzzleModel> callback)
     {
         Spitfire.QueueExecutor.QueueRequest<PuzzleResponse>(new GetPuzzleRequest { PuzzleId = puzzleId }, (response, error) =>
         {
+            if (error != null && !(error is ServerError))
+            {
+                SnackbarHelper.ShowNoNetworkError();
+                return;
+            }
             callback(error == null ? response.Puzzle : null);
         });
     }

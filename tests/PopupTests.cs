@@ -205,6 +205,11 @@ namespace Tests
                 Assert.Equal(1, Count(game.Log, "<- user/push-id"));
                 Assert.Equal(Firebase.Messaging.CloudMessaging.Token, GameServer.Current.ReadState().accounts.Single().firebaseToken);
             }
+            using (var game = new TestGame(dir))
+            {
+                game.Run("wait 8");
+                Assert.Equal(0, Count(game.Log, "<- user/push-id"));
+            }
 
             PlayerPrefs.SetString("FirebaseToken", "an-earlier-token");
             using (var game = new TestGame(dir))

@@ -17,8 +17,9 @@ namespace Tests
                 Assert.Contains("ZEBRA CANNOT BE TRACED ON THE BOARD.", screen);
                 Assert.Contains("view: CreatePuzzleView", screen);
                 Assert.DoesNotContain("game/puzzles/create", game.Log);
+                Assert.Contains("THE BOARD NEEDS 4294967296 LETTERS.", game.Run("type SizeField 65536x65536", "type LettersField", "tap CreateButton", "wait 4", "screen"));
 
-                screen = game.Run("type WordsField cat dog", "tap CreateButton", "wait 1", "screen");
+                screen = game.Run(CreateCatAndDog.Skip(1).Append("screen").ToArray());
                 Assert.Contains("view: PuzzleCreatedView", screen);
                 Assert.Contains("PuzzleId: 1000", screen);
             }
@@ -42,6 +43,7 @@ namespace Tests
                 screen = game.Run("type PuzzleIdField 999", "tap FetchButton", "wait 1", "screen");
                 Assert.Contains("THERE IS NO PUZZLE WITH THAT ID.", screen);
                 Assert.Contains("view: FetchPuzzleView", screen);
+                Assert.Contains("NO NETWORK CONNECTION.", game.Run("wait 4", "offline", "type PuzzleIdField 1000", "tap FetchButton", "wait 1", "screen"));
             }
         }
 

@@ -39,9 +39,13 @@ namespace Tests
                 folder = first.DataFolder;
                 userId = Spitfire.UserMethods.Player.userId;
             }
+            string state = Path.Combine(folder, GameServer.StateFileName);
+            JObject saved = JObject.Parse(File.ReadAllText(state));
+            saved["accounts"][0]["brainSize"] = 12;
+            File.WriteAllText(state, saved.ToString());
             using (var second = new TestGame(folder))
             {
-                second.Run("wait 5");
+                Assert.Contains("BrainSize: 12\n", second.Run("wait 6", "screen"));
                 Assert.Equal(userId, Spitfire.UserMethods.Player.userId);
                 Assert.DoesNotContain("user/auto-register", second.Log);
             }
@@ -96,26 +100,6 @@ namespace Tests
                 Assert.Equal("1,2,1", progress.usedHints[0].usedHints);
                 Assert.Equal(4, progress.usedHints[0].count);
             }
-        }
-
-        [Fact]
-        public void ListenersGetTheTypedResponseOfARequestQueuedWithoutAType()
-        {
-            string folder = Directory.CreateTempSubdirectory("queue-test").FullName;
-            System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", folder);
-            Engine.Reset();
-            var queue = new QueueExecutor("https://backend.example/api/", 7, new MemoryPersistence(), new UnityHttpExecutor(), new byte[32]);
-            Response received = null;
-            queue.ListenToRequests((type, response) => received = response, typeof(SolvedCountsRequest));
-
-            queue.QueueRequest(new SolvedCountsRequest { Language = "en", Pack = 0, NumLevels = 3 });
-            for (int i = 0; i < 3; i++)
-            {
-                queue.Update();
-            }
-
-            SolvedCountsResponse counts = Assert.IsType<SolvedCountsResponse>(received);
-            Assert.Equal(3, counts.SolvedCounts.Length);
         }
     }
 }

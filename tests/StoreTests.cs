@@ -41,7 +41,7 @@ namespace Tests
         private static Account Account { get { return GameServer.Current.ReadState().accounts.Single(); } }
 
         [Fact]
-        public void TheStoreListsTheHintPacksByAmountAtTheStoresPricesAndNeedsTheNetwork()
+        public void TheStoreListsTheHintPacksByAmountAtTheirListPricesAndNeedsTheNetwork()
         {
             using (var game = Start())
             {
@@ -52,10 +52,10 @@ namespace Tests
                 string[] rows = PlayListTests.Rows(game.Run("online", "tap StoreButton", "wait 0.5", "screen"), "ProductRow");
                 Assert.Equal(3, rows.Length);
                 Assert.Contains("ProductLabel: 25 HINTS", rows[0]);
-                Assert.Contains("PriceLabel: " + StandInStore.PriceStringOf("wb_hp_s"), rows[0]);
+                Assert.Contains("PriceLabel: $0.99", rows[0]);
                 Assert.Contains("ProductLabel: 125 HINTS", rows[1]);
                 Assert.Contains("ProductLabel: 400 HINTS", rows[2]);
-                Assert.Contains("PriceLabel: " + StandInStore.PriceStringOf("wb_hp_l"), rows[2]);
+                Assert.Contains("PriceLabel: $9.99", rows[2]);
 
                 Singleton<UserProperties>.Instance.playerProgress.hints = 0;
                 string board = game.Run("back", "tap PlayButton", "tap PackCell 1", "tap LevelCell 1", "wait 1", "tap HintButton", "wait 0.5", "screen");

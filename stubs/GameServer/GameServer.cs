@@ -204,6 +204,17 @@ namespace GameServerStandIn
         }
 
         /// <summary>
+        /// The product list's price of a product (by its name) in the currency; 0 where it has none.
+        /// </summary>
+        public decimal ListPrice(string productName, string currency)
+        {
+            JObject data = ReadData(ProductsFileName) as JObject ?? new JObject();
+            JObject product = (Get(data, "products") as JArray ?? new JArray()).OfType<JObject>().FirstOrDefault(p => Str(p, "name") == productName);
+            JObject price = (Get(product, "prices") as JArray ?? new JArray()).OfType<JObject>().FirstOrDefault(p => Str(p, "currency") == currency);
+            return price == null ? 0m : (decimal)Float(price, "amount");
+        }
+
+        /// <summary>
         /// Handles one request envelope and returns the answer envelope. Never throws.
         /// </summary>
         public string Handle(string requestJson)

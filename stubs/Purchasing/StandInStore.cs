@@ -1,4 +1,4 @@
-// Stands in for the device's app store behind the billing API: prices, the purchase answer (unpaid unless a test sets Paid) and the receipts it signs with a process-local secret.
+// Stands in for the device's app store behind the billing API: list prices, the purchase answer (unpaid unless a test sets Paid) and the receipts it signs with a process-local secret.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +20,6 @@ namespace UnityEngine.Purchasing
 
         public const string CurrencyCode = "USD";
 
-        private static readonly decimal[] s_priceTiers = { 0.99m, 1.99m, 2.99m, 3.99m, 4.99m, 9.99m, 19.99m };
         private static readonly byte[] s_secret = RandomNumberGenerator.GetBytes(32);
         private static readonly HashSet<string> s_issued = new HashSet<string>();
         private static int s_nextOrder = 1;
@@ -38,15 +37,10 @@ namespace UnityEngine.Purchasing
             FailureReason = PurchaseFailureReason.PaymentDeclined;
         }
 
-        /// <summary>The store's price of a product: one of a few price tiers, chosen by the id.</summary>
+        /// <summary>The store's price of a product: the one the game's product list gives it.</summary>
         public static decimal PriceOf(string productId)
         {
-            uint hash = 2166136261;
-            foreach (byte b in Encoding.UTF8.GetBytes(productId ?? string.Empty))
-            {
-                hash = (hash ^ b) * 16777619;
-            }
-            return s_priceTiers[hash % (uint)s_priceTiers.Length];
+            return GameServerStandIn.GameServer.Current.ListPrice(productId, CurrencyCode);
         }
 
         /// <summary>The price as the store shows it, e.g. "$1.99".</summary>
