@@ -145,8 +145,9 @@ public class PackCompletedController : MonoBehaviour {
 
     private int GetSolvedBy()
     {
-        // Reads the solved-by count of the pack's last level.
-        return LevelManager.Instance.GetSolvedBy(currentLevelPack, LevelManager.Instance.GetPack(currentLevelPack).GetLevelCount() - 1);
+        // Reads the solved-by count of the pack's last level, which is 0-based index 9 for packs 0
+        // and 1 and index 19 for all later packs.
+        return LevelManager.Instance.GetSolvedBy(currentLevelPack, currentLevelPack < 2 ? 9 : 19); // Show the last level OF THE PACK's solvedBy count (level index starting at 0)
     }
 
     /// <summary>

@@ -120,7 +120,7 @@ namespace Tests
                 game.Run("resume");
                 Assert.Equal(0, ads.ImpressionsToday);
 
-                var next = new Progress(new ServerProgressModel { Language = "en", CurrentPack = 0, CurrentLevelInPack = 2 });
+                var next = new Progress(new ServerProgressModel { Language = "en", CurrentPack = 0, CurrentLevelInPack = 9 });
                 Assert.Equal(1, next.currentPack);
                 Assert.Equal(0, next.currentLevelInPack);
             }

@@ -29,13 +29,13 @@ namespace Tests
                 string[] packs = Rows(game.Run(Start.Concat(new[] { "tap PlayButton", "screen" }).ToArray()), "PackCell");
                 Assert.Equal(4, packs.Length);
                 Assert.Contains("Title: STARTER", packs[0]);
-                Assert.Contains("BRAIN POINTS: 8", packs[0]);
+                Assert.Contains("BRAIN POINTS: 29", packs[0]);
                 Assert.DoesNotContain("LOCKED", packs[0]);
                 Assert.All(packs.Skip(1), row => Assert.Contains("LOCKED", row));
 
                 Assert.Contains("view: PackListView", game.Run("tap PackCell 2", "screen"));
                 string[] levels = Rows(game.Run("tap PackCell 1", "screen"), "LevelCell");
-                Assert.Equal(3, levels.Length);
+                Assert.Equal(10, levels.Length);
                 Assert.Contains("LEVEL 1", levels[0]);
                 Assert.Contains("NOT SOLVED", levels[0]);
                 Assert.DoesNotContain("LOCKED", levels[0]);
@@ -84,7 +84,7 @@ namespace Tests
                 Assert.Equal(0, progress.GetCurrentLevelInPack());
                 Assert.True(progress.firstPackCompleted);
                 levels.UnlockLevel(1, 2);
-                Assert.Equal(3 + 2, levels.GetGlobalLevelNumber());
+                Assert.Equal(10 + 2, levels.GetGlobalLevelNumber());
                 levels.UnlockPack(0);
                 Assert.Equal(1, progress.GetCurrentPack());
             }
@@ -313,15 +313,17 @@ namespace Tests
         [Fact]
         public void FinishingAPackGivesItsBonusDoubledByASharedPostAndOpensTheNextPack()
         {
-            using (TestGame game = PlayHintTests.Returning(0, 1))
+            using (TestGame game = PlayHintTests.Returning(0, 8))
             {
-                game.Run("tap PlayButton", "tap PackCell 1", "tap LevelCell 3", "wait 1");
-                string done = game.Run("trace 2,2 1,2 0,2", "trace 0,1 1,0 1,1", "trace 2,1 1,0 2,0", "wait 5", "screen");
+                game.Run("tap PlayButton", "tap PackCell 1", "tap LevelCell 10", "wait 1");
+                string done = game.Run("trace 1,0 2,0 1,1 0,2", "trace 2,0 2,1 1,1 2,2 1,2", "wait 5", "screen");
                 Assert.Contains("view: PackCompleteView", done);
                 Assert.Contains("Header: You solved the STARTER pack!", done);
                 Assert.Contains("Bonus: Bonus: 3 hints", done);
 
-                string next = game.Run("tap TwitterShareButton", "tap NextButton", "wait 1", "screen");
+                game.Run("tap TwitterShareButton");
+                Assert.Contains("shareText(com.twitter.android, I was the 1118th to solve the Starter pack!)", game.Log);
+                string next = game.Run("tap NextButton", "wait 1", "screen");
                 Assert.Contains("Bonus: NOVICE", next);
                 Assert.Contains("YOU GOT 6 NEW HINTS", next);
                 string board = game.Run("wait 3", "screen");
@@ -340,19 +342,29 @@ namespace Tests
         [Fact]
         public void FinishingTheLastPackShowsTheGameCompleteAndAReplayShowsNoPackComplete()
         {
-            using (TestGame game = PlayHintTests.Returning(3, 1))
+            using (TestGame game = PlayHintTests.Returning(2, 18))
             {
-                game.Run("tap PlayButton", "tap PackCell 4", "tap LevelCell 3", "wait 1");
-                string done = game.Run("trace 2,3 1,3 1,2 0,3", "trace 0,0 1,0 0,1 1,2 2,2 3,1", "trace 3,0 2,1 2,0 3,1 3,2 3,3", "wait 6", "screen");
+                // From pack 3 on the rate prompt opens at the start; LATER closes it.
+                game.Run("tap CancelButton", "tap PlayButton", "tap PackCell 3", "tap LevelCell 20", "wait 1");
+                string packDone = game.Run("trace 3,0 2,1 3,2 3,1 2,2 1,2 0,2", "trace 1,3 1,4 2,3 3,4 4,4 3,3 4,2", "trace 1,0 2,0 3,1 2,1 3,0 4,1 4,0", "trace 4,3 3,3 4,4 3,4", "wait 5", "screen");
+                Assert.Contains("view: PackCompleteView", packDone);
+                Assert.Contains("Header: You solved the THINKER pack!", packDone);
+                game.Run("tap TwitterShareButton");
+                Assert.Contains("shareText(com.twitter.android, I was the 707th to solve the Thinker pack!)", game.Log);
+                Assert.Contains("board:\n  U N O S\n", game.Run("tap NextButton", "wait 4", "screen"));
+
+                LevelManager.Instance.UnlockLevel(3, 19);
+                game.Run("back", "back", "tap PackCell 4", "tap LevelCell 20", "wait 1");
+                string done = game.Run("trace 1,1 0,2 0,3 1,2 2,2 3,2 3,3 2,4", "trace 2,4 1,4 2,3 3,3 3,4 4,4 4,3", "trace 4,0 4,1 4,2 3,1 3,0", "trace 2,0 3,0 4,0 4,1 3,1", "wait 6", "screen");
                 Assert.Contains("view: GameCompleteView", done);
                 string main = game.Run("tap StartOverButton", "wait 1", "screen");
                 Assert.Contains("view: MainView", main);
                 Assert.Contains("YOU GOT 3 NEW HINTS", main);
 
-                game.Run("tap PlayButton", "tap PackCell 1", "tap LevelCell 3", "wait 1");
-                string replay = game.Run("trace 2,2 1,2 0,2", "trace 0,1 1,0 1,1", "trace 2,1 1,0 2,0", "wait 6", "screen");
+                game.Run("tap PlayButton", "tap PackCell 1", "tap LevelCell 10", "wait 1");
+                string replay = game.Run("trace 1,0 2,0 1,1 0,2", "trace 2,0 2,1 1,1 2,2 1,2", "wait 6", "screen");
                 Assert.Contains("view: BoardView", replay);
-                Assert.DoesNotContain("push PackCompleteView", game.Log);
+                Assert.Single(game.Log.Split("push PackCompleteView").Skip(1));
             }
         }
 
