@@ -82,6 +82,7 @@ public class AnswerController : MonoBehaviour {
 
 	int wordsCompleted;
 	bool[] wordCompleted;
+	bool[] wordCounted;
 	int[] wordHints;
 	int longestWordLength;
 	int hintsUsed;
@@ -106,6 +107,7 @@ public class AnswerController : MonoBehaviour {
 		var wordsArr = level.Words.ToStringArray();
 		wordsCompleted	= 0;
 		wordCompleted	= new bool[wordsArr.Length];
+		wordCounted		= new bool[wordsArr.Length];
 		wordHints		= new int[wordsArr.Length];
 
 		var backgroundRectTransform = (RectTransform)transform;
@@ -152,7 +154,7 @@ public class AnswerController : MonoBehaviour {
 			squareWidth = maxWidth / tileCounts[rows-1];
 			// Tile size is limited by both width and height; for example width 550 with 11 tiles
 			// gives 50.
-			squareSize = Mathf.Min(squareWidth, (maxHeight - (rows - 1 + rowPadding)) / rows);
+			squareSize = Mathf.Min(squareWidth, (maxHeight - (rows - 1) * rowPadding) / rows);
 
 			wordsMapped = new List<string>[rows];
 			for (int i = 0; i < rows; i++) {
@@ -372,18 +374,22 @@ public class AnswerController : MonoBehaviour {
 
 	public bool HasWord (string guessedWord)
 	{
-		// When discovered words are shown, a word can be counted again each time it is guessed.
+		// When discovered words are shown, a shown word still counts once when it is guessed.
 		var res = showDiscoveredWords;
 		int cur = 0;
 		foreach (var word in words) {
 			if(word.Equals(guessedWord, StringComparison.OrdinalIgnoreCase)) {
 				if (res) {
-					wordCompleted[cur] = true;
-					wordsCompleted++;
-					return true;
+					if (!wordCounted[cur]) {
+						wordCompleted[cur] = true;
+						wordCounted[cur] = true;
+						wordsCompleted++;
+						return true;
+					}
 				} else {
 					if( !wordCompleted[cur]) {
 						wordCompleted[cur] = true;
+						wordCounted[cur] = true;
 						wordsCompleted++;
 						return true;
 					}

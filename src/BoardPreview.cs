@@ -77,15 +77,24 @@ public class BoardPreview : Singleton<BoardPreview>
         if (sizeForPuzzle)
         {
             m_scaleFactor *= 2.0f;
+            // A puzzle-sized texture from an earlier call is destroyed before the next one is made.
+            if (m_previewCamera.targetTexture != m_levelPreviewRenderTexture)
+            {
+                Destroy(m_previewCamera.targetTexture);
+            }
             m_previewCamera.targetTexture = new RenderTexture(512 * (int)m_scaleFactor, 512 * (int)m_scaleFactor, 0);
         }
         else
         {
-            // Releases whatever texture the camera held, including one made earlier by a
+            // Releases whatever texture the camera held, and destroys one made earlier by a
             // puzzle-sized call, before the serialized level-preview texture is put back.
             RenderTexture old = m_previewCamera.targetTexture;
             m_previewCamera.targetTexture = null;
             old.Release();
+            if (old != m_levelPreviewRenderTexture)
+            {
+                Destroy(old);
+            }
 
             m_previewCamera.targetTexture = m_levelPreviewRenderTexture;
 

@@ -106,15 +106,15 @@ public class ChallengeManager : Singleton<ChallengeManager>, ILevelManager, ILoa
   }
 
   /// <summary>
-  /// Adding a handler fires the completion event straight away when today's data is already cached,
-  /// so late subscribers don't wait for a download that never starts.
+  /// Adding a handler calls it straight away when today's data is already cached, so late
+  /// subscribers don't wait for a download that never starts.
   /// </summary>
   public event Action OnChallengeDataLoadCompleted {
     add {
       m_onChallengeDataLoadCompleted += value;
 
       if (HasLocalData() && IsChallengeEnabled) {
-        TriggerOnChallengeLoadCompleted();
+        value();
       }
     }
 

@@ -104,17 +104,23 @@ public class Grid
         // If we didn't break from the length == 0 - take the first letter from the sequence - and search the neighbours of elem
         char first = sequence.ToCharArray()[0];
 
-        // No cell is marked as visited, so a path may reuse a cell it has already passed through,
-        // for example going back and forth between two adjacent letters.
+        // The cell is marked as used while the rest of the path is searched, so a path never
+        // passes through a cell twice.
+        char value = elem.value;
+        elem.value = '\0';
         foreach (var neighbour in elem.neighbours)
         {
             // If any of the neighbour GridElements have the char we're trying to build a word with -> go find the next letter from there
             if (neighbour != null && neighbour.value == first)
             {
                 if (ContainsSequenceReq(neighbour, sequence.Substring(1)))
+                {
+                    elem.value = value;
                     return true;
+                }
             }
         }
+        elem.value = value;
 
         return false;
     }

@@ -63,6 +63,7 @@ public class LevelCell : TableViewCell
         level.Height = 1;
         level.BoardString = "?";
         m_levelPreview.InitializeLevelPreview(level, true);
+        Destroy(level);
     }
 
     public void Init(Level level, int row, Action<int> onClick)

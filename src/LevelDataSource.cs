@@ -35,9 +35,11 @@ public class LevelDataSource : MonoBehaviour, ITableViewDataSource, ITableViewRe
 
 	private void Start() {
 		// Clamped so a pack id beyond the last pack falls back to the last index. With 10 packs,
-		// id 12 becomes 9.
+		// id 12 becomes 9. Only a LevelManager screen takes the pack; a challenge list keeps none.
 		Singleton<LevelManager>.Instance.LevelSetUpdated += (pack) => {
-			m_packId = Mathf.Min(pack.Id, m_levelManager.GetPackCount() - 1);
+			if (m_levelManager as LevelManager) {
+				m_packId = Mathf.Min(pack.Id, m_levelManager.GetPackCount() - 1);
+			}
 		};
 	}
 
@@ -82,9 +84,8 @@ public class LevelDataSource : MonoBehaviour, ITableViewDataSource, ITableViewRe
 			} else {
 				int currentLevelInPack = Singleton<UserProperties>.Instance.playerProgress.GetCurrentLevelInPack();
 				// Subtracting 7 keeps about seven rows visible at the bottom. With 20 levels and
-				// current level 18, the row is 13. Fewer than 7 levels gives a negative maximum,
-				// and Mathf.Clamp then returns that negative value.
-				int scrollToRow = Mathf.Clamp(currentLevelInPack, 0, m_levelManager.GetLevelCount(m_packId.Value) - 7);
+				// current level 18, the row is 13. Fewer than 7 levels stay at the top.
+				int scrollToRow = Mathf.Clamp(currentLevelInPack, 0, Mathf.Max(0, m_levelManager.GetLevelCount(m_packId.Value) - 7));
 				// Every row has the same height, so row * height gives the offset. With height 100
 				// and row 13 it is 1302.
 				tableView.scrollY = GetHeightForRowInTableView(null, 0) * scrollToRow + 2;

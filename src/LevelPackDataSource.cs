@@ -21,7 +21,17 @@ public class LevelPackDataSource : MonoBehaviour, ITableViewDataSource, ITableVi
 
 	void Start() {
 		// A language change reloads the table so titles and brain labels are re-localized.
-		Singleton<Localization>.Instance.LocalizationChanged += lang => tableView.ReloadData();
+		Singleton<Localization>.Instance.LocalizationChanged += OnLocalizationChanged;
+	}
+
+	void OnDestroy() {
+		if (Singleton<Localization>.Instance != null) {
+			Singleton<Localization>.Instance.LocalizationChanged -= OnLocalizationChanged;
+		}
+	}
+
+	void OnLocalizationChanged(Language lang) {
+		tableView.ReloadData();
 	}
 
     void OnEnable() {
@@ -43,8 +53,8 @@ public class LevelPackDataSource : MonoBehaviour, ITableViewDataSource, ITableVi
         	if(m_levelManager != null){
 			var currentPack = Singleton<UserProperties>.Instance.playerProgress.GetCurrentPack();
 			// Keeps the current pack near the top but no further than 7 rows from the end. For
-			// example, with 20 packs, current pack 18 clamps to 13.
-			currentPack = Mathf.Clamp(currentPack, 0, m_levelManager.GetPackCount() - 7);
+			// example, with 20 packs, current pack 18 clamps to 13; fewer than 7 packs stay at the top.
+			currentPack = Mathf.Clamp(currentPack, 0, Mathf.Max(0, m_levelManager.GetPackCount() - 7));
 			Debug.Log("Current pack " + currentPack);
 			// Scroll offset is row height times the pack index, plus 2.
 			tableView.scrollY = GetHeightForRowInTableView(null, 0) * currentPack + 2;

@@ -45,9 +45,10 @@ public class LevelTimer : MonoBehaviour
 				Debug.Log(">>>>>>>> WITH SAVED DURATION " + duration);
             }
 
-            // Cancelling first keeps a resume from stacking a second repeating call.
+            // Cancelling first keeps a resume from stacking a second repeating call. The first
+            // second is counted once it has passed.
             CancelInvoke("Timer");
-            InvokeRepeating("Timer", 0, 1);
+            InvokeRepeating("Timer", 1, 1);
         }
 	}
 

@@ -78,7 +78,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheMigrationTakesTheFurtherListOnEqualLengthsElseTheLongerOne()
+        public void TheMigrationTakesTheFurtherListOnEqualLengthsElseTheLongerOneAndKeepsTheFurtherPackAndFlags()
         {
             string folder = Directory.CreateTempSubdirectory("game-test").FullName;
             using (var game = new TestGame(folder))
@@ -87,6 +87,7 @@ namespace Tests
                 PlayerProgress progress = UserProperties.Instance.playerProgress;
                 progress.progress.Clear();
                 progress.progress.Add(new Progress("en") { currentPack = 2, currentLevelInPack = 0 });
+                progress.firstPackCompleted = true;
                 UserProperties.Instance.Save();
                 PlayerPrefs.DeleteKey("MigratedOldUserPropertiesRetry");
             }
@@ -96,6 +97,7 @@ namespace Tests
             {
                 game.Run("wait 3");
                 Assert.Equal(2, UserProperties.Instance.playerProgress.progress.Single().currentPack);
+                Assert.True(UserProperties.Instance.playerProgress.firstPackCompleted);
                 PlayerPrefs.DeleteKey("MigratedOldUserPropertiesRetry");
             }
             File.WriteAllText(Path.Combine(folder, "UserProperties.json"), old.Replace("%MORE%", ", {\"language\": \"de\", \"level\": 0, \"pack\": 0}"));
@@ -103,6 +105,7 @@ namespace Tests
             {
                 game.Run("wait 3");
                 Assert.Equal(new[] { "en", "de" }, UserProperties.Instance.playerProgress.progress.Select(p => p.language));
+                Assert.Equal(2, UserProperties.Instance.playerProgress.GetCurrentPack());
             }
         }
 

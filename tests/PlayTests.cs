@@ -42,6 +42,16 @@ namespace Tests
                 Assert.All(levels.Skip(1), row => Assert.Contains("LOCKED", row));
                 Assert.Contains("game/solved-counts", game.Log);
                 Assert.Contains("view: LevelListView", game.Run("tap LevelCell 3", "screen"));
+
+                BoardPreview preview = BoardPreview.Instance;
+                preview.SetSize(true);
+                RenderTexture puzzleSized = preview.PreviewCamera.targetTexture;
+                preview.SetSize(true);
+                RenderTexture second = preview.PreviewCamera.targetTexture;
+                preview.SetSize(false);
+                game.Run("wait 0.1");
+                Assert.True(puzzleSized == null && second == null);
+                Assert.True(preview.PreviewCamera.targetTexture != null);
             }
         }
 
@@ -65,7 +75,7 @@ namespace Tests
         {
             using (var game = TestGame.Quiet())
             {
-                game.Run(Start.Concat(new[] { "tap PlayButton", "tap PackCell 1" }).ToArray());
+                game.Run(Start.Concat(new[] { "tap PlayButton" }).ToArray());
                 LevelManager levels = LevelManager.Instance;
                 PlayerProgress progress = UserProperties.Instance.playerProgress;
                 int solved = levels.GetPack(0).Levels[0].SolvedCount;
@@ -155,7 +165,7 @@ namespace Tests
         }
 
         [Fact]
-        public void AGridTracesThroughAllEightNeighboursButNotAcrossItsEdges()
+        public void AGridTracesThroughAllEightNeighboursButNotAcrossItsEdgesOrACellTwice()
         {
             var grid = new Grid(3, 3);
             string letters = "abcdefghi";
@@ -167,20 +177,25 @@ namespace Tests
             Assert.True(grid.ContainsSequence("ceg"));
             Assert.False(grid.ContainsSequence("cd"));
             Assert.False(grid.ContainsSequence("ag"));
+            Assert.False(grid.ContainsSequence("aba"));
             Assert.False(grid.ContainsSequence("x"));
         }
 
         [Fact]
-        public void AnAnswerCountsOnceUnlessDiscoveredWordsAreShown()
+        public void AnAnswerCountsOnceAndAShownDiscoveredWordOnceWhenGuessed()
         {
             AnswerController answers = new GameObject("Answers").AddComponent<AnswerController>();
-            answers.Set("words", new List<string> { "bird", "cat" }).Set("wordCompleted", new bool[2]);
+            answers.Set("words", new List<string> { "bird", "cat" }).Set("wordCompleted", new bool[2]).Set("wordCounted", new bool[2]);
             answers.showDiscoveredWords = false;
             Assert.True(answers.HasWord("BIRD"));
             Assert.False(answers.HasWord("bird"));
             Assert.False(answers.HasWord("dog"));
             answers.showDiscoveredWords = true;
-            Assert.True(answers.HasWord("bird"));
+            answers.Set("wordCompleted", new[] { true, true });
+            Assert.True(answers.HasWord("cat"));
+            Assert.False(answers.HasWord("cat"));
+            Assert.False(answers.HasWord("bird"));
+            Assert.True(answers.HasCompletedLevel());
         }
 
         [Fact]
@@ -296,6 +311,10 @@ namespace Tests
                 var progress = new PlayerProgress();
                 progress.usedHints.Add(new UsedHint("en", 0, 2, 5));
                 Assert.Equal("2,2,1", progress.ParsedUsedHintsOnLevel(LevelManager.Instance.GetLevel(0, 2)).ToString());
+                progress.usedHints.Add(new UsedHint("en", 0, 3, 2));
+                progress.UseHintOnLevel(LevelManager.Instance.GetLevel(0, 3), 1);
+                Assert.Equal("1,2", progress.usedHints.Last().usedHints);
+                Assert.Equal(2, progress.usedHints.Count);
 
                 game.Run("trace 1,1 0,0 0,1 1,0", "wait 6", "back");
                 PlayerPrefs.SetInt("lastLevelTimePlayedKey", 42);

@@ -292,7 +292,8 @@ public class PlayerProgress
 
         hints--;
 
-        string usedHintsString = usedHint.usedHints;
+        // An old-format entry keeps only a total, which is first spread over its words.
+        string usedHintsString = usedHint.count > 0 ? ParsedUsedHintsOnLevel(level).ToString() : usedHint.usedHints;
 
         if (usedHintsString == string.Empty) {
             // Starts with a zero per word, e.g. 3 words gives "0,0,0".
@@ -305,9 +306,9 @@ public class PlayerProgress
 
         ParsedUsedHints parsedUsedHints = new ParsedUsedHints(usedHintsString);
 
-        // A zero total is taken to mean this entry is new and not yet in usedHints, so it is added
-        // once before the first hint is recorded.
-        if (parsedUsedHints.TotalCount == 0) {
+        // An entry that is new and not yet in usedHints is added once before the first hint is
+        // recorded.
+        if (!usedHints.Contains(usedHint)) {
             usedHints.Add(usedHint);
         }
 
@@ -590,10 +591,8 @@ public class UserProperties : Singleton<UserProperties>, ILoadableSystem
 
         playerProgress = new PlayerProgress();
         playerProgress.brainSize = Mathf.Max(oldProgress.brainSize, newProgress.brainSize);
-        // These setters act on the entry for the current language only.
-        playerProgress.SetCurrentLeveInPack(Mathf.Max(oldProgress.GetCurrentLevelInPack(), newProgress.GetCurrentLevelInPack()));
-        playerProgress.SetCurrentPack(Mathf.Max(oldProgress.GetCurrentPack(), newProgress.GetCurrentPack()));
-        playerProgress.firstPackCompleted = oldProgress.firstPackCompleted;
+        // The old save does not keep this flag, so the new save's value is kept too.
+        playerProgress.firstPackCompleted = oldProgress.firstPackCompleted || newProgress.firstPackCompleted;
         playerProgress.hints = Mathf.Max(oldProgress.hints, newProgress.hints);
         playerProgress.hintShareRemaining = Mathf.Max(oldProgress.hintShareRemaining, newProgress.hintShareRemaining);
         playerProgress.tutorialShown = oldProgress.tutorialShown;
@@ -635,6 +634,10 @@ public class UserProperties : Singleton<UserProperties>, ILoadableSystem
                 playerProgress.progress = new List<Progress>();
             }
         }
+        // These setters act on the entry for the current language only, in the list just chosen;
+        // they run after the counts above, as reading the current pack adds a missing entry.
+        playerProgress.SetCurrentLeveInPack(Mathf.Max(oldProgress.GetCurrentLevelInPack(), newProgress.GetCurrentLevelInPack()));
+        playerProgress.SetCurrentPack(Mathf.Max(oldProgress.GetCurrentPack(), newProgress.GetCurrentPack()));
 
         int oldUsedHintsCount = 0;
         if (oldProgress.usedHints != null)
