@@ -36,6 +36,11 @@ public class AdStatistics : MonoBehaviour
 
     public void IncrementImpression()
     {
+        // The first view on a new day starts the day's count over.
+        if (data.LastImpression.DayOfYear != DateTime.Now.DayOfYear)
+        {
+            data.ImpressionsToday = 0;
+        }
         data.ImpressionsToday++;
         // The count is saved at once so a crash right after a view still keeps it.
         data.LastImpression = DateTime.Now;

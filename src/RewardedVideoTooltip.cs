@@ -27,6 +27,14 @@ public class RewardedVideoTooltip : MonoBehaviour
 		Singleton<Localization>.Instance.LocalizationChanged += OnLocalizationChanged;
 	}
 
+	void OnDestroy()
+	{
+		if (Singleton<Localization>.Instance != null)
+		{
+			Singleton<Localization>.Instance.LocalizationChanged -= OnLocalizationChanged;
+		}
+	}
+
 	void OnLocalizationChanged(Language newLanguage)
 	{
 		UpdateText ();

@@ -385,6 +385,13 @@ public class StoreController : MonoBehaviourBase
 
 			index++;
 		}
+
+		// Rows past the products shown now are removed, so no earlier product stays on sale.
+		while (_productRows.ContainsKey(index))
+		{
+			Destroy(_productRows[index].gameObject);
+			_productRows.Remove(index++);
+		}
 	}
 
 	/// <summary>

@@ -20,7 +20,14 @@ namespace Tests
                 Assert.Contains("view: SettingsView", screen);
                 Assert.Contains("Title: SETTINGS", screen);
 
+                RewardedVideoTooltip tooltip = (RewardedVideoTooltip)SceneKit.Get(Object.FindObjectOfType<RewardedVideoButton>(), "m_tooltip");
+                tooltip.Show();
+                game.Run("wait 0.1");
+                Text tooltipText = (Text)SceneKit.Get(tooltip, "m_text");
+                string english = tooltipText.text;
+                Object.Destroy(tooltip.gameObject);
                 screen = game.Run("tap LanguageButton", "tap Flag_de", "wait 2", "screen");
+                Assert.Equal(english, tooltipText.text);
                 Assert.Contains("view: SettingsView", screen);
                 Assert.Contains("Title: EINSTELLUNGEN", screen);
                 Assert.Contains("Text: SPRACHE", screen);

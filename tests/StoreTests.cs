@@ -6,6 +6,7 @@ using DavinciConnector;
 using Fenlera;
 using GameServerStandIn;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UniRx;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -127,11 +128,14 @@ namespace Tests
         [Fact]
         public void ATimeLimitedOfferBadgesTheStoreAndWhenItEndsProductsAreAskedForAgain()
         {
-            using (var game = Start((GameServer.OffersFileName, "{\"offers\": [{\"campaignKey\": \"sale\", \"productNames\": [\"wb_hp_m_sale\"], \"durationSeconds\": 8}]}")))
+            JObject products = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameServer", "Data", GameServer.ProductsFileName)));
+            ((JArray)products["products"]).Add(JObject.Parse("{\"productId\": 5, \"type\": 3, \"name\": \"wb_hp_xl_sale\", \"foreignId\": \"hint_pack_4_sale\", \"prices\": [{\"currency\": \"USD\", \"amount\": 19.99}], \"walletAmount\": {\"currency\": \"7\", \"amount\": 900}, \"config\": {\"Label\": \"{hint_amount} {hint_text} - sale\", \"OfferConfig\": {}}}"));
+            using (var game = Start((GameServer.OffersFileName, "{\"offers\": [{\"campaignKey\": \"sale\", \"productNames\": [\"wb_hp_m_sale\", \"wb_hp_xl_sale\"], \"durationSeconds\": 8}]}"), (GameServer.ProductsFileName, products.ToString())))
             {
                 Assert.Contains("BadgeLabel: SALE", game.Run("screen"));
                 string store = game.Run("tap StoreButton", "wait 0.5", "screen");
                 Assert.Contains("ProductLabel: 200 HINTS - SALE", store);
+                Assert.Contains("ProductLabel: 900 HINTS - SALE", store);
                 Assert.DoesNotContain("125 HINTS", store);
 
                 int asked = game.Log.Split("<- commerce/details").Length;
@@ -144,7 +148,18 @@ namespace Tests
                 Assert.True(((UnityEngine.GameObject)Player.SceneKit.Get(buttons, "standardHintButton")).activeSelf);
                 Assert.False(((UnityEngine.GameObject)Player.SceneKit.Get(buttons, "offerHintButton")).activeSelf);
                 Assert.DoesNotContain("BadgeLabel", game.Run("back", "back", "back", "screen"));
+                string[] rows = PlayListTests.Rows(game.Run("tap StoreButton", "wait 0.5", "screen"), "ProductRow");
+                Assert.Equal(3, rows.Length);
+                Assert.Contains("ProductLabel: 125 HINTS", rows[1]);
             }
+        }
+
+        [Fact]
+        public void AFreeHintCountdownAlreadyDueEmitsNothing()
+        {
+            bool completed = false;
+            CountdownTimerHelper.TimerFromDateTime(DateTime.Now.AddSeconds(-5)).Subscribe(x => Assert.Fail("tick " + x), () => completed = true);
+            Assert.True(completed);
         }
 
         [Fact]

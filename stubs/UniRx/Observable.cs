@@ -90,10 +90,10 @@ namespace UniRx
             return Rx.LastAsync(source);
         }
 
-        /// <summary>The first count values; zero or less gives an empty sequence.</summary>
+        /// <summary>The first count values; zero gives an empty sequence, a negative count throws.</summary>
         public static IObservable<T> Take<T>(this IObservable<T> source, int count)
         {
-            return Rx.Take(source, Math.Max(0, count));
+            return Rx.Take(source, count);
         }
 
         public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext)
