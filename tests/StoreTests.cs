@@ -49,6 +49,7 @@ namespace Tests
                 string screen = game.Run("offline", "tap StoreButton", "wait 0.5", "screen");
                 Assert.Contains("view: MainView", screen);
                 Assert.Contains("Message: NO NETWORK CONNECTION.", screen);
+                Assert.DoesNotContain("snackbar", game.Run("tap StoreButton", "wait 3", "screen"));
 
                 string[] rows = PlayListTests.Rows(game.Run("online", "tap StoreButton", "wait 0.5", "screen"), "ProductRow");
                 Assert.Equal(3, rows.Length);

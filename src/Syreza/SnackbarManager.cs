@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Fenlera;
 using UnityEngine;
 
@@ -19,7 +20,7 @@ namespace Syreza {
 
 		public void Show(SnackbarData data) {
 			// Skips data whose message equals the text of a snackbar still queued or showing.
-			if (snackbarQueue.Find(x => x.GetMessage() == data.message) == null) {
+			if (snackbarQueue.Find(x => x.GetMessage() == Regex.Unescape(data.message.ToLower()).ToUpper()) == null) {
 			    var snackbar = Create(data);
 			    snackbarQueue.Add(snackbar);
 			    TryShowNext();
