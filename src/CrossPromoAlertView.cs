@@ -35,14 +35,17 @@ public class CrossPromoAlertView : ChoiceAlertViewNew
 
 
             // The prefab path comes from server config; a missing resource makes Resources.Load
-            // return null.
+            // return null, and the alert shows with no ad content.
             var adGameobject = Resources.Load<GameObject>(crossPromoData.adContainerPath);
-            var adParentItem = SpawningHelper.InstantiateUnderWithPrefabTransforms(adGameobject, this.adParentTransform);
-            var adTextController = adParentItem.GetComponent<AdTextController>();
-            // Ad prefabs without an AdTextController are allowed and simply show no body text.
-            if(adTextController != null)
+            if (adGameobject != null)
             {
-                adTextController.SetText(crossPromoData.bodyText);
+                var adParentItem = SpawningHelper.InstantiateUnderWithPrefabTransforms(adGameobject, this.adParentTransform);
+                var adTextController = adParentItem.GetComponent<AdTextController>();
+                // Ad prefabs without an AdTextController are allowed and simply show no body text.
+                if(adTextController != null)
+                {
+                    adTextController.SetText(crossPromoData.bodyText);
+                }
             }
         }
     }

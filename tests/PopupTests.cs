@@ -95,6 +95,16 @@ namespace Tests
                 Assert.Contains("\"Amount\":5,\"Reason\":\"cross_promo_complete\"", game.Log);
                 Assert.True(PlayerPrefs.HasKey("CrossPromoPuzzleGame"));
             }
+
+            string missing = Folder("1.0.0", "CrossPromoPopups");
+            string file = Path.Combine(missing, GameServer.SettingsFileName);
+            File.WriteAllText(file, File.ReadAllText(file).Replace("PuzzleGameAd", "NoSuchAd"));
+            using (var game = new TestGame(missing))
+            {
+                string screen = game.Run("wait 6", "tap ConfirmButton", "screen");
+                Assert.Contains("Title: TRY THIS GAME", screen);
+                Assert.DoesNotContain("[Exception]", game.Log);
+            }
         }
 
         [Fact]
