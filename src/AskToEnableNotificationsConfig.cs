@@ -22,7 +22,9 @@ public class AskToEnableNotificationsConfig {
     	}
 
     	public void ScheduleNextTimeToRetry() {
-		RetryTime.ScheduleNextRetryTime();
+		if (RetryTime != null) {
+		    RetryTime.ScheduleNextRetryTime();
+		}
     	}
 
 	public static AskToEnableNotificationsConfig GetConfig() {

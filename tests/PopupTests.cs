@@ -326,6 +326,15 @@ namespace Tests
         }
 
         [Fact]
+        public void TheNotificationOptInWithNoRetrySectionSchedulesNoRetry()
+        {
+            AskToEnableNotificationsConfig config = JsonConvert.DeserializeObject<AskToEnableNotificationsConfig>("{ \"Popup\": { \"Enabled\": true } }");
+            Assert.True(config.ShouldShowPopup());
+            config.ScheduleNextTimeToRetry();
+            Assert.True(config.ShouldShowPopup());
+        }
+
+        [Fact]
         public void AnABTestKeepsItsAssignment()
         {
             FreshDevice();
