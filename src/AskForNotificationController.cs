@@ -25,8 +25,15 @@ public class AskForNotificationController : MonoBehaviour
 		// after acceptance.
 		if (!Singleton<UserProperties>.Instance.HasEnabledNotifications) {
 			// The half-second delay lets the level-complete flow start before the alert is shown.
-			MessageBroker.Default.Receive<LevelCompletedMessage> ().Delay (TimeSpan.FromSeconds (0.5f)).Subscribe (TryShowAlert);
+			MessageBroker.Default.Receive<LevelCompletedMessage> ().Delay (TimeSpan.FromSeconds (0.5f)).Subscribe (TryShowAlert).AddTo (this);
 			Singleton<AdManager>.Instance.OnRewardedVideoReceivedReward += TryShowAlert;
+		}
+	}
+
+	void OnDestroy()
+	{
+		if (Singleton<AdManager>.Instance != null) {
+			Singleton<AdManager>.Instance.OnRewardedVideoReceivedReward -= TryShowAlert;
 		}
 	}
 
