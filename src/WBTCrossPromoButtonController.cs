@@ -28,6 +28,7 @@ public class WBTCrossPromoButtonController : MonoBehaviour
         // Re-evaluated on every settings message and every time the view is about to show.
         MessageBroker.Default.Receive<DavinciConnector.Settings>().Subscribe(settings =>
          {
+             m_config = null;
              TryShowButton();
          });
 

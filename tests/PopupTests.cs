@@ -113,7 +113,7 @@ namespace Tests
             string dir = Folder("1.0.0", "WBTCrossPromo");
             using (var game = new TestGame(dir))
             {
-                game.Run("wait 6", "tap ConfirmButton");
+                Assert.Contains("[CrossPromoButton]", game.Run("wait 6", "tap ConfirmButton", "back", "wait 1", "screen"));
             }
             using (var game = new TestGame(dir))
             {
