@@ -127,8 +127,8 @@ public class WBTCrossPromoButtonController : MonoBehaviour
     }
 
     /// <summary>
-    /// Tries to launch the installed Android app and, if that fails, opens the store link matching
-    /// where this build was installed from.
+    /// Tries to launch the installed app and, if that fails, opens the iOS link or the store link
+    /// matching where this Android build was installed from.
     /// </summary>
     public void OpenWBTCrossPromo()
     {
@@ -136,10 +136,11 @@ public class WBTCrossPromoButtonController : MonoBehaviour
         string downloadUrl = Syreza.Environment.Instance.DownloadUrl;
 
         bool success = false;
-        success = AppUtils.OpenApp(WB2_ANDROID_APP_ID);
-        // The download URL read from Environment above is always replaced here by the Amazon or
-        // Google link.
-        downloadUrl = Syreza.Environment.Instance.AndroidInstalledFrom == Syreza.AndroidStore.Amazon ? WB2_ANDROID_AMAZON_URL : WB2_ANDROID_GOOGLE_URL;
+        bool iOS = AppUtils.Platform == RuntimePlatform.IPhonePlayer;
+        success = AppUtils.OpenApp(iOS ? WB2_IOS_APP_ID : WB2_ANDROID_APP_ID);
+        // The download URL read from Environment above is always replaced here by the iOS, Amazon
+        // or Google link.
+        downloadUrl = iOS ? WB2_IOS_URL : Syreza.Environment.Instance.AndroidInstalledFrom == Syreza.AndroidStore.Amazon ? WB2_ANDROID_AMAZON_URL : WB2_ANDROID_GOOGLE_URL;
 
         if (!success)
         {
