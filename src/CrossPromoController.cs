@@ -17,7 +17,7 @@ public class CrossPromoController : MonoBehaviour
          MessageBroker.Default.Receive<DavinciConnector.Settings>().Subscribe(settings =>
          {
              TryShowPopup();
-         });
+         }).AddTo(this);
     }
 
     private void TryShowPopup()

@@ -29,7 +29,7 @@ public class FacebookConnectAlertController : MonoBehaviour
             // Falls back to a default config when the client property is absent.
             FacebookConnectConfig config = Spitfire.Common.GetClientProperty<FacebookConnectConfig>(FACEBOOK_CONNECT_SERVER_KEY, new FacebookConnectConfig());
             TryShowFacebookConnect(config);
-        });
+        }).AddTo(this);
     }
 
     private void TryShowFacebookConnect(FacebookConnectConfig config)

@@ -30,7 +30,7 @@ public class WBTCrossPromoButtonController : MonoBehaviour
          {
              m_config = null;
              TryShowButton();
-         });
+         }).AddTo(this);
 
         // Main button listener
         m_crossPromoButton.onClick.AddListener(OpenWBTCrossPromo);
