@@ -17,8 +17,14 @@ namespace Syreza
 
 		private void Start()
 		{
-			// This anonymous handler can never be unsubscribed.
-			Singleton<Localization>.Instance.LocalizationChanged += (Language _) => SetPieValues();
+			Singleton<Localization>.Instance.LocalizationChanged += OnLocalizationChanged;
+		}
+
+		private void OnDestroy()
+		{
+			if (Singleton<Localization>.Instance != null) {
+				Singleton<Localization>.Instance.LocalizationChanged -= OnLocalizationChanged;
+			}
 		}
 
 		void OnEnable() {
@@ -33,6 +39,10 @@ namespace Syreza
 		#endregion Public Members
 
 		#region Private Members
+
+		private void OnLocalizationChanged(Language _) {
+			SetPieValues();
+		}
 
 		private void SetPieValues() {
 			SetValue(Singleton<UserProperties>.Instance.playerProgress.GetTotalProgress(), true);
