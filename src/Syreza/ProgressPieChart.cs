@@ -33,7 +33,7 @@ namespace Syreza
 		}
 
 		void OnDisable() {
-			StopCoroutine("AnimateToValue");
+			StopAllCoroutines();
 		}
 
 		#endregion Public Members
