@@ -71,7 +71,7 @@ public class FlagItem : MonoBehaviour
 		float duration = 0.4f;
 		// Moves the flag under the target's parent so the move is not clipped or laid out by its
 		// own container.
-		transform.SetParent(flagTransform.parent, false);
+		transform.SetParent(flagTransform.parent, true);
 
 		AnimationCurve animationCurveX = AnimationCurve.EaseInOut(0f, transform.position.x, duration, flagTransform.position.x);
 		AnimationCurve animationCurveY = AnimationCurve.EaseInOut(0f, transform.position.y, duration, flagTransform.position.y);

@@ -138,6 +138,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AFlagFliesFromWhereItStandsToTheTargetFlag()
+        {
+            RulesScene();
+            Transform list = new GameObject("List").transform;
+            list.position = new Vector3(0f, 300f, 0f);
+            FlagItem flag = new GameObject("Flag").AddComponent<FlagItem>();
+            flag.transform.SetParent(list, false);
+            Transform target = new GameObject("Target").transform;
+            target.SetParent(new GameObject("Header").transform, false);
+            Engine.Step();
+
+            flag.AnimateOut(target);
+            Engine.Step();
+            Assert.True(flag.transform.position.y > 250f);
+        }
+
+        [Fact]
         public void ASwipeTurnsOnePageAndATapGoesForwardWithinThePages()
         {
             RulesScene();
