@@ -35,7 +35,7 @@ public class LocalizedString : MonoBehaviour {
 		// its first update is skipped.
 		if (text != null) {
 			localized = localized.Replace("\\n", Environment.NewLine);
-			localized = localized.Replace(">", String.Empty); // I thinks lang team left > and < characters in the strings. We need to get rit of them.
+			localized = localized.Replace(">", String.Empty).Replace("<", String.Empty); // I thinks lang team left > and < characters in the strings. We need to get rit of them.
 			
 			// Greek text is kept in its own case even when caps is set.
 			if (caps && !Singleton<Localization>.Instance.language.isLanguage("el")) {
