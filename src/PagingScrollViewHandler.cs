@@ -44,6 +44,7 @@ public class PagingScrollViewHandler : MonoBehaviour {
 	public void SlideToPage(int page) {
 		if (page >= 0 && page < views.Length) {
 			scrollRect.StopMovement();
+			StopAllCoroutines();
 
 			SetPage(page);
 			// Page n sits at x = -n times the parent width.
