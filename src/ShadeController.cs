@@ -64,7 +64,11 @@ public class ShadeController : MonoBehaviour
 		if (wbViewController != null && wbViewController.UseModalShade)
 		{
 			isModalShowing = false;
-			FadeOut();
+			// The shade stays while an alert is still shown above the closing modal.
+			if (!isAlertShowing)
+			{
+				FadeOut();
+			}
 		}
 	}
 
