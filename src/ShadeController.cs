@@ -39,12 +39,25 @@ public class ShadeController : MonoBehaviour
 
 	private void OnEnable()
 	{
-		// Subscribes on every enable and never unsubscribes here, so each re-enable adds another
-		// handler.
+		// Subscribes on every enable; OnDisable unsubscribes.
 		Fenlera.Singleton<Fenlera.NavigationManager>.Instance.OnModalWillShow += OnModalWillShow;
 		Fenlera.Singleton<Fenlera.NavigationManager>.Instance.OnModalWillHide += OnModalWillHide;
 		Fenlera.Singleton<Fenlera.AlertViewManagerNew>.Instance.OnAlertWillShow += OnAlertWillShow;
 		Fenlera.Singleton<Fenlera.AlertViewManagerNew>.Instance.OnAlertWillHide += OnAlertWillHide;
+	}
+
+	private void OnDisable()
+	{
+		if (Fenlera.Singleton<Fenlera.NavigationManager>.Instance != null)
+		{
+			Fenlera.Singleton<Fenlera.NavigationManager>.Instance.OnModalWillShow -= OnModalWillShow;
+			Fenlera.Singleton<Fenlera.NavigationManager>.Instance.OnModalWillHide -= OnModalWillHide;
+		}
+		if (Fenlera.Singleton<Fenlera.AlertViewManagerNew>.Instance != null)
+		{
+			Fenlera.Singleton<Fenlera.AlertViewManagerNew>.Instance.OnAlertWillShow -= OnAlertWillShow;
+			Fenlera.Singleton<Fenlera.AlertViewManagerNew>.Instance.OnAlertWillHide -= OnAlertWillHide;
+		}
 	}
 
 	private void OnModalWillShow(Fenlera.ViewController viewController)
