@@ -63,7 +63,7 @@ namespace Syreza
 				// Eases from 0 to 1 over transitionTimeTarget seconds; a zero duration jumps
 				// straight to the target colors.
 				AnimationCurve curve = AnimationCurve.EaseInOut(0.0f, 0.0f, transitionTimeTarget, 1.0f);
-				float t = curve.Evaluate(transitionTime);
+				float t = transitionTimeTarget > 0.0f ? curve.Evaluate(transitionTime) : 1.0f;
 
 				gradientTopColor = Color32.Lerp(startTopColor, targetTopColor, t);
 				gradientBottomColor = Color32.Lerp(startBottomColor, targetBottomColor, t);
