@@ -15,8 +15,8 @@ public class Localization : Singleton<Localization>, ILoadableSystem {
 	private bool m_loaded = false;
 
 	/// <summary>
-	/// Entries are never removed. A destroyed LocalizedString compares equal to null in Unity, so
-	/// UpdateUI skips it.
+	/// A LocalizedString removes its entry when destroyed. One that compares equal to null is
+	/// skipped by UpdateUI.
 	/// </summary>
 	private ArrayList localizedStrings = new ArrayList();
 	public Language language = Language.ENGLISH;
@@ -34,6 +34,10 @@ public class Localization : Singleton<Localization>, ILoadableSystem {
 
 	public void registerForUpdates(LocalizedString localizedString) {
 		localizedStrings.Add(localizedString);
+	}
+
+	public void unregisterForUpdates(LocalizedString localizedString) {
+		localizedStrings.Remove(localizedString);
 	}
 
 	public bool ContainsKey(string key) {

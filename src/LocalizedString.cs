@@ -24,6 +24,12 @@ public class LocalizedString : MonoBehaviour {
 	void OnEnable() {
 		UpdateText();
 	}
+
+	void OnDestroy() {
+		if (Singleton<Localization>.Instance != null) {
+			Singleton<Localization>.Instance.unregisterForUpdates(this);
+		}
+	}
 	
 	public void UpdateText() {
 		string value = Singleton<Localization>.Instance.GetString(key);
