@@ -56,6 +56,14 @@ namespace Syreza
 			}
 		}
 
+		void OnDestroy()
+		{
+			Destroy(blurMaterialHorizontalInstance);
+			Destroy(blurMaterialVerticalInstance);
+			Destroy(renderTexture1);
+			Destroy(renderTexture2);
+		}
+
 		public void CaptureAndBlurBackground()
 		{
 			// The quad samples renderTexture1, which ends up holding the blurred capture.
