@@ -64,6 +64,11 @@ namespace Syreza
 			}
 		}
 
+		void OnDestroy()
+		{
+			Destroy(materialInstance);
+		}
+
 		// Update is called once per frame
 		void Update()
 		{
