@@ -47,6 +47,9 @@ public class SettingsLanguageController : MonoBehaviour
 			// current language just closes.
 			Singleton<Localization>.Instance.SetLanguage(flagValue, true);
 			candidateFlag = flag;
+			// The view takes no more taps until it shows again, so a second flag cannot start
+			// another selection while this one animates.
+			canvasGroup.blocksRaycasts = false;
 			
 			tempFlag = new GameObject("TempFlag");
 			tempFlag.AddComponent<Image>();
