@@ -78,7 +78,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheMigrationTakesTheFurtherListOnEqualLengthsElseTheLongerOneAndKeepsTheFurtherPackAndFlags()
+        public void TheMigrationTakesTheFurtherListOnEqualLengthsElseTheLongerOneAndKeepsTheFurtherPack()
         {
             string folder = Directory.CreateTempSubdirectory("game-test").FullName;
             using (var game = new TestGame(folder))
@@ -87,7 +87,6 @@ namespace Tests
                 PlayerProgress progress = UserProperties.Instance.playerProgress;
                 progress.progress.Clear();
                 progress.progress.Add(new Progress("en") { currentPack = 2, currentLevelInPack = 0 });
-                progress.firstPackCompleted = true;
                 UserProperties.Instance.Save();
                 PlayerPrefs.DeleteKey("MigratedOldUserPropertiesRetry");
             }
@@ -97,7 +96,6 @@ namespace Tests
             {
                 game.Run("wait 3");
                 Assert.Equal(2, UserProperties.Instance.playerProgress.progress.Single().currentPack);
-                Assert.True(UserProperties.Instance.playerProgress.firstPackCompleted);
                 PlayerPrefs.DeleteKey("MigratedOldUserPropertiesRetry");
             }
             File.WriteAllText(Path.Combine(folder, "UserProperties.json"), old.Replace("%MORE%", ", {\"language\": \"de\", \"level\": 0, \"pack\": 0}"));

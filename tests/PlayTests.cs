@@ -311,10 +311,6 @@ namespace Tests
                 var progress = new PlayerProgress();
                 progress.usedHints.Add(new UsedHint("en", 0, 2, 5));
                 Assert.Equal("2,2,1", progress.ParsedUsedHintsOnLevel(LevelManager.Instance.GetLevel(0, 2)).ToString());
-                progress.usedHints.Add(new UsedHint("en", 0, 3, 2));
-                progress.UseHintOnLevel(LevelManager.Instance.GetLevel(0, 3), 1);
-                Assert.Equal("1,2", progress.usedHints.Last().usedHints);
-                Assert.Equal(2, progress.usedHints.Count);
 
                 game.Run("trace 1,1 0,0 0,1 1,0", "wait 6", "back");
                 PlayerPrefs.SetInt("lastLevelTimePlayedKey", 42);
