@@ -43,7 +43,7 @@ public class AnswerController : MonoBehaviour {
 			return this.word.CompareTo(word)==0;
 		}
 
-		public Transform GetLetterTranformAtIndex(int index){
+		public Transform GetLetterTransformAtIndex(int index){
 			if(index < transforms.Count){
 				return transforms[index];
 			}
@@ -282,7 +282,7 @@ public class AnswerController : MonoBehaviour {
 		// within a word spread over another 0.5 s.
 		float hintFadeDelay = (1f + wordIndex) / wordHints.Length;
 		for (int i = 0; i < hintCount; i++) {
-			Transform tile = wordDataList [wordIndex].GetLetterTranformAtIndex (i);
+			Transform tile = wordDataList [wordIndex].GetLetterTransformAtIndex (i);
 			if (tile == null) {
 				UnityEngine.Debug.LogException (new MissingComponentException (string.Format ("Failed to load tile for hint. Word: {0}, WordIndex: {1}, HintCount: {2}", wordDataList[wordIndex].ToString (), wordIndex, hintCount)));
 				return;
@@ -307,7 +307,7 @@ public class AnswerController : MonoBehaviour {
 
 		for (int i = 0; i < wordLength; i++)
 		{
-			Transform tile = wordDataList [wordIndex].GetLetterTranformAtIndex (i);
+			Transform tile = wordDataList [wordIndex].GetLetterTransformAtIndex (i);
 			if (tile == null) {
 				return;
 			}
@@ -352,7 +352,7 @@ public class AnswerController : MonoBehaviour {
 			if(wordIndex >= 0){
 				// The next hidden letter is the one at the current hint count, since hints reveal
 				// from the start of the word.
-				tile = wordDataList[wordIndex].GetLetterTranformAtIndex (hints);
+				tile = wordDataList[wordIndex].GetLetterTransformAtIndex (hints);
 				// increment hint show on word mapping
 				wordHints[wordIndex]++;
 				hintsUsed++;
@@ -375,11 +375,10 @@ public class AnswerController : MonoBehaviour {
 	public bool HasWord (string guessedWord)
 	{
 		// When discovered words are shown, a shown word still counts once when it is guessed.
-		var res = showDiscoveredWords;
 		int cur = 0;
 		foreach (var word in words) {
 			if(word.Equals(guessedWord, StringComparison.OrdinalIgnoreCase)) {
-				if (res) {
+				if (showDiscoveredWords) {
 					if (!wordCounted[cur]) {
 						wordCompleted[cur] = true;
 						wordCounted[cur] = true;
@@ -408,7 +407,7 @@ public class AnswerController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// This will find the transform of a given letter that should be hidden, this will not change until the pool is reset. Implemented for in game hints.
+	/// This will find the transform of a given letter that should be hidden; each call hands out the next tile of that letter. Implemented for in game hints.
 	/// </summary>
 	/// <returns>The answer tile transform.</returns>
 	/// <param name="word">Word.</param>

@@ -70,7 +70,7 @@ public class CampaignCollectAnimation : MonoBehaviour
         m_particleSystem.Play();
         m_pulseAnimation.Play();
 
-        yield return AnimateCollectableHins(finalPosition);
+        yield return AnimateCollectableHints(finalPosition);
         
         if (onComplete != null)
         {
@@ -82,7 +82,7 @@ public class CampaignCollectAnimation : MonoBehaviour
     }
 
     //=========================================================================
-    private IEnumerator AnimateCollectableHins(Vector3 finalPosition)
+    private IEnumerator AnimateCollectableHints(Vector3 finalPosition)
     {
         // Each hint's completion decrements the counter. The wait below ends only when all hints
         // have reported.

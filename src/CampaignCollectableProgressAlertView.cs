@@ -14,11 +14,11 @@ public class CampaignCollectableProgressAlertView : Syreza.MessageChoiceAlertVie
 	[Tooltip("The sprites indicating the collectable progress from lowest to highest.")]
 	private Sprite[] m_progressSprites;
 
-	public override void Init(AlertViewData dta)
+	public override void Init(AlertViewData alertData)
 	{
-		base.Init(dta);
+		base.Init(alertData);
 
-		CampaignCollectableProgressData data = dta as CampaignCollectableProgressData;
+		CampaignCollectableProgressData data = alertData as CampaignCollectableProgressData;
 		if (data != null)
 		{
 			if (!data.CurrentRank.HasValue)

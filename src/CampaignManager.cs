@@ -49,7 +49,7 @@ public class CampaignManager : Singleton<CampaignManager>
         m_mainViewController.OnWillHide += OnViewWillHide;
 
         AddLoadStartListeners();
-        AddLoadCompleteListerners();
+        AddLoadCompleteListeners();
     }
 
     private void AddLoadStartListeners()
@@ -59,7 +59,7 @@ public class CampaignManager : Singleton<CampaignManager>
         ChallengeManager.Instance.OnChallengeDataLoadStarted += OnChallengeLoadStarted;
     }
 
-    private void AddLoadCompleteListerners()
+    private void AddLoadCompleteListeners()
     {
         ChallengeManager.Instance.OnChallengeDataLoadCompleted -= OnChallengeLoadCompleted;
         ChallengeManager.Instance.OnChallengeDataLoadCompleted += OnChallengeLoadCompleted;
@@ -85,7 +85,7 @@ public class CampaignManager : Singleton<CampaignManager>
     {
         // Re-registers the completion handler on every load start, and the remove-then-add inside
         // keeps that to one subscription.
-        AddLoadCompleteListerners();
+        AddLoadCompleteListeners();
         // With no connection the button goes to Disabled rather than Loading, since the load
         // cannot finish.
         if(!ConnectivityHelper.HasInternetConnection)

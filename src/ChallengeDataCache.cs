@@ -36,16 +36,14 @@ public class ChallengeDataCache
         }
     }
 
-    private ChallengeData GetChallengeForLangAndDay(List<ChallengeData> challengeData, int day)
+    private ChallengeData GetChallengeForLangAndDay(List<ChallengeData> challenges, int day)
     {
-        if(challengeData == null)
+        if(challenges == null)
         {
             return null;
         }
 
-        var returnData = challengeData.Find(challenge => challenge.day == day);
-
-        return returnData;
+        return challenges.Find(challenge => challenge.day == day);
     }
 
     public bool HasChallenge(string currentLang, int currentDay)

@@ -238,10 +238,9 @@ public class ChallengeManager : Singleton<ChallengeManager>, ILevelManager, ILoa
 
   public TimeSpan GetTimeUntilNextChallenge() {
     // Time left until local midnight.
-    var today = DateTime.Today.AddDays(1);
-    var remainingTime = today - DateTime.Now;
+    var nextMidnight = DateTime.Today.AddDays(1);
 
-    return remainingTime;
+    return nextMidnight - DateTime.Now;
   }
 
   public void SetLevelAsComplete(int levelId) {

@@ -17,7 +17,7 @@ public class CollectableItem : MonoBehaviour
         var delay = UnityEngine.Random.Range(0.2f, 0.7f);
         var duration = 1f;
 
-        transform.transform.DORotate(new Vector3(0, 0, UnityEngine.Random.Range(30f, -30f)), duration)
+        transform.DORotate(new Vector3(0, 0, UnityEngine.Random.Range(30f, -30f)), duration)
                             .SetDelay(delay)
                             .SetEase(Ease.InBack);
 

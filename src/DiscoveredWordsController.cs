@@ -211,18 +211,18 @@ public class DiscoveredWordsController : MonoBehaviour
         {
             string s = PlayerPrefs.GetString("PlayerDiscoveredWords_WordIndices");
 
-            string[] ss = s.Split(',');
+            string[] entries = s.Split(',');
 
             discoveredWords = new List<int>();
 
-            foreach (string i in ss)
+            foreach (string entry in entries)
             {
-                int j;
+                int index;
                 // Entries that fail to parse, such as the single empty entry from an empty string,
                 // are skipped.
-                if (int.TryParse(i, out j))
+                if (int.TryParse(entry, out index))
                 {
-                    discoveredWords.Add(j);
+                    discoveredWords.Add(index);
                 }
             }
         }
@@ -256,16 +256,16 @@ public class DiscoveredWordsController : MonoBehaviour
         {
             string s = PlayerPrefs.GetString("PlayerDiscoveredWordsChallenge_WordIndices");
 
-            string[] ss = s.Split(',');
+            string[] entries = s.Split(',');
 
             discoveredChallengeWords = new List<int>();
 
-            foreach (string i in ss)
+            foreach (string entry in entries)
             {
-                int j;
-                if (int.TryParse(i, out j))
+                int index;
+                if (int.TryParse(entry, out index))
                 {
-                    discoveredChallengeWords.Add(j);
+                    discoveredChallengeWords.Add(index);
                 }
             }
         }

@@ -55,14 +55,14 @@ public class HintButtonsSwapController : MonoBehaviourBase
 
     public void ShowStandardHintButton()
     {
-        offerHintButton.gameObject.CustomActivate(false);
+        offerHintButton.CustomActivate(false);
 
         standardHintButton.CustomActivate(true);
     }
 
     public void ShowTimedOfferHintButton()
     {
-        offerHintButton.gameObject.CustomActivate(true);
+        offerHintButton.CustomActivate(true);
 
         standardHintButton.CustomActivate(false);
     }

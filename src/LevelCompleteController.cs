@@ -118,7 +118,7 @@ public class LevelCompleteController : MonoBehaviour
 	{
 		if (particleSystemInstance == null)
 		{
-			particleSystemInstance = Instantiate(particleSystem, brain.transform.position + new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+			particleSystemInstance = Instantiate(particleSystem, brain.transform.position + new Vector3(0, 0, 0), Quaternion.identity);
 			particleSystemInstance.transform.SetParent(brain.transform);
 		}
 
@@ -139,9 +139,9 @@ public class LevelCompleteController : MonoBehaviour
 
 	void ShowInterstitialAd()
 	{
-		var component = GetComponent<Animation>();
+		var animation = GetComponent<Animation>();
 		// Pauses the screen animation while the ad is up; InterstitialDismissed resumes it.
-		component["LevelCompleteView"].speed = 0.0f;
+		animation["LevelCompleteView"].speed = 0.0f;
 
 		Singleton<AdManager>.Instance.TryToShowInterstitial(boardSize);
 	}

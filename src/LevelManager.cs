@@ -116,9 +116,7 @@ public class LevelManager : Fenlera.Singleton<LevelManager>, ILevelManager, Fenl
 
     public int GetSolvedByForLastPackLastLevel()
     {
-        Level level = this.LastPack().GetLastLevel();
-        int solvedCount = level.SolvedCount;
-        return solvedCount;
+        return this.LastPack().GetLastLevel().SolvedCount;
     }
 
     /// <summary>
@@ -141,20 +139,17 @@ public class LevelManager : Fenlera.Singleton<LevelManager>, ILevelManager, Fenl
     public int GetLevelCount(int? packId)
     {
         Pack pack = packId == null ? null : this.GetPack(packId.Value);
-        int packCount = 0;
+        int levelCount = 0;
         if (pack != null)
         {
-            packCount = pack.GetLevelCount();
+            levelCount = pack.GetLevelCount();
         }
-        return packCount;
+        return levelCount;
     }
 
     public Pack CurrentPack()
     {
-        int progressPack = userProperties.playerProgress.GetCurrentPack();
-        Pack pack = GetPack(progressPack);
-
-        return pack;
+        return GetPack(userProperties.playerProgress.GetCurrentPack());
     }
 
     public int GetTotalLevelCount()
@@ -229,7 +224,7 @@ public class LevelManager : Fenlera.Singleton<LevelManager>, ILevelManager, Fenl
 
             userProperties.playerProgress.SetCurrentPack(Mathf.Max(packId.Value, progressPack));
             // A newly unlocked pack always starts from its first level.
-            userProperties.playerProgress.SetCurrentLeveInPack(0);
+            userProperties.playerProgress.SetCurrentLevelInPack(0);
 
             // Reaching any pack past the first means the first pack is done.
             if (userProperties.playerProgress.GetCurrentPack() > 0) 
@@ -267,7 +262,7 @@ public class LevelManager : Fenlera.Singleton<LevelManager>, ILevelManager, Fenl
 
         if (isCurrentLevelInProgressPack && levelId > progressLevel)
         {
-            userProperties.playerProgress.SetCurrentLeveInPack(levelId);
+            userProperties.playerProgress.SetCurrentLevelInPack(levelId);
             userProperties.Save();
         }
             

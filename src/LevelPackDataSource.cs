@@ -74,8 +74,8 @@ public class LevelPackDataSource : MonoBehaviour, ITableViewDataSource, ITableVi
 
 	public TableViewCell GetCellForRowInTableView(TableView tableView, int row) {
 		// Cells come from the "TableCells" pool, and Recycle returns them to it.
-		var sp = PoolManager.Pools["TableCells"].Spawn(packCellPrefab.transform);
-		var packCell = sp.GetComponent<LevelPackCell>();
+		var cellTransform = PoolManager.Pools["TableCells"].Spawn(packCellPrefab.transform);
+		var packCell = cellTransform.GetComponent<LevelPackCell>();
 		packCell.Init(m_levelManager.GetPack(row), OnClick);
 		var themedGroup = packCell.GetComponent<ThemedGroup>();
 		themedGroup.ApplyTheme(GetActiveThemeModel());
@@ -114,8 +114,8 @@ public class LevelPackDataSource : MonoBehaviour, ITableViewDataSource, ITableVi
 	/// </summary>
 	public static void Open(ILevelManager levelManager) {
 		Singleton<NavigationManager>.Instance.Push(viewController);
-		var start = viewController.GetComponent<LevelPackDataSource>();
-		start.m_levelManager = levelManager;
-		start.Init();
+		var levelPackDataSource = viewController.GetComponent<LevelPackDataSource>();
+		levelPackDataSource.m_levelManager = levelManager;
+		levelPackDataSource.Init();
 	}
 }

@@ -61,10 +61,10 @@ public class LevelPreview : MonoBehaviour
                 for (int x = 0; x < level.Width; ++x)
                 {
                     // The board string is row-major, one character per cell.
-                    string i = level.BoardString.Substring(y * level.Width + x, 1);
+                    string tile = level.BoardString.Substring(y * level.Width + x, 1);
                     // Question marks mark empty cells and are skipped unless asked for, as for a
                     // hidden placeholder.
-                    if (!allowQuestionMark && i == QUESTION_MARK)
+                    if (!allowQuestionMark && tile == QUESTION_MARK)
                     {
                         continue;
                     }
@@ -74,7 +74,7 @@ public class LevelPreview : MonoBehaviour
                     Vector3 v1 = v0 + new Vector3(cellWidth, 0, 0.1f);
                     Vector3 v2 = v0 + new Vector3(0, -cellWidth, 0.1f);
                     Vector3 v3 = v0 + new Vector3(cellWidth, -cellWidth, 0.1f);
-                    Vector2[] uvs = boardPreview.GetUVsOfTile(i);
+                    Vector2[] uvs = boardPreview.GetUVsOfTile(tile);
 
                     UIVertex vert = UIVertex.simpleVert;
                     vert.position = v0;

@@ -40,8 +40,7 @@ public class LevelTimer : MonoBehaviour
             // Carries on from the saved time instead of starting from zero.
             if (PlayerPrefs.HasKey(lastLevelTimePlayedKey))
             {
-                int lastLevelTime = PlayerPrefs.GetInt(lastLevelTimePlayedKey);
-                duration = lastLevelTime;
+                duration = PlayerPrefs.GetInt(lastLevelTimePlayedKey);
 				Debug.Log(">>>>>>>> WITH SAVED DURATION " + duration);
             }
 

@@ -76,8 +76,7 @@ public class Pack : ScriptableObject
 
 	public Level GetLastLevel()
 	{
-		int size = m_levels.Count;
-		return m_levels[size-1];
+		return m_levels[m_levels.Count - 1];
 	}
 
 	/// <summary>

@@ -272,14 +272,14 @@ public class PackCompletedController : MonoBehaviour {
     /// </summary>
     private IEnumerator FadeCanvasGroup(CanvasGroup cg, float duration, float targetAlpha)
     {
-        var animationCurvle = AnimationCurve.EaseInOut(0, cg.alpha, duration, targetAlpha);
+        var animationCurve = AnimationCurve.EaseInOut(0, cg.alpha, duration, targetAlpha);
 
         var time = 0.0f;
 
         while (time < duration)
         {
             time += Time.deltaTime;
-            cg.alpha = animationCurvle.Evaluate(time);
+            cg.alpha = animationCurve.Evaluate(time);
             yield return null;
         }
 

@@ -155,7 +155,7 @@ public class TileController : MonoBehaviour
 		// Each row dropped moves the tile down by one tile size; for example a size of 100 and an
 		// amount of 2 lower it by 200 units.
 		float animateToY = transform.localPosition.y - (size * amount);
-		AnimationCurve animationCurvle = AnimationCurve.EaseInOut(0, transform.localPosition.y, duration, animateToY);
+		AnimationCurve animationCurve = AnimationCurve.EaseInOut(0, transform.localPosition.y, duration, animateToY);
 
 		float time = 0;
 		// The last frame can overshoot the duration, and the curve then clamps at the end value,
@@ -163,7 +163,7 @@ public class TileController : MonoBehaviour
 		while (time < duration)
 		{
 			time += Time.deltaTime;
-			float pos = animationCurvle.Evaluate(time);
+			float pos = animationCurve.Evaluate(time);
 			transform.localPosition = new Vector3(transform.localPosition.x, pos, 0);
 
 			yield return null;
@@ -258,21 +258,21 @@ public class TileController : MonoBehaviour
 		// tween.
 		StopCoroutine("AnimateSelectEffect");
 
-		Sequence sequence1 = DOTween.Sequence();
-		sequence1.AppendInterval(delay);
+		Sequence scaleSequence = DOTween.Sequence();
+		scaleSequence.AppendInterval(delay);
 		// Scale and move use separate sequences that share the same delay, so both start together
 		// and run in parallel.
-		sequence1.Append(transform.DOScale(answerTileTransform.localScale.x * 0.5f, animateToAnswerDuration));
-		sequence1.Play();
+		scaleSequence.Append(transform.DOScale(answerTileTransform.localScale.x * 0.5f, animateToAnswerDuration));
+		scaleSequence.Play();
 
-		Sequence sequence2 = DOTween.Sequence();
-		sequence2.AppendInterval(delay);
-		sequence2.Append(transform.DOMove(answerTileTransform.position, animateToAnswerDuration).SetEase(Ease.OutSine));
+		Sequence moveSequence = DOTween.Sequence();
+		moveSequence.AppendInterval(delay);
+		moveSequence.Append(transform.DOMove(answerTileTransform.position, animateToAnswerDuration).SetEase(Ease.OutSine));
 		// The colors go back to default only after the tile arrives on the answer tile.
-		sequence2.AppendCallback(() => {
+		moveSequence.AppendCallback(() => {
 			DefaultAppearance();
 		});
-		sequence2.Play();
+		moveSequence.Play();
     }
 
 	void AnimateToDefault(float duration = 0)

@@ -449,16 +449,12 @@ public class WBGameController : MonoBehaviourBase
 
 	protected bool IsBoardBroken()
 	{
-		bool levelCompleted = HasCompletedLevel();
-
-		if (levelCompleted)
+		if (HasCompletedLevel())
 		{
 			return false;
 		}
 
-		bool possibleSolution = boardController.HasPossibleSolution(m_currentLevelData.Words.ToStringArray());
-
-		return !possibleSolution;
+		return !boardController.HasPossibleSolution(m_currentLevelData.Words.ToStringArray());
 	}
 
 	protected int CalculateNewBrainSize()
@@ -475,8 +471,7 @@ public class WBGameController : MonoBehaviourBase
 	{
 		// The reward grows with the pack number and the square root of the board length. For
 		// example, pack 0 with a 9-letter board gives 1 × 3 = 3. Floor(1) is always 1.
-		int brainSizeToAdd = (int) ((CurrentPackId + 1)*Mathf.Sqrt(m_currentLevelData.BoardString.Length)*Mathf.Floor(1));
-        return brainSizeToAdd;
+		return (int) ((CurrentPackId + 1)*Mathf.Sqrt(m_currentLevelData.BoardString.Length)*Mathf.Floor(1));
 	}
 
     protected IEnumerator ReInitBoardInBackGroundWithDelay(float time)
@@ -567,11 +562,11 @@ public class WBGameController : MonoBehaviourBase
 		else if (progress.hints == 0) 
 		{
 			// Level id is packId * 100 + levelId
-			int levelId = (CurrentPackId*100) + CurrentLevelId;
+			int globalLevelId = (CurrentPackId*100) + CurrentLevelId;
 
-			Debug.Log ("GLOBAL LEVEL " + levelId);
+			Debug.Log ("GLOBAL LEVEL " + globalLevelId);
 
-			// Session IDD is date time stamp
+			// Session ID is date time stamp
 			string sessionId = System.DateTime.Now.ToString();
 
 			StoreController.StoreSessionId = sessionId;
@@ -580,7 +575,7 @@ public class WBGameController : MonoBehaviourBase
 
 			StoreController.OpenFrom("store_level");
 
-			Spitfire.DavinciEvents.LogEvent (DavinciEventType.GuiInteraction, "store_level", levelId.ToString(), sessionId);
+			Spitfire.DavinciEvents.LogEvent (DavinciEventType.GuiInteraction, "store_level", globalLevelId.ToString(), sessionId);
 		}
 	}
 
@@ -656,7 +651,7 @@ public class WBGameController : MonoBehaviourBase
 				}
             }
 
-			Spitfire.WordBrainMethods.LevelCompleted (CurrentPackId, CurrentLevelId, Singleton<UserProperties>.Instance.playerProgress.hints, Singleton<Localization>.Instance.language.value, m_usedHintsForSession, Mathf.RoundToInt((float)boardController.levelTimer.duration), brainSize);
+			Spitfire.WordBrainMethods.LevelCompleted (CurrentPackId, CurrentLevelId, Singleton<UserProperties>.Instance.playerProgress.hints, Singleton<Localization>.Instance.language.value, m_usedHintsForSession, Mathf.RoundToInt(boardController.levelTimer.duration), brainSize);
 			boardController.levelTimer.Reset();
 
 			StartCoroutine (StartBrainSwipeWithDelay (1.6f));

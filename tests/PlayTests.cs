@@ -390,7 +390,7 @@ namespace Tests
             {
                 PlayBoardTests.Open(game, 1);
                 UserProperties.Instance.playerProgress.SetCurrentPack(1);
-                UserProperties.Instance.playerProgress.SetCurrentLeveInPack(1);
+                UserProperties.Instance.playerProgress.SetCurrentLevelInPack(1);
                 WBGameController controller = Object.FindObjectOfType<WBGameController>();
                 var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
                 System.Func<int, int, string> firsts = (pack, level) =>

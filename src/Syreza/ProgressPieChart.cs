@@ -64,11 +64,11 @@ namespace Syreza
 		private IEnumerator AnimateToValue(float targetValue) {
 			// The animation goes from the last value that finished, not from any value shown
 			// mid-animation. An interrupted animation therefore restarts from the older value.
-			AnimationCurve animationCurvle = AnimationCurve.EaseInOut(0.0f, currentValue, animationDuration, targetValue);
+			AnimationCurve animationCurve = AnimationCurve.EaseInOut(0.0f, currentValue, animationDuration, targetValue);
 			float time = 0;
 			while (time < animationDuration) {
 				time += Time.deltaTime;
-				float value = animationCurvle.Evaluate(time);
+				float value = animationCurve.Evaluate(time);
 				UpdateChartWithCurrentValue(value);
 				yield return null;
 			}

@@ -96,7 +96,7 @@ public class PlayerProgress
 
     public override string ToString()
     {
-        string str = "hints: " + hints.ToString() +
+        return "hints: " + hints.ToString() +
             " stamps: " + stamps.ToString() +
             " brainSize: " + brainSize.ToString() + 
             " hintShareRemaining: " + hintShareRemaining.ToString() +
@@ -104,7 +104,6 @@ public class PlayerProgress
             " resetHelpShown: " + resetHelpShown.ToString() +
             " firstPackCompleted: " + firstPackCompleted.ToString() +
             " notifiedNewWeeklyChallenge: " + notifiedNewWeeklyChallenge.ToString();
-        return str;
     }
 
     /// <summary>
@@ -130,7 +129,7 @@ public class PlayerProgress
         return p.currentLevelInPack;
     }
 
-    public void SetCurrentLeveInPack(int value)
+    public void SetCurrentLevelInPack(int value)
     {
         Debug.Log("Setting currentLevel - " + value);
         Progress p = GetProgressForCurrentLanguage();
@@ -402,7 +401,7 @@ public class UserProperties : Singleton<UserProperties>, ILoadableSystem
     }
 
     /// <summary>
-    /// Reward values come from client properties, with the constants below used when a property is
+    /// Reward values come from client properties, with the constants above used when a property is
     /// absent.
     /// </summary>
     public int PackHintReward
@@ -636,7 +635,7 @@ public class UserProperties : Singleton<UserProperties>, ILoadableSystem
         }
         // These setters act on the entry for the current language only, in the list just chosen;
         // they run after the counts above, as reading the current pack adds a missing entry.
-        playerProgress.SetCurrentLeveInPack(Mathf.Max(oldProgress.GetCurrentLevelInPack(), newProgress.GetCurrentLevelInPack()));
+        playerProgress.SetCurrentLevelInPack(Mathf.Max(oldProgress.GetCurrentLevelInPack(), newProgress.GetCurrentLevelInPack()));
         playerProgress.SetCurrentPack(Mathf.Max(oldProgress.GetCurrentPack(), newProgress.GetCurrentPack()));
 
         int oldUsedHintsCount = 0;
