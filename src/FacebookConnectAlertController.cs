@@ -35,7 +35,7 @@ public class FacebookConnectAlertController : MonoBehaviour
     private void TryShowFacebookConnect(FacebookConnectConfig config)
     {
         // Any stored LevelSetTest value other than "levels_en" suppresses the popup.
-        bool disableFacebookPopupForDevTeam = PlayerPrefs.HasKey("LevelSetTest") && PlayerPrefs.GetString("LevelSetTest") != "levels_en";
+        bool disableFacebookPopupForDevTeam = PlayerPrefs.HasKey(LevelManager.LEVEL_SET_TEST_KEY) && PlayerPrefs.GetString(LevelManager.LEVEL_SET_TEST_KEY) != LevelManager.REGULAR_LEVEL_SET;
 
         // Shown at most once per install: the flag is set as soon as the alert is shown, not when
         // it is answered.

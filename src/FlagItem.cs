@@ -37,9 +37,9 @@ public class FlagItem : MonoBehaviour
 		StartCoroutine(AnimateInWithDelay(delay));
 	}
 
-	public void AnimateOut(Transform transform)
+	public void AnimateOut(Transform flagTransform)
 	{
-		StartCoroutine(AnimateToFlagTransform(transform));
+		StartCoroutine(AnimateToFlagTransform(flagTransform));
 	}
 
 	private IEnumerator AnimateInWithDelay(float delay)
@@ -68,7 +68,7 @@ public class FlagItem : MonoBehaviour
 
 	private IEnumerator AnimateToFlagTransform(Transform flagTransform)
 	{
-		float duration = 0.4f;
+		float duration = animateToFlagDuration;
 		// Moves the flag under the target's parent so the move is not clipped or laid out by its
 		// own container.
 		transform.SetParent(flagTransform.parent, true);

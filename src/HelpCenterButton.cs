@@ -29,10 +29,10 @@ public class HelpCenterButton : MonoBehaviour
 			return;
 
 		// Remembers each object's own active state so close restores exactly what was visible.
-		int index = _gameObjectsToBeDisabled.Length;
-		_enabledIndexes = new bool[index];
+		int count = _gameObjectsToBeDisabled.Length;
+		_enabledIndexes = new bool[count];
 
-		for (int i = 0; i < index; i++)
+		for (int i = 0; i < count; i++)
 		{
 			if (_gameObjectsToBeDisabled[i] != null)
 			{

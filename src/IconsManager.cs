@@ -22,9 +22,7 @@ public class IconsManager : Singleton<IconsManager> {
 		string[] splittedStrings = themeFullName.Split(new string[]{" + "}, System.StringSplitOptions.None);
 		Sprite[] sprites = new Sprite[splittedStrings.Length];
 		for (int i = 0; i < splittedStrings.Length; i++) {
-			string iconName = splittedStrings[i];
-			Sprite iconSprite = GetIconForCategory(iconName);
-			sprites[i] = iconSprite;
+			sprites[i] = GetIconForCategory(splittedStrings[i]);
 		}
 		return sprites;
 	}

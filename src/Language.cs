@@ -28,7 +28,7 @@ public sealed class Language {
 
 	public static readonly Language GERMAN = new Language("de");
 	public static readonly Language SPANISH = new Language("es");
-	public static readonly Language FINISH = new Language("fi");
+	public static readonly Language FINNISH = new Language("fi");
 	public static readonly Language FRENCH = new Language("fr");
 	public static readonly Language ITALIAN = new Language("it");
 	public static readonly Language DUTCH = new Language("nl");
@@ -39,7 +39,7 @@ public sealed class Language {
 	public static readonly Language DANISH = new Language("da");
 	public static readonly Language GREEK = new Language("el");
 	public static readonly Language ENGLISH = new Language("en");
-	public static readonly Language NORWEIGAN = new Language("nb");
+	public static readonly Language NORWEGIAN = new Language("nb");
 	public static readonly Language PORTUGUESE = new Language("pt");
 
 	/// <summary>

@@ -23,8 +23,7 @@ public class LanguageController : MonoBehaviour
         const string imagePath = "Sprites/flags/";
         // Flag sprites live at Resources/Sprites/flags/ and are named by the language code; a
         // missing file leaves the image empty.
-        Sprite flagImage = Resources.Load<Sprite>(imagePath + code);
-        flag.sprite = flagImage;
+        flag.sprite = Resources.Load<Sprite>(imagePath + code);
     }
 
     public void FlagAnimationDone(string locale)

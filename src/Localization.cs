@@ -126,7 +126,7 @@ public class Localization : Singleton<Localization>, ILoadableSystem {
 			case SystemLanguage.Spanish:
 				return Language.SPANISH;
 			case SystemLanguage.Finnish:
-				return Language.FINISH;
+				return Language.FINNISH;
 			case SystemLanguage.French:
 				return Language.FRENCH;
 			case SystemLanguage.Italian:
@@ -144,7 +144,7 @@ public class Localization : Singleton<Localization>, ILoadableSystem {
 			case SystemLanguage.English:
 				return Language.ENGLISH;
 			case SystemLanguage.Norwegian:
-				return Language.NORWEIGAN;
+				return Language.NORWEGIAN;
 			case SystemLanguage.Portuguese:
 				return Language.PORTUGUESE;
 			case SystemLanguage.Russian:
@@ -165,8 +165,8 @@ public class Localization : Singleton<Localization>, ILoadableSystem {
 			this.language = Language.GERMAN;
 		} else if (Language.SPANISH.isLanguage(lang)) {
 			this.language = Language.SPANISH;
-		} else if (Language.FINISH.isLanguage(lang)) {
-			this.language = Language.FINISH;
+		} else if (Language.FINNISH.isLanguage(lang)) {
+			this.language = Language.FINNISH;
 		} else if (Language.FRENCH.isLanguage(lang)) {
 			this.language = Language.FRENCH;
 		} else if (Language.ITALIAN.isLanguage(lang)) {
@@ -183,8 +183,8 @@ public class Localization : Singleton<Localization>, ILoadableSystem {
 			this.language = Language.DANISH;
 		} else if (Language.ENGLISH.isLanguage(lang)) {
 			this.language = Language.ENGLISH;
-		} else if (Language.NORWEIGAN.isLanguage(lang)) {
-			this.language = Language.NORWEIGAN;
+		} else if (Language.NORWEGIAN.isLanguage(lang)) {
+			this.language = Language.NORWEGIAN;
 		} else if (Language.PORTUGUESE.isLanguage(lang)) {
 			this.language = Language.PORTUGUESE;
 		} else if (Language.GREEK.isLanguage(lang)) {

@@ -32,8 +32,7 @@ public class LocalizedString : MonoBehaviour {
 	}
 	
 	public void UpdateText() {
-		string value = Singleton<Localization>.Instance.GetString(key);
-		SetText(value);
+		SetText(Singleton<Localization>.Instance.GetString(key));
 	}
 	
 	public void SetText(string localized) {
@@ -44,7 +43,7 @@ public class LocalizedString : MonoBehaviour {
 			localized = localized.Replace(">", String.Empty).Replace("<", String.Empty); // I thinks lang team left > and < characters in the strings. We need to get rit of them.
 			
 			// Greek text is kept in its own case even when caps is set.
-			if (caps && !Singleton<Localization>.Instance.language.isLanguage("el")) {
+			if (caps && !Singleton<Localization>.Instance.language.isLanguage(Language.GREEK.value)) {
 				localized = localized.ToUpper();
 			}
 			

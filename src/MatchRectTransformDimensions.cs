@@ -11,6 +11,6 @@ public class MatchRectTransformDimensions : MonoBehaviour
 	{
 		rectTransform = transform as RectTransform;
 		// The size is copied once, in Start, and later changes to the source are not followed.
-		rectTransform.sizeDelta = new Vector2(sourceRectTransform.sizeDelta.x, sourceRectTransform.sizeDelta.y);
+		rectTransform.sizeDelta = sourceRectTransform.sizeDelta;
 	}
 }

@@ -37,8 +37,8 @@ public class PagingScrollViewHandler : MonoBehaviour {
 	void ProcessGesture(float distance) {
 		// A rightward swipe goes back a page. A leftward swipe or a move under 10 px goes forward.
 		// SlideToPage ignores out-of-range pages.
-		var nextPage = Math.Abs(distance) < MinGestureDistance ? 1 : distance > 0 ? -1 : 1;
-		SlideToPage(currentPage + nextPage);
+		var pageStep = Math.Abs(distance) < MinGestureDistance ? 1 : distance > 0 ? -1 : 1;
+		SlideToPage(currentPage + pageStep);
 	}
 
 	public void SlideToPage(int page) {

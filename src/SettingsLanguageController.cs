@@ -70,7 +70,7 @@ public class SettingsLanguageController : MonoBehaviour
 			);
 
 			// Reparented with world position kept, so it stays visible after this view closes.
-			tempFlag.transform.SetParent(transform.parent.gameObject.transform, true);
+			tempFlag.transform.SetParent(transform.parent, true);
 		}
 		else
 		{
@@ -98,12 +98,12 @@ public class SettingsLanguageController : MonoBehaviour
 	private void FlagAnimation(LanguageFlag flag)
 	{
 		// default distance 0.65 takes default duration
-		float defaultDuration = 0.65f;
+		float defaultDistance = 0.65f;
 		// Distance between the normalized positions of both flags, so it does not depend on screen
 		// size.
 		float distance = Vector2.Distance(tempFlag.transform.position.normalized, flag.transform.position.normalized);
 		// For example, a distance of 0.65 gives 0.65/0.65*1.4+0.55 = 1.95 seconds.
-		float duration = distance / defaultDuration * 1.4f + 0.55f;
+		float duration = distance / defaultDistance * 1.4f + 0.55f;
 
 		tempFlag.transform.DOScale(new Vector2(1.0f, 1.0f), duration * 0.8f);
 		tempFlag.transform.DOMove(flagDestinationTransform.position, duration).SetEase(Ease.InOutExpo).OnComplete(()=>

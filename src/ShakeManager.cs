@@ -46,9 +46,9 @@ public class ShakeManager : MonoBehaviour
 			}
 			else
 			{
-				// The int overload of Range excludes its max, so num is 2, 3 or 4.
-				int num = UnityEngine.Random.Range(2, 5);
-				alertData.bodyText = localization.GetUpperCaseString("you_seem_angry_" + num);
+				// The int overload of Range excludes its max, so messageNumber is 2, 3 or 4.
+				int messageNumber = UnityEngine.Random.Range(2, 5);
+				alertData.bodyText = localization.GetUpperCaseString("you_seem_angry_" + messageNumber);
 				PlayerPrefs.SetInt(StopShaking, 1);
 			}
 

@@ -77,10 +77,10 @@ public class ThemedGroup : MonoBehaviour
             int disabledGameObjectsCount = m_disabledGameObjects.Count;
             for (int i = 0; i < disabledGameObjectsCount; i++)
             {
-                GameObject gameObject = m_disabledGameObjects[i];
-                if(gameObject != null)
+                GameObject disabledGameObject = m_disabledGameObjects[i];
+                if(disabledGameObject != null)
                 {
-                    gameObject.SetActive(active);
+                    disabledGameObject.SetActive(active);
                 }
             }
         }

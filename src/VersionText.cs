@@ -14,11 +14,11 @@ public class VersionText : MonoBehaviour
 
 		// Production builds leave these parts empty, so the extra spaces remain. For example:
 		// "v1.2  Development #42".
-		string append = Fenlera.Singleton<Spitfire>.Instance.UseProduction ? string.Empty : "Staging";
-		string debug = Syreza.Environment.Instance.Type == Syreza.EnvironmentType.Production ? string.Empty : "Development";
+		string stagingLabel = Fenlera.Singleton<Spitfire>.Instance.UseProduction ? string.Empty : "Staging";
+		string developmentLabel = Syreza.Environment.Instance.Type == Syreza.EnvironmentType.Production ? string.Empty : "Development";
 		string id = Spitfire.UserMethods.Player.userId.ToString();
 
-		m_textField.text = string.Format("v{0} {1} {2} #{3}", Application.version.ToString(), append, debug, id);
+		m_textField.text = string.Format("v{0} {1} {2} #{3}", Application.version, stagingLabel, developmentLabel, id);
 	}
 	#endregion
 }

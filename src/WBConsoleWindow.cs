@@ -64,12 +64,12 @@ public class WBConsoleWindow : ConsoleWindow {
     }
 
     
-    var rect = new Rect(0, 100, _buttonWidth, 100);
+    var rect = new Rect(0, ButtonHeight, _buttonWidth, ButtonHeight);
     if (GUI.Button(rect, "+10 HINTS")) {          
       Spitfire.WordBrainMethods.GiveHints(10, "CONSOLE", null);
     }   
 
-    rect = new Rect(_buttonWidth, 100, _buttonWidth, 100);
+    rect = new Rect(_buttonWidth, ButtonHeight, _buttonWidth, ButtonHeight);
     // Switching to Development unlocks all levels, and switching back to Production locks them
     // again.
     if (Syreza.Environment.Instance.Type == EnvironmentType.Production) {
@@ -82,7 +82,7 @@ public class WBConsoleWindow : ConsoleWindow {
       }
     }
 
-    rect = new Rect(0, 2 * 100, _buttonWidth, 100);
+    rect = new Rect(0, 2 * ButtonHeight, _buttonWidth, ButtonHeight);
     // The ad buttons are disabled until the ad is ready; GUI.enabled is reset to true afterwards
     // so later controls stay usable.
     GUI.enabled = LANSAVANAdSupport.AdSupport.IsInitialized && AdManager.Instance.IsInterstitialReady(AdPlacement.SessionMilestone);
@@ -91,21 +91,21 @@ public class WBConsoleWindow : ConsoleWindow {
     }
 
     GUI.enabled = LANSAVANAdSupport.AdSupport.IsInitialized && AdManager.Instance.IsRewardedVideoReady();
-    rect = new Rect(_buttonWidth, 2 * 100, _buttonWidth, 100);
+    rect = new Rect(_buttonWidth, 2 * ButtonHeight, _buttonWidth, ButtonHeight);
     if (GUI.Button(rect, "SHOW VIDEO AD")) {
       AdManager.Instance.TryToShowRewardedVideo();
     }
 
     GUI.enabled = true;
 
-    rect = new Rect(0, 3 * 100, _buttonWidth, 100);
+    rect = new Rect(0, 3 * ButtonHeight, _buttonWidth, ButtonHeight);
     if(GUI.Button(rect, $"({NotificationTriggerTimeSec.ToString()}s) LOCAL NOTIFICATION")) {
       DateTime triggerTime = DateTime.Now.AddSeconds(NotificationTriggerTimeSec);
       _notificationScheduler.ScheduleLocalNotification(triggerTime, "WordBrain", "I came from the console!");
     }
 
     // The labels start half a row lower and each step up 15 pixels, so they stack upwards.
-    rect = new Rect(_buttonWidth + 10, 3 * 100 + 50, _buttonWidth*2 - 10, 100);    
+    rect = new Rect(_buttonWidth + 10, 3 * ButtonHeight + ButtonHeight / 2, _buttonWidth*2 - 10, ButtonHeight);    
     GUI.Label(rect, $"Gross Spend USD: {Singleton<UserProperties>.Instance.GrossSpendUsd}");
     rect.y -= 15;
     GUI.Label(rect, $"Is Payer: {Singleton<UserProperties>.Instance.IsPayer}");

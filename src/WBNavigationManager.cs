@@ -35,10 +35,10 @@ public class WBNavigationManager : NavigationManager {
 			if (pushedViewController.isModal == false) {
 				m_backButton.CustomActivate(wbViewController.ShowBackButton);
 
-				// Right button is only used in Campaign screens.
-				RewardedVideoButton rvb = m_rightButton.GetComponent<RewardedVideoButton>();
-				if (rvb != null) {
-					rvb.SetCurrentViewAndUpdate(wbViewController);
+				// The right button is the rewarded-video button; the pushed screen decides whether it shows.
+				RewardedVideoButton rewardedVideoButton = m_rightButton.GetComponent<RewardedVideoButton>();
+				if (rewardedVideoButton != null) {
+					rewardedVideoButton.SetCurrentViewAndUpdate(wbViewController);
 				}
 			}
 		}

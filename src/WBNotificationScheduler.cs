@@ -34,8 +34,8 @@ public class WBNotificationScheduler : MonoBehaviour {
 			if (campaignManager != null) {
                 // Targets 10:00 tomorrow in local time. It is scheduled only when IsTimeToCollect
                 // is false for that time.
-                var hour = DateTime.Today.AddDays(1).AddHours(10);
-                if (!Singleton<CampaignManager>.Instance.IsTimeToCollect(hour)) {
+                var triggerTime = DateTime.Today.AddDays(1).AddHours(10);
+                if (!Singleton<CampaignManager>.Instance.IsTimeToCollect(triggerTime)) {
                     string title = campaignManager.GetLocalizedString("notification_challenge_title", false);
                     string text = campaignManager.GetLocalizedString("notification_challenge_text", false);
                     // Do-not-disturb bounds are optional client properties. They stay null when
@@ -44,7 +44,7 @@ public class WBNotificationScheduler : MonoBehaviour {
                     var startMinutes    = Spitfire.Common.GetClientProperty<int?>("doNotDisturbStartMinutes", null);
                     var endHours        = Spitfire.Common.GetClientProperty<int?>("doNotDisturbEndHours", null);
                     var endMinutes      = Spitfire.Common.GetClientProperty<int?>("doNotDisturbEndMinutes", null);
-                    _notificationScheduler.ScheduleLocalNotification(hour, title, text, 
+                    _notificationScheduler.ScheduleLocalNotification(triggerTime, title, text, 
                                                                      startHours, startMinutes, endHours, endMinutes);
                 }
 			}

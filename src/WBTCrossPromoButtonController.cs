@@ -116,7 +116,7 @@ public class WBTCrossPromoButtonController : MonoBehaviour
     {
         get
         {
-            return PlayerPrefs.HasKey("LevelSetTest") && PlayerPrefs.GetString("LevelSetTest") != "levels_en";
+            return PlayerPrefs.HasKey(LevelManager.LEVEL_SET_TEST_KEY) && PlayerPrefs.GetString(LevelManager.LEVEL_SET_TEST_KEY) != LevelManager.REGULAR_LEVEL_SET;
         }
     }
 

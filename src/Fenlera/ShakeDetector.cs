@@ -44,11 +44,10 @@ namespace Fenlera
             float accY = acceleration.y;
             float accZ = acceleration.z;
 
-            // This is the plain magnitude, not the square, in g units; a device at rest reads
-            // about 1, so the default 3.2 needs a strong shake.
-            float acceleratorMagnitudeSquared = Mathf.Sqrt(accX * accX + accY * accY + accZ * accZ);
+            // In g units; a device at rest reads about 1, so the default 3.2 needs a strong shake.
+            float accelerationMagnitude = Mathf.Sqrt(accX * accX + accY * accY + accZ * accZ);
 
-            if (acceleratorMagnitudeSquared >= accelerometerShakeThreshold)
+            if (accelerationMagnitude >= accelerometerShakeThreshold)
             {
                 if (OnShake != null)
                 {

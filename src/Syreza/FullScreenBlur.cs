@@ -92,8 +92,8 @@ namespace Syreza
 		IEnumerator AnimateBlur(int stepCount)
 		{
 			// Animate blur in
-			float horizontalPixelSize = 1.0f / renderTexture1.width * 1.0f;
-			float verticalPixelSize = 1.0f / renderTexture1.height * 1.0f;
+			float horizontalPixelSize = 1.0f / renderTexture1.width;
+			float verticalPixelSize = 1.0f / renderTexture1.height;
 
 			for (int i = 0; i < stepCount; i++)
 			{
@@ -129,14 +129,14 @@ namespace Syreza
 		IEnumerator AnimateOutBlur(float duration)
 		{
 			// Alpha eases from 1 to 0 over the duration.
-			AnimationCurve animationCurvle = AnimationCurve.EaseInOut(0.0f, 1.0f, duration, 0.0f);
+			AnimationCurve animationCurve = AnimationCurve.EaseInOut(0.0f, 1.0f, duration, 0.0f);
 
 			float time = 0.0f;
 
 			while (time < duration)
 			{
 				time += Time.deltaTime;
-				canvasGroup.alpha = animationCurvle.Evaluate(time);
+				canvasGroup.alpha = animationCurve.Evaluate(time);
 
 				yield return null;
 			}
@@ -159,34 +159,32 @@ namespace Syreza
 
 			Color32 noFlash = new Color32(255, 255, 255, 255);
 
-			// These names are mirrored: topRight sits at negative x. Vertex order still winds the
-			// quad correctly.
-			Vector3 topRight = new Vector3(-startWidth, startHeight, 0);
-			Vector3 topLeft = new Vector3(startWidth, startHeight, 0);
-			Vector3 bottomRight = new Vector3(-startWidth, -startHeight, 0);
-			Vector3 bottomLeft = new Vector3(startWidth, -startHeight, 0);
+			Vector3 topLeft = new Vector3(-startWidth, startHeight, 0);
+			Vector3 topRight = new Vector3(startWidth, startHeight, 0);
+			Vector3 bottomLeft = new Vector3(-startWidth, -startHeight, 0);
+			Vector3 bottomRight = new Vector3(startWidth, -startHeight, 0);
 
 			UIVertex vertex = UIVertex.simpleVert;
 
-			vertex.position = topRight;
+			vertex.position = topLeft;
 			vertex.uv0 = new Vector2(0.0f, 1.0f);
 			vertex.color = noFlash;
 			uiVertices[vertexCount++] = vertex;
 
 			vertex = UIVertex.simpleVert;
-			vertex.position = topLeft;
+			vertex.position = topRight;
 			vertex.uv0 = new Vector2(1.0f, 1.0f);
 			vertex.color = noFlash;
 			uiVertices[vertexCount++] = vertex;
 
 			vertex = UIVertex.simpleVert;
-			vertex.position = bottomLeft;
+			vertex.position = bottomRight;
 			vertex.uv0 = new Vector2(1.0f, 0.0f);
 			vertex.color = noFlash;
 			uiVertices[vertexCount++] = vertex;
 
 			vertex = UIVertex.simpleVert;
-			vertex.position = bottomRight;
+			vertex.position = bottomLeft;
 			vertex.uv0 = new Vector2(0.0f, 0.0f);
 			vertex.color = noFlash;
 			uiVertices[vertexCount++] = vertex;

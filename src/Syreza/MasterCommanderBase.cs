@@ -42,9 +42,9 @@ namespace Syreza {
             // AppStart is logged on every resume.
             if (pauseStatus == false) {
                 if (Spitfire.UserMethods.IsLoggedIn) {
-                    TimeSpan onePerHour = new TimeSpan(1, 0, 0);
+                    TimeSpan oneHour = new TimeSpan(1, 0, 0);
                     
-                    if (DateTime.Now > lastRequestsOnAppResumed + onePerHour) {
+                    if (DateTime.Now > lastRequestsOnAppResumed + oneHour) {
                         // These two request methods should only be called when there is a logged in user! :)
                         Spitfire.Common.ReadClientSettings();
                         Spitfire.Commerce.RequestProducts(null);

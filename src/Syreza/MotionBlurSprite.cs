@@ -123,41 +123,41 @@ namespace Syreza
 			RectTransform t = GetComponent<RectTransform>();
 			centerPoint = new Vector3(t.rect.center.x, t.rect.center.y, 0.0f);
 
-			Vector3 topRight = new Vector3(-quadStartWidth, quadStartHeight, -1.0f) + centerPoint;
-			Vector3 topLeft = new Vector3(quadStartWidth, quadStartHeight, -1.0f) + centerPoint;
-			Vector3 bottomRight = new Vector3(-quadStartWidth, -quadStartHeight, -1.0f) + centerPoint;
-			Vector3 bottomLeft = new Vector3(quadStartWidth, -quadStartHeight, -1.0f) + centerPoint;
+			Vector3 topLeft = new Vector3(-quadStartWidth, quadStartHeight, -1.0f) + centerPoint;
+			Vector3 topRight = new Vector3(quadStartWidth, quadStartHeight, -1.0f) + centerPoint;
+			Vector3 bottomLeft = new Vector3(-quadStartWidth, -quadStartHeight, -1.0f) + centerPoint;
+			Vector3 bottomRight = new Vector3(quadStartWidth, -quadStartHeight, -1.0f) + centerPoint;
 
 			UIVertex vertex = UIVertex.simpleVert;
 
 			// The sprite's V range widened by one texel on each side, given to the shader in uv1
 			// as sample bounds.
-			Vector2 uvTempQuadSize = new Vector2(rectInfo.yMin / textureHeight - texelSize, rectInfo.yMax / textureHeight + texelSize);
+			Vector2 uvVerticalBounds = new Vector2(rectInfo.yMin / textureHeight - texelSize, rectInfo.yMax / textureHeight + texelSize);
 
-			vertex.position = topRight;
-			vertex.uv0 = new Vector2(uvMin.x, uvMax.y + extraUVSize);
-			vertex.uv1 = uvTempQuadSize;
-			vertex.color = noFlash;
-			uiVertices[vertexCount++] = vertex;
-
-			vertex = UIVertex.simpleVert;
 			vertex.position = topLeft;
-			vertex.uv0 = new Vector2(uvMax.x, uvMax.y + extraUVSize);
-			vertex.uv1 = uvTempQuadSize;
+			vertex.uv0 = new Vector2(uvMin.x, uvMax.y + extraUVSize);
+			vertex.uv1 = uvVerticalBounds;
 			vertex.color = noFlash;
 			uiVertices[vertexCount++] = vertex;
 
 			vertex = UIVertex.simpleVert;
-			vertex.position = bottomLeft;
-			vertex.uv0 = new Vector2(uvMax.x, uvMin.y - extraUVSize);
-			vertex.uv1 = uvTempQuadSize;
+			vertex.position = topRight;
+			vertex.uv0 = new Vector2(uvMax.x, uvMax.y + extraUVSize);
+			vertex.uv1 = uvVerticalBounds;
 			vertex.color = noFlash;
 			uiVertices[vertexCount++] = vertex;
 
 			vertex = UIVertex.simpleVert;
 			vertex.position = bottomRight;
+			vertex.uv0 = new Vector2(uvMax.x, uvMin.y - extraUVSize);
+			vertex.uv1 = uvVerticalBounds;
+			vertex.color = noFlash;
+			uiVertices[vertexCount++] = vertex;
+
+			vertex = UIVertex.simpleVert;
+			vertex.position = bottomLeft;
 			vertex.uv0 = new Vector2(uvMin.x, uvMin.y - extraUVSize);
-			vertex.uv1 = uvTempQuadSize;
+			vertex.uv1 = uvVerticalBounds;
 			vertex.color = noFlash;
 			uiVertices[vertexCount++] = vertex;
 

@@ -28,25 +28,25 @@ namespace Syreza {
 		}
 
 		Snackbar Create(SnackbarData data) {
-			GameObject snackbarPrefab = null;
+			GameObject snackbarObject = null;
 			switch (data.type) {
 			case SnackbarType.Error:
-			      snackbarPrefab = snackbarErrorPrefab.InstantiateUnderWithIdentityTransforms(snackbarParentTransform);
+			      snackbarObject = snackbarErrorPrefab.InstantiateUnderWithIdentityTransforms(snackbarParentTransform);
 			      break;
 			case SnackbarType.Info:
-			      snackbarPrefab = snackbarInfoPrefab.InstantiateUnderWithIdentityTransforms(snackbarParentTransform);
+			      snackbarObject = snackbarInfoPrefab.InstantiateUnderWithIdentityTransforms(snackbarParentTransform);
 			      break;
 			case SnackbarType.Gift:
-			      snackbarPrefab = snackbarInfoGiftPrefab.InstantiateUnderWithIdentityTransforms(snackbarParentTransform);
+			      snackbarObject = snackbarInfoGiftPrefab.InstantiateUnderWithIdentityTransforms(snackbarParentTransform);
 			      break;
 			// Unknown types fall back to the info prefab.
 			default:
-			      snackbarPrefab = snackbarInfoPrefab.InstantiateUnderWithIdentityTransforms(snackbarParentTransform);
+			      snackbarObject = snackbarInfoPrefab.InstantiateUnderWithIdentityTransforms(snackbarParentTransform);
 			      break;
 			}
 			// Created inactive, so it stays hidden until TryShowNext reaches it.
-			snackbarPrefab.SetActive(false);
-			var snackbar = snackbarPrefab.GetComponent<Snackbar>();
+			snackbarObject.SetActive(false);
+			var snackbar = snackbarObject.GetComponent<Snackbar>();
 			snackbar.Init(data);
 			return snackbar;
 		}
