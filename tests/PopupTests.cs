@@ -213,7 +213,7 @@ namespace Tests
             {
                 game.Run("wait 8");
                 Assert.Equal(1, Count(game.Log, "<- user/push-id"));
-                Assert.Equal(Firebase.Messaging.CloudMessaging.Token, GameServer.Current.ReadState().accounts.Single().firebaseToken);
+                Assert.Equal(Firebase.Messaging.FirebaseMessaging.Token, GameServer.Current.ReadState().accounts.Single().firebaseToken);
             }
             using (var game = new TestGame(dir))
             {

@@ -18,10 +18,10 @@ namespace Fenlera
         {
             if (!m_listening)
             {
-                CloudMessaging.TokenReceived += HandleTokenReceived;
+                Firebase.Messaging.FirebaseMessaging.TokenReceived += HandleTokenReceived;
                 m_listening = true;
             }
-            CloudMessaging.Initialize();
+            Firebase.Messaging.FirebaseMessaging.Initialize();
         }
 
         private void HandleTokenReceived(object sender, TokenReceivedEventArgs e)
@@ -42,7 +42,7 @@ namespace Fenlera
         {
             if (m_listening)
             {
-                CloudMessaging.TokenReceived -= HandleTokenReceived;
+                Firebase.Messaging.FirebaseMessaging.TokenReceived -= HandleTokenReceived;
                 m_listening = false;
             }
         }

@@ -16,7 +16,7 @@ namespace Firebase.Messaging
         public string Token { get; }
     }
 
-    public static class CloudMessaging
+    public static class FirebaseMessaging
     {
         private static string s_initializedFor;
 
@@ -41,12 +41,12 @@ namespace Firebase.Messaging
 
         public static void Initialize()
         {
-            Debug.Log("CloudMessaging.Initialize()");
+            Debug.Log("FirebaseMessaging.Initialize()");
             UniRx.FrameClock.After(TimeSpan.Zero, () =>
             {
                 s_initializedFor = Application.persistentDataPath;
                 string token = Token;
-                Debug.Log("CloudMessaging: token received " + token);
+                Debug.Log("FirebaseMessaging: token received " + token);
                 EventHandler<TokenReceivedEventArgs> handler = TokenReceived;
                 if (handler != null) { handler(null, new TokenReceivedEventArgs(token)); }
             });
