@@ -2,7 +2,7 @@ using System;
 using Fenlera;
 using UnityEngine;
 
-[ConditionIdentifierStub("CurrentPack")]
+[ConditionIdentifier("CurrentPack")]
 public class CurrentPackCondition : IConditionEvaluator
 {
     /// <summary>

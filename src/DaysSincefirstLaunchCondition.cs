@@ -2,7 +2,7 @@ using System;
 using Fenlera;
 using UnityEngine;
 
-[ConditionIdentifierStub("DaysSinceFirstLaunch")]
+[ConditionIdentifier("DaysSinceFirstLaunch")]
 public class DaysSincefirstLaunchCondition : IConditionEvaluator
 {
     public bool Evaluate(string operatr, object val)

@@ -3,7 +3,7 @@ using Fenlera;
 using DavinciConnector;
 
 
-[ConditionIdentifierStub("GameNotPlayed")]
+[ConditionIdentifier("GameNotPlayed")]
 public class GameNotPlayedCondition : IConditionEvaluator {
 
   /// <summary>

@@ -2,7 +2,7 @@ using Fenlera;
 using UnityEngine;
 using DavinciConnector;
 
-[ConditionIdentifierStub("GrossSpendUSD")]
+[ConditionIdentifier("GrossSpendUSD")]
 public class GrossSpendUsdCondition : IConditionEvaluator {
   /// <summary>
   /// The value must be boxed as a double or the cast throws; an unknown or null operator logs a

@@ -2,7 +2,7 @@ using System;
 using Fenlera;
 using UnityEngine;
 
-[ConditionIdentifierStub("HintBalance")]
+[ConditionIdentifier("HintBalance")]
 public class HintBalanceCondition : IConditionEvaluator
 {
     /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using Fenlera;
 
-[ConditionIdentifierStub("IsNotificationsEnabled")]
+[ConditionIdentifier("IsNotificationsEnabled")]
 public class IsNotificationsEnabledCondition : IConditionEvaluator
 {
     /// <summary>

@@ -1,6 +1,6 @@
 using Fenlera;
 
-[ConditionIdentifierStub("IsOrganic")]
+[ConditionIdentifier("IsOrganic")]
 public class IsOrganicCondition : IConditionEvaluator {
   public bool Evaluate(string operatr, object value) {
     // Compares the install source with the given value converted to bool; the operator is ignored.

@@ -1,7 +1,7 @@
 using System;
 using Fenlera;
 
-[ConditionIdentifierStub("IsPayer")]
+[ConditionIdentifier("IsPayer")]
 public class IsPayerCondition : IConditionEvaluator
 {
     /// <summary>

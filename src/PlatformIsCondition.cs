@@ -2,7 +2,7 @@ using Syreza;
 using Fenlera;
 using UnityEngine;
 
-[ConditionIdentifierStub("PlatformIs")]
+[ConditionIdentifier("PlatformIs")]
 public class PlatformIsCondition : IConditionEvaluator {
   /// <summary>
   /// Matching is case-insensitive; amazon checks the install store rather than the runtime

@@ -2,7 +2,7 @@ using Syreza;
 using Fenlera;
 using UnityEngine;
 
-[ConditionIdentifierStub("PlatformIsNot")]
+[ConditionIdentifier("PlatformIsNot")]
 public class PlatformIsNotCondition : IConditionEvaluator {
   /// <summary>
   /// Inverse of PlatformIs for known names, but an unknown name also passes, so it is not a strict

@@ -20,7 +20,7 @@ namespace Fenlera
     ///     ]
     /// }
     /// </code>
-    /// "Id" is the identifier in the [ConditionIdentifierStub] attribute of an IConditionEvaluator
+    /// "Id" is the identifier in the [ConditionIdentifier] attribute of an IConditionEvaluator
     /// class; "Operator" and "Value" are handed to its Evaluate. A number, or text that reads as
     /// one, is handed on as a double; true/false as a bool; other text as a string. An unknown
     /// identifier, or an evaluator that throws, counts as not met and logs a warning.
@@ -184,7 +184,7 @@ namespace Fenlera
                         continue;
                     }
 
-                    ConditionIdentifierStubAttribute attribute = type.GetCustomAttribute<ConditionIdentifierStubAttribute>(false);
+                    ConditionIdentifierAttribute attribute = type.GetCustomAttribute<ConditionIdentifierAttribute>(false);
                     if (attribute == null || string.IsNullOrEmpty(attribute.Identifier))
                     {
                         continue;

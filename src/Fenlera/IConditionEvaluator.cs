@@ -2,7 +2,7 @@ namespace Fenlera
 {
     /// <summary>
     /// One kind of condition of the client settings. A class implementing it names itself with
-    /// [ConditionIdentifierStub("Id")] and needs a parameterless constructor; EnableConfig finds it
+    /// [ConditionIdentifier("Id")] and needs a parameterless constructor; EnableConfig finds it
     /// by that identifier.
     /// </summary>
     public interface IConditionEvaluator

@@ -4,14 +4,14 @@ namespace Fenlera
 {
     /// <summary>
     /// The identifier by which a condition of the client settings names an IConditionEvaluator
-    /// class, e.g. [ConditionIdentifierStub("HintBalance")].
+    /// class, e.g. [ConditionIdentifier("HintBalance")].
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
-    public class ConditionIdentifierStubAttribute : Attribute
+    public class ConditionIdentifierAttribute : Attribute
     {
         private readonly string m_identifier;
 
-        public ConditionIdentifierStubAttribute(string identifier)
+        public ConditionIdentifierAttribute(string identifier)
         {
             m_identifier = identifier;
         }
