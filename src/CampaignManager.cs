@@ -247,7 +247,7 @@ public class CampaignManager : Singleton<CampaignManager>
         // before the stamps are reset below.
         animation.Animate(m_collectAnimationTarget.position, () =>
             {
-                Spitfire.WordBrainMethods.GiveHints(hintAmountToGive, DepositHintsRequest.STAMPS_CONVERTION, null);
+                Spitfire.WordBrainMethods.GiveHints(hintAmountToGive, DepositHintsRequest.STAMPS_CONVERSION, null);
                 SnackbarHelper.ShowNewHintsEarned(hintAmountToGive);
             }
         );

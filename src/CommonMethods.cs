@@ -72,12 +72,12 @@ public class CommonMethods
 
             if (properties.ContainsKey(platformKey))
             {
-                return (T)JsonConvert.DeserializeObject<T>(properties[platformKey]);
+                return JsonConvert.DeserializeObject<T>(properties[platformKey]);
             }
 
             if (properties.ContainsKey(key))
             {
-                return (T)JsonConvert.DeserializeObject<T>(properties[key]);
+                return JsonConvert.DeserializeObject<T>(properties[key]);
             }
         }
         return def;

@@ -68,11 +68,11 @@ public class FacebookStore : IStore, IStoreExtension
 	{
 		// Every package's GraphId is requested regardless of which products Unity IAP asked for;
 		// the requested list is only used later to pick descriptions.
-		var hackGetProductsFromFabookStore = HintPackages.Select(hintPackage => hintPackage.GraphId).ToList();
+		var graphIds = HintPackages.Select(hintPackage => hintPackage.GraphId).ToList();
 
 		// Steps run in order: store prices, then the user's currency, then local prices, then
 		// descriptions. Any error along the chain reports setup failure.
-		Fenlera.FacebookHelper.GetProducts(hackGetProductsFromFabookStore)
+		Fenlera.FacebookHelper.GetProducts(graphIds)
 		.Do(UpdatePrices)
 		.SelectMany(_ => GetUserCurrency())
 		.Do(CalculateLocalPrices)

@@ -32,7 +32,7 @@ public class FirebaseMessagingTokenUpdater : MonoBehaviour {
             firstToken = lastToken;
         }
         if (!lastToken.IsNullOrEmpty() || !firstToken.IsNullOrEmpty()) {
-            Spitfire.UserMethods.RequestRegisterPushNotifcationToken(firstToken, lastToken);
+            Spitfire.UserMethods.RequestRegisterPushNotificationToken(firstToken, lastToken);
         }
     }
 }

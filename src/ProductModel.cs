@@ -35,7 +35,7 @@ public class ProductModel
             if (!productConfig.Label.IsNullOrEmpty())
             {
                 labelText = productConfig.Label
-                    .Replace("{hint_amount}", string.Format("{0}", _commerceProduct.Amount.ToString()))
+                    .Replace("{hint_amount}", _commerceProduct.Amount.ToString())
                     .Replace("{hint_text}", Localization.Instance.GetUpperCaseString("main_stats_hints"));
             }
 

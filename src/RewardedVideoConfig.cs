@@ -154,7 +154,7 @@ public class RewardedVideoConfig
         get { return m_reward.Value; }
     }
 
-    public int BoardPoupHintMinuteDelay
+    public int BoardPopupHintMinuteDelay
     {
         get { return m_boardPopupHints.MinuteDelay; }
     }

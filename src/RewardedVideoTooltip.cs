@@ -44,9 +44,7 @@ public class RewardedVideoTooltip : MonoBehaviour
 	{		
 		// The localized text takes two format slots that receive the colour tag's opening and
 		// closing parts.
-		string text = string.Format(Singleton<Localization>.Instance.GetString("tooltip_rewardedvideo_text"),"<color=#FF4E9AFF>","</color>").ToUpper();
-
-		m_text.text = text;
+		m_text.text = string.Format(Singleton<Localization>.Instance.GetString("tooltip_rewardedvideo_text"),"<color=#FF4E9AFF>","</color>").ToUpper();
 	}
 
 	public void Show()

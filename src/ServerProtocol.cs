@@ -79,7 +79,7 @@ public class DepositHintsRequest : Request<CommerceWallet>
     public const string TWITTER_SHARE = "twitter_share";
     public const string SHAKE_IN_ANGER = "shake_in_anger";
     public const string CROSS_PROMO_COMPLETE = "cross_promo_complete";
-    public const string STAMPS_CONVERTION = "stamps_conversion";
+    public const string STAMPS_CONVERSION = "stamps_conversion";
     public const string PACK_COMPLETE = "pack_complete";
     public const string RATE_APP = "rate_app";
 

@@ -11,9 +11,7 @@ public class Social : SocialManager
 
 		// Amazon installs open the Amazon store link; every other install opens the Play Store
 		// link.
-		AndroidStore androidInstalledFrom = Environment.Instance.AndroidInstalledFrom;
-
-		if (androidInstalledFrom == AndroidStore.Amazon)
+		if (Environment.Instance.AndroidInstalledFrom == AndroidStore.Amazon)
 		{
 			link = "amzn://apps/android?p=se.meldenix.wordbrain";
 		}

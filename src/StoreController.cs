@@ -45,7 +45,7 @@ public class StoreController : MonoBehaviourBase
 
 	/// <summary>
 	/// Rows are keyed by their position in the sorted list and reused when the store is shown
-	/// again. Rows beyond the current product count are left in place, not removed.
+	/// again. Rows beyond the current product count are destroyed.
 	/// </summary>
 	private readonly Dictionary<int, StoreProductController> _productRows = new Dictionary<int, StoreProductController>();
 
@@ -240,8 +240,8 @@ public class StoreController : MonoBehaviourBase
 	{
 		// Subscribing in OnEnable and unsubscribing in OnDisable means a disabled store never
 		// reacts to IAP initialisation events.
-		_iapManager.OnInitilizeSuccess += OnIapInitializeSuccess;
-		_iapManager.OnInitilizeFailed += OnIapInitializeFailed;
+		_iapManager.OnInitializeSuccess += OnIapInitializeSuccess;
+		_iapManager.OnInitializeFailure += OnIapInitializeFailed;
 	}
 
 	private void OnDisable()
@@ -249,8 +249,8 @@ public class StoreController : MonoBehaviourBase
 		// Cancels the pending timeout so LoadingTimeout cannot fire after the view has been
 		// disabled.
 		CancelInvoke(LoadingTimeout);
-		_iapManager.OnInitilizeSuccess -= OnIapInitializeSuccess;
-		_iapManager.OnInitilizeFailed -= OnIapInitializeFailed;
+		_iapManager.OnInitializeSuccess -= OnIapInitializeSuccess;
+		_iapManager.OnInitializeFailure -= OnIapInitializeFailed;
 	}
 
 	private void OnWillShow()
@@ -322,9 +322,7 @@ public class StoreController : MonoBehaviourBase
 
 	private void TryShowProducts()
 	{
-		var isInitialized = _iapManager.IsInitialized();
-
-		if (isInitialized)
+		if (_iapManager.IsInitialized())
 		{
 			ShowProducts();
 		} else

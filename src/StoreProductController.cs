@@ -19,7 +19,7 @@ public class StoreProductController : UnityEngine.MonoBehaviour
     [UnityEngine.SerializeField]
     private SaleBadgeController saleBadgePrefab;
 
-    private SaleBadgeController saleBadgeGameObject;
+    private SaleBadgeController saleBadge;
 
     private EventTrigger eventTrigger;
 
@@ -61,30 +61,30 @@ public class StoreProductController : UnityEngine.MonoBehaviour
     {
         // The badge is created once per row and then reused, being shown or hidden on later Init
         // calls.
-        if (saleBadgeGameObject == null)
+        if (saleBadge == null)
         {
-            saleBadgeGameObject = Instantiate(saleBadgePrefab);
-            saleBadgeGameObject.transform.localPosition = new UnityEngine.Vector3(25, 44);
+            saleBadge = Instantiate(saleBadgePrefab);
+            saleBadge.transform.localPosition = new UnityEngine.Vector3(25, 44);
             
-            var rt = (UnityEngine.RectTransform)saleBadgeGameObject.transform;
+            var rt = (UnityEngine.RectTransform)saleBadge.transform;
             // The badge is anchored to the row's left-middle edge. The position is set before
             // parenting, with worldPositionStays false, so it stays a local offset.
             rt.anchorMin = new UnityEngine.Vector2(0f, 0.5f);
             rt.anchorMax = new UnityEngine.Vector2(0f, 0.5f);
             
-            saleBadgeGameObject.transform.SetParent(gameObject.transform, false);
+            saleBadge.transform.SetParent(gameObject.transform, false);
         } else 
         {
-            saleBadgeGameObject.gameObject.SetActive(true);
+            saleBadge.gameObject.SetActive(true);
         }
 
-        saleBadgeGameObject.Init(badgeModel);
+        saleBadge.Init(badgeModel);
     }
 
     private void HideSaleBadge() {
-        if (saleBadgeGameObject != null)
+        if (saleBadge != null)
         {
-            saleBadgeGameObject.gameObject.SetActive(false);
+            saleBadge.gameObject.SetActive(false);
         }
     }
 }

@@ -86,7 +86,7 @@ public class UserMethods {
     /// Throws if Player is null. The persisted user is changed in memory only; it is not Put back
     /// here.
     /// </summary>
-    public void RequestRegisterPushNotifcationToken(string deviceToken, string firebaseToken)
+    public void RequestRegisterPushNotificationToken(string deviceToken, string firebaseToken)
     {
         SessionUser user = Player;
         user.deviceToken = deviceToken;

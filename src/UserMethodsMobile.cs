@@ -60,8 +60,8 @@ public class UserMethodsMobile : UserMethods {
                     Spitfire.QueueExecutor.QueueRequest<SessionUser>(new RequestAutoRegister {
                             applicationSpecific = false,
                             user = deviceIdUser
-                        },(autoUser, error2) => {
-                            if(error2 == null) {
+                        },(autoUser, autoRegisterError) => {
+                            if(autoRegisterError == null) {
                                 Player = autoUser;
                                 Login();
                             }
@@ -85,7 +85,7 @@ public class UserMethodsMobile : UserMethods {
             user = Player,
             advertisingId = IsAmazon() ? string.Empty : AppUtils.GetAdvertisingIdentifier()
         },
-            (fetchedDeviceUser, error) =>
+            (loggedInUser, error) =>
             {
                 if (error != null)
                 {
@@ -94,7 +94,7 @@ public class UserMethodsMobile : UserMethods {
                 else
                 {
                     Debug.Log("Login Success");
-                    SavePlayerData(fetchedDeviceUser);
+                    SavePlayerData(loggedInUser);
                 }
 
                 // The server does not know the stored user, so the player is reset and the whole

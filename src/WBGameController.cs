@@ -254,7 +254,7 @@ public class WBGameController : MonoBehaviourBase
 			// Any pending popup is cancelled before rescheduling, so repeated inits leave only one
 			// popup pending.
 			CancelInvoke(ShowVideoPopup);
-			Invoke(ShowVideoPopup, RewardedVideoConfig.GetConfig().BoardPoupHintMinuteDelay);
+			Invoke(ShowVideoPopup, RewardedVideoConfig.GetConfig().BoardPopupHintMinuteDelay);
 		}
 	}
 

@@ -22,10 +22,10 @@ public class WBIAPManager : IAPManager
 		}
 	}
 
-	protected override void FetchCommerceProducts(Action onRecievedCommerceProducts)
+	protected override void FetchCommerceProducts(Action onReceivedCommerceProducts)
 	{
 		Spitfire.QueueExecutor.ListenToRequests(
-			(responseType, response) => onRecievedCommerceProducts(),
+			(responseType, response) => onReceivedCommerceProducts(),
 			typeof(RequestCommerceDetails)
 			);
 	}

@@ -14,8 +14,8 @@ namespace Fenlera
 	/// </summary>
 	public abstract class IAPManager : MonoBehaviour, IStoreListener
 	{
-		public Action OnInitilizeSuccess;
-		public Action<InitializationFailureReason> OnInitilizeFailed;
+		public Action OnInitializeSuccess;
+		public Action<InitializationFailureReason> OnInitializeFailure;
 		protected Action<PurchaseResult> OnPurchaseResult;
 
 		/// <summary>
@@ -26,7 +26,7 @@ namespace Fenlera
 		protected static IExtensionProvider StoreExtensionProvider;
 
 		// abstract methods for concrete implementation
-		protected abstract void FetchCommerceProducts(Action onRecievedCommerceProducts);
+		protected abstract void FetchCommerceProducts(Action onReceivedCommerceProducts);
 		protected abstract List<CommerceProduct> GetAllCommerceProducts();
 		protected abstract void ServerVerifyPurchase(CommerceProduct product, string receipt, string receiptTransactionId, int price, string currency, Action<bool> onServerVerificationSuccess);
 		protected abstract bool IsAmazon();
@@ -103,9 +103,9 @@ namespace Fenlera
 			StoreController = controller;
 			StoreExtensionProvider = extensions;
 
-			if (OnInitilizeSuccess != null)
+			if (OnInitializeSuccess != null)
 			{
-				OnInitilizeSuccess.Invoke();
+				OnInitializeSuccess.Invoke();
 			}
 		}
 
@@ -113,9 +113,9 @@ namespace Fenlera
 		{
 			Debug.LogError($"{nameof(IAPManager)}: Failed to initialize. Reason:{error}");
 
-			if (OnInitilizeFailed != null)
+			if (OnInitializeFailure != null)
 			{
-				OnInitilizeFailed.Invoke(error);
+				OnInitializeFailure.Invoke(error);
 			}
 		}
 
@@ -312,8 +312,7 @@ namespace Fenlera
 			{
 				return null;
 			}
-			Product product = StoreController.products.WithID(id);
-			return product;
+			return StoreController.products.WithID(id);
 		}
 
 		public virtual bool IsProductAvailableInStore(string id)
