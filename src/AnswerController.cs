@@ -100,7 +100,7 @@ public class AnswerController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// inits the answer controller based on the words given in the level ans size of the screen.
+	/// inits the answer controller based on the words given in the level and size of the screen.
 	/// </summary>
 	/// <param name="level"></param>
 	public void Init(Level level){
@@ -124,7 +124,7 @@ public class AnswerController : MonoBehaviour {
 
 		wordDataList = new List<WordData>();
 
-		//id the word needs to be uppercase switch this bool
+		//if the word needs to be uppercase switch this bool
 		bool uppercaseWord = Singleton<Localization>.Instance.language.value != "el";
 
 
@@ -207,7 +207,7 @@ public class AnswerController : MonoBehaviour {
 				} 
 			}
 				
-			//id no row has too many letters, break
+			//if no row has too many letters, break
 			if(!tooManyLetters){
 				if (lastRowIsEmpty) {
 					rows--;
@@ -233,9 +233,9 @@ public class AnswerController : MonoBehaviour {
 
 		float widthPadding = tilePadding / rows;
 		foreach (var row in wordsMapped) {
-			int rowlength= String.Join (" ", row.ToArray ()).Length ;
+			int rowTextLength= String.Join (" ", row.ToArray ()).Length ;
 			// Centres each row using its letters plus single spaces between words.
-			float posX = (maxWidth - (rowlength*(squareSize + widthPadding))) * .5f;
+			float posX = (maxWidth - (rowTextLength*(squareSize + widthPadding))) * .5f;
 
 			posX += squareSize * .5f; //centering the tiles made
 

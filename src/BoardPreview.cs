@@ -136,19 +136,19 @@ public class BoardPreview : Singleton<BoardPreview>
         float size = m_tileContainer.sizeDelta.x * m_scaleFactor;
 
         // Delete previous
-        var transform = m_tileContainer.transform; // The transform of the parent object (Grid)
-        List<GameObject> tmp = new List<GameObject>();
-        foreach (Transform child in transform)
+        var containerTransform = m_tileContainer.transform; // The transform of the parent object (Grid)
+        List<GameObject> oldTiles = new List<GameObject>();
+        foreach (Transform child in containerTransform)
         {
-            tmp.Add(child.gameObject);
+            oldTiles.Add(child.gameObject);
         }
-        foreach (var go in tmp)
+        foreach (var go in oldTiles)
         {
             // Children are detached before DestroyImmediate so that the loop below builds a fresh
             // grid under an empty parent.
             go.transform.SetParent(null, false); // Deattach them as childs
         }
-        tmp.ForEach(GameObject.DestroyImmediate); // Destroy them from Unity
+        oldTiles.ForEach(GameObject.DestroyImmediate); // Destroy them from Unity
         // Greek ("el") keeps its case; every other language shows its tiles in uppercase.
         bool shouldUpper = m_localisation.language.value != "el";
 
@@ -163,7 +163,7 @@ public class BoardPreview : Singleton<BoardPreview>
                 var go = Instantiate(m_tileObject, Vector3.zero, Quaternion.identity);
                 var rt = (RectTransform)go.transform;
 
-                rt.SetParent(transform, false); // IMPORTANT! Must set parent WITHOUT retaining local position to intialised (0,0,0)
+                rt.SetParent(containerTransform, false); // IMPORTANT! Must set parent WITHOUT retaining local position to initialised (0,0,0)
                 rt.localPosition = pos;
                 rt.sizeDelta = new Vector2(size * scale, size * scale);
                 var text = go.GetComponentInChildren<Text>();

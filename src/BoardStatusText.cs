@@ -16,7 +16,7 @@ public class BoardStatusText : MonoBehaviour
         m_textField = GetComponent<Text>();
         // Blanking the text early keeps the previous text from showing the first time the object
         // is enabled after initialization.
-        m_textField.text = string.Empty; // A little rectractive - to be called before Initialize() to disable the first enable of the object post-init
+        m_textField.text = string.Empty;
     }
 
     private void OnEnable()

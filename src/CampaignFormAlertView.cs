@@ -33,10 +33,10 @@ public class CampaignFormAlertView : ChoiceAlertViewNew
     /// Changing this prefix orphans the values saved under the old keys. The prefill and
     /// HasSubmittedForm* results would then start empty.
     /// </summary>
-    private static readonly string USER_NAME_KEY = "Easter2017" + "userName";
-    private static readonly string USER_EMAIL_KEY = "Easter2017" + "userEmail";
-    private static readonly string USER_MESSAGE_KEY = "Easter2017" + "userMessage";
-    private static readonly string LAST_SUBMITTED_FORM_KEY = "Easter2017" + "lastSubmittedForm";
+    private static readonly string USER_NAME_KEY = CampaignManager.CAMPAIGN_KEY + "userName";
+    private static readonly string USER_EMAIL_KEY = CampaignManager.CAMPAIGN_KEY + "userEmail";
+    private static readonly string USER_MESSAGE_KEY = CampaignManager.CAMPAIGN_KEY + "userMessage";
+    private static readonly string LAST_SUBMITTED_FORM_KEY = CampaignManager.CAMPAIGN_KEY + "lastSubmittedForm";
 
     private enum FormState
     {
@@ -56,11 +56,11 @@ public class CampaignFormAlertView : ChoiceAlertViewNew
     {
         base.Init(data);
 
-        MessageChoiceAlertData _data = data as MessageChoiceAlertData;
-        if (_data != null)
+        MessageChoiceAlertData messageData = data as MessageChoiceAlertData;
+        if (messageData != null)
         {
-            titleText.text = _data.titleText;
-            bodyText.text = _data.bodyText;
+            titleText.text = messageData.titleText;
+            bodyText.text = messageData.bodyText;
         }
 
         // The prefill runs after the step is set. Fields show saved values, or empty text if
@@ -117,8 +117,8 @@ public class CampaignFormAlertView : ChoiceAlertViewNew
         // reaching this step.
         if (ValidateState(FormState.Message))
         {
-            string name = m_nameNativeInputField.text + "|" + m_emailNativeInputField.text;
-            Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.FormEvent, name, m_messageNativeInputField.text);
+            string nameAndEmail = m_nameNativeInputField.text + "|" + m_emailNativeInputField.text;
+            Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, CampaignManager.FormEvent, nameAndEmail, m_messageNativeInputField.text);
             SaveUserData();
             Confirm();
         }

@@ -151,7 +151,7 @@ public class CampaignMainButton : CustomActivator
         // Listeners are cleared on every call, so repeated state changes never stack click
         // handlers.
         m_button.onClick.RemoveAllListeners();
-        m_buttonThemedGroup.ApplyTheme(Singleton<CampaignManager>.Instance.CampaignTheme());
+        m_buttonThemedGroup.ApplyTheme(campaign.CampaignTheme());
 
         // On WebGL the button is never interactive and always shows the mobile-only text. It is
         // hidden only for Disabled.

@@ -383,7 +383,7 @@ public class CampaignManager : Singleton<CampaignManager>
             titleText = GetLocalizedString("campaign_come_back_alert_title"),
             bodyText = GetLocalizedString("campaign_come_back_alert_body"),
             FollowText = GetLocalizedString("campaign_come_back_alert_body_follow"),
-            ShareText = string.Format(GetLocalizedString("campaign_come_back_alert_body_share"), Singleton<CampaignManager>.Instance.GetShareReward()),
+            ShareText = string.Format(GetLocalizedString("campaign_come_back_alert_body_share"), GetShareReward()),
             confirmButtonText = GetLocalizedString("done"),
             ShareButtonText = Localization.Instance.GetUpperCaseString("share")
         };

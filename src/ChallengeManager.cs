@@ -149,7 +149,7 @@ public class ChallengeManager : Singleton<ChallengeManager>, ILevelManager, ILoa
     int totalCollectables = GetTotalCollectables();
     
     // A zero TotalCollectables gives infinity or NaN here; NaN fails the zero check below.
-    float percentage = (float)collectableCount/(float)totalCollectables;
+    float percentage = (float)collectableCount/totalCollectables;
 
     if(percentage == 0) {
       return null;
@@ -189,7 +189,7 @@ public class ChallengeManager : Singleton<ChallengeManager>, ILevelManager, ILoa
     ChallengeData data = m_challengeDataCache.GetCurrentChallenge();
     // Level index is one past the last completed board: completed flags [true, true, false] give
     // 2.
-    return data.completedBoards.FindLastIndex(completed => (true == completed)) + 1;
+    return data.completedBoards.FindLastIndex(completed => completed) + 1;
   }
 
   public int GetDayOfYear() {
@@ -288,10 +288,10 @@ public class ChallengeManager : Singleton<ChallengeManager>, ILevelManager, ILoa
 
   public Level GetLevel(int? packId, int levelId) {
     var data = m_challengeDataCache.GetCurrentChallenge();
-    var scenario = data.boards[levelId];
+    var board = data.boards[levelId];
 
     Level level = ScriptableObject.CreateInstance<Level>();
-    level.BoardString = scenario.Board;
+    level.BoardString = board.Board;
     // The offset keeps challenge pack ids apart from regular packs; day 45 gives pack 1045.
     level.PackId = data.day + PackIdOffset;
     level.Id = levelId;
@@ -299,8 +299,8 @@ public class ChallengeManager : Singleton<ChallengeManager>, ILevelManager, ILoa
     level.SolvedCount = 0;
 
     // Boards are square; a 16-letter board string gives a 4x4 grid.
-    level.Width = level.Height = (int)Mathf.Sqrt(scenario.Board.Length);
-    level.SetWords(scenario.Words);
+    level.Width = level.Height = (int)Mathf.Sqrt(board.Board.Length);
+    level.SetWords(board.Words);
     level.HasBeenPreviouslyCompleted = data.completedBoards[levelId];
 
     // Stamps are hidden only on boards not yet completed, and their positions are rerolled on

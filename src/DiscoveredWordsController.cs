@@ -142,7 +142,7 @@ public class DiscoveredWordsController : MonoBehaviour
         PlayerPrefs.SetInt("PlayerDiscoveredWords_PackId", currentPack);
         PlayerPrefs.SetInt("PlayerDiscoveredWords_LevelId", currentLevel);
 
-        string s = string.Empty;
+        string wordIndices = string.Empty;
         bool addComma = false;
 
         // Indices are written comma-separated, for example "0,3,5", or as an empty string when
@@ -150,14 +150,14 @@ public class DiscoveredWordsController : MonoBehaviour
         foreach (int index in discoveredWords)
         {
             if (addComma)
-                s += ',';
+                wordIndices += ',';
 
-            s += index;
+            wordIndices += index;
 
             addComma = true;
         }
 
-        PlayerPrefs.SetString("PlayerDiscoveredWords_WordIndices", s);
+        PlayerPrefs.SetString("PlayerDiscoveredWords_WordIndices", wordIndices);
 
         PlayerPrefs.Save();
     }
@@ -167,20 +167,20 @@ public class DiscoveredWordsController : MonoBehaviour
         PlayerPrefs.SetInt("PlayerDiscoveredWordsChallenge_PackId", currentChallengePack);
         PlayerPrefs.SetInt("PlayerDiscoveredWordsChallenge_LevelId", currentChallengeLevel);
 
-        string s = string.Empty;
+        string wordIndices = string.Empty;
         bool addComma = false;
 
         foreach (int index in discoveredChallengeWords)
         {
             if (addComma)
-                s += ',';
+                wordIndices += ',';
 
-            s += index;
+            wordIndices += index;
 
             addComma = true;
         }
 
-        PlayerPrefs.SetString("PlayerDiscoveredWordsChallenge_WordIndices", s);
+        PlayerPrefs.SetString("PlayerDiscoveredWordsChallenge_WordIndices", wordIndices);
 
         PlayerPrefs.Save();
     }
@@ -209,9 +209,9 @@ public class DiscoveredWordsController : MonoBehaviour
 
         if (PlayerPrefs.HasKey("PlayerDiscoveredWords_WordIndices"))
         {
-            string s = PlayerPrefs.GetString("PlayerDiscoveredWords_WordIndices");
+            string wordIndices = PlayerPrefs.GetString("PlayerDiscoveredWords_WordIndices");
 
-            string[] entries = s.Split(',');
+            string[] entries = wordIndices.Split(',');
 
             discoveredWords = new List<int>();
 
@@ -254,9 +254,9 @@ public class DiscoveredWordsController : MonoBehaviour
 
         if (PlayerPrefs.HasKey("PlayerDiscoveredWordsChallenge_WordIndices"))
         {
-            string s = PlayerPrefs.GetString("PlayerDiscoveredWordsChallenge_WordIndices");
+            string wordIndices = PlayerPrefs.GetString("PlayerDiscoveredWordsChallenge_WordIndices");
 
-            string[] entries = s.Split(',');
+            string[] entries = wordIndices.Split(',');
 
             discoveredChallengeWords = new List<int>();
 

@@ -30,7 +30,7 @@ public class Grid
             }
         }
 
-        // Then, initialize the grid's values and link the neigbouring elements
+        // Then, initialize the grid's values and link the neighbouring elements
         for (int y = 0; y < height; y++)
         {
             for (int x = 0; x < width; x++)
@@ -85,7 +85,7 @@ public class Grid
                 if (grid[x, y].value == first) // If we match the first one - recursively search for the rest of the sequence
                 {
                     // The first of the sequence was found at grid position (x,y)
-                    if (ContainsSequenceReq(grid[x, y], sequence.Substring(1)))
+                    if (ContainsSequenceRecursive(grid[x, y], sequence.Substring(1)))
                         return true;
                 }
             }
@@ -95,7 +95,7 @@ public class Grid
     }
 
     // If the recursion completes all word letters inside the board - return TRUE - otherwise - invalid word - return FALSE
-    bool ContainsSequenceReq(GridElement elem, string sequence)
+    bool ContainsSequenceRecursive(GridElement elem, string sequence)
     {
         // The validation has come up to the end
         if (sequence.Length == 0)
@@ -113,7 +113,7 @@ public class Grid
             // If any of the neighbour GridElements have the char we're trying to build a word with -> go find the next letter from there
             if (neighbour != null && neighbour.value == first)
             {
-                if (ContainsSequenceReq(neighbour, sequence.Substring(1)))
+                if (ContainsSequenceRecursive(neighbour, sequence.Substring(1)))
                 {
                     elem.value = value;
                     return true;

@@ -118,7 +118,7 @@ public class LevelCompleteController : MonoBehaviour
 	{
 		if (particleSystemInstance == null)
 		{
-			particleSystemInstance = Instantiate(particleSystem, brain.transform.position + new Vector3(0, 0, 0), Quaternion.identity);
+			particleSystemInstance = Instantiate(particleSystem, brain.transform.position, Quaternion.identity);
 			particleSystemInstance.transform.SetParent(brain.transform);
 		}
 

@@ -140,7 +140,7 @@ public class LevelDataSource : MonoBehaviour, ITableViewDataSource, ITableViewRe
 	/// Cells must go back to the same "TableCells" pool they were spawned from.
 	/// </summary>
 	public void Recycle(TableViewCell cell) {
-		// Use the object pooling mechism from PathologicalGames.
+		// Use the object pooling mechanism from PathologicalGames.
 		// "TableCells" was configured in Inspector.
 		PoolManager.Pools["TableCells"].Despawn(cell.transform);
 	}

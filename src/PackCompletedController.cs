@@ -16,7 +16,7 @@ public class PackCompletedController : MonoBehaviour {
   public Text shareBonusInfoText;
   public GameObject twitterShareButton;
   public ParticleSystem particleEmitter;
-  private int currentLevelPack;
+  private int currentPackId;
 
     [SerializeField]
     private WBGameController gameController;
@@ -44,7 +44,7 @@ public class PackCompletedController : MonoBehaviour {
     // Use this for initialization
     void Start()
     {
-        setVisible(false);
+        SetVisible(false);
 
         image = packimage.GetComponentInChildren<Image>();
         header = headerText.GetComponentInChildren<Text>();
@@ -56,10 +56,10 @@ public class PackCompletedController : MonoBehaviour {
 
     public void Init(int packId)
     {
-        currentLevelPack = packId;
+        currentPackId = packId;
         userShared = false;
 
-        setVisible(true);
+        SetVisible(true);
 
         SetGameObjectVisible(nextButton, true, false);
         SetGameObjectVisible(shareBonus, true, false);
@@ -91,13 +91,13 @@ public class PackCompletedController : MonoBehaviour {
 
     }
 
-    public static void Open( int currentLevelPack)
+    public static void Open( int currentPackId)
     {
         NavigationManager.Instance.Push(viewController);
-        viewController.GetComponent<PackCompletedController>().Init(currentLevelPack);
+        viewController.GetComponent<PackCompletedController>().Init(currentPackId);
     }
 
-    private void setVisible(bool visible)
+    private void SetVisible(bool visible)
     {
         if (visible)
         {
@@ -147,7 +147,7 @@ public class PackCompletedController : MonoBehaviour {
     {
         // Reads the solved-by count of the pack's last level, which is 0-based index 9 for packs 0
         // and 1 and index 19 for all later packs.
-        return LevelManager.Instance.GetSolvedBy(currentLevelPack, currentLevelPack < 2 ? 9 : 19); // Show the last level OF THE PACK's solvedBy count (level index starting at 0)
+        return LevelManager.Instance.GetSolvedBy(currentPackId, currentPackId < 2 ? 9 : 19); // Show the last level OF THE PACK's solvedBy count (level index starting at 0)
     }
 
     /// <summary>
@@ -155,7 +155,7 @@ public class PackCompletedController : MonoBehaviour {
     /// </summary>
     public void ShareOnFacebookAction()
     {
-        string packName = Localization.Instance.GetString(LevelManager.Instance.GetPack(currentLevelPack).Name);
+        string packName = Localization.Instance.GetString(LevelManager.Instance.GetPack(currentPackId).Name);
 
         string message = string.Format(Localization.Instance.GetString("pack_solved_share"), GetSolvedByText(), packName);
 
@@ -181,7 +181,7 @@ public class PackCompletedController : MonoBehaviour {
     /// </summary>
     public void ShareOnTwitterAction()
     {
-        var packName = Localization.Instance.GetString(LevelManager.Instance.GetPack(currentLevelPack).Name);
+        var packName = Localization.Instance.GetString(LevelManager.Instance.GetPack(currentPackId).Name);
         var message = string.Format(Localization.Instance.GetString("pack_solved_share_short"), GetSolvedByText(), packName);
 
         Singleton<Fenlera.SocialManager>.Instance.TwitterShare(message, (success) =>
@@ -195,7 +195,7 @@ public class PackCompletedController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Buttons clicked from SolvedPackState
+    /// Called by the Next button
     /// </summary>
     public void DisplayNextPack()
     {
@@ -227,7 +227,7 @@ public class PackCompletedController : MonoBehaviour {
 
 
     /// <summary>
-    /// Courutine for transitioning to next pack info
+    /// Coroutine for transitioning to next pack info
     /// </summary>
     private IEnumerator ShowNextPackAndProceed()
     {
@@ -268,7 +268,7 @@ public class PackCompletedController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Courutine for fading an object
+    /// Coroutine for fading an object
     /// </summary>
     private IEnumerator FadeCanvasGroup(CanvasGroup cg, float duration, float targetAlpha)
     {

@@ -21,7 +21,7 @@ public class ParsedUsedHints{
     		}
     	}
 
-    	public int Words {
+    	public int WordCount {
 		get {
 	    		return usedHints.Count;
 		}

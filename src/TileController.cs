@@ -65,12 +65,12 @@ public class TileController : MonoBehaviour
 		// filled from some theme.
 		m_themeModel = themeModel ?? Singleton<CampaignManager>.Instance.DefaultTheme();
 
-		m_textColorDefault = (Color) m_themeModel.GetColorForType(ThemeModel.ColorType.TileForeground);
-		m_textColorSelected = (Color) m_themeModel.GetColorForType(ThemeModel.ColorType.TileSelectedForeground);
+		m_textColorDefault = m_themeModel.GetColorForType(ThemeModel.ColorType.TileForeground);
+		m_textColorSelected = m_themeModel.GetColorForType(ThemeModel.ColorType.TileSelectedForeground);
 
-		m_tileColorDefault = (Color) m_themeModel.GetColorForType(ThemeModel.ColorType.TileBackground);
-		m_tileColorSelected = (Color) m_themeModel.GetColorForType(ThemeModel.ColorType.TileSelectedBackground);
-		m_tileColorError = (Color) m_themeModel.GetColorForType(ThemeModel.ColorType.TileErrorBackground);
+		m_tileColorDefault = m_themeModel.GetColorForType(ThemeModel.ColorType.TileBackground);
+		m_tileColorSelected = m_themeModel.GetColorForType(ThemeModel.ColorType.TileSelectedBackground);
+		m_tileColorError = m_themeModel.GetColorForType(ThemeModel.ColorType.TileErrorBackground);
 
 		DefaultAppearance();
 	}

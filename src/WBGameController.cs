@@ -474,7 +474,7 @@ public class WBGameController : MonoBehaviourBase
 		return (int) ((CurrentPackId + 1)*Mathf.Sqrt(m_currentLevelData.BoardString.Length)*Mathf.Floor(1));
 	}
 
-    protected IEnumerator ReInitBoardInBackGroundWithDelay(float time)
+    protected IEnumerator ReInitBoardInBackgroundWithDelay(float time)
 	{
 		yield return new WaitForSeconds(time);
        
@@ -533,25 +533,25 @@ public class WBGameController : MonoBehaviourBase
 		// With no hints left, the store opens instead; a hint is only spent when one is available.
 		if (progress.hints > 0) 
 		{
-			var letter = answerController.UseHint ();
+			var wordIndex = answerController.UseHint ();
 			m_usedHintsForSession++;
 
 			// A negative result means no letter was revealed, so nothing is reported and no sound
 			// plays.
-			if (letter >= 0) 
+			if (wordIndex >= 0) 
 			{
 				// Send to server
 				if (IsDefaultLevel) 
 				{
-                    Spitfire.WordBrainMethods.UseHints(1, m_currentLevelData, letter, m_localisation.language.value, OnUseHintsResponse);
+                    Spitfire.WordBrainMethods.UseHints(1, m_currentLevelData, wordIndex, m_localisation.language.value, OnUseHintsResponse);
 				}
 				else if (IsChallengeLevel)
 				{
-					((ChallengeManager) m_levelManager).ReportHintUsed(m_currentLevelData, letter);
+					((ChallengeManager) m_levelManager).ReportHintUsed(m_currentLevelData, wordIndex);
 				}
 				else if (IsUserCreatedLevel)
 				{
-					Spitfire.WordBrainMethods.UseHints(1, m_currentLevelData, letter, m_localisation.language.value, OnUseHintsResponse);
+					Spitfire.WordBrainMethods.UseHints(1, m_currentLevelData, wordIndex, m_localisation.language.value, OnUseHintsResponse);
 				}
 
 				hintController.UpdateHintText ();
@@ -706,7 +706,7 @@ public class WBGameController : MonoBehaviourBase
         // view. Otherwise the board is hidden while the pack flow takes over.
         if (!m_completedPack || !m_firstTimePackCompleted)
         {
-            StartCoroutine(ReInitBoardInBackGroundWithDelay(0f));
+            StartCoroutine(ReInitBoardInBackgroundWithDelay(0f));
         }
         else
 		{
@@ -741,7 +741,7 @@ public class WBGameController : MonoBehaviourBase
 			else if (IsChallengeLevel)
 			{
 				// Log analytic
-				Spitfire.DavinciEvents.LogEvent (DavinciEventType.GuiInteraction, "Easter2017", "DailyChallengeCompleted", Singleton<Localization>.Instance.language.value);
+				Spitfire.DavinciEvents.LogEvent (DavinciEventType.GuiInteraction, CampaignManager.CAMPAIGN_KEY, "DailyChallengeCompleted", Singleton<Localization>.Instance.language.value);
 
 				// Display alert
 				Singleton<CampaignManager> .Instance.ShowDailyChallengeCompletedAlert(
@@ -787,10 +787,10 @@ public class WBGameController : MonoBehaviourBase
 
     protected void WordCompleted ()
     {
-		// This fires when the last remaining word was found, or when the level has only one word.
+		// This fires when one word is left to find, or when the level has only one word.
 		if (answerController.WordCount == 1 || answerController.WordsToComplete == 1)
 		{
-			if (!IsBoardBroken())   // adManager not loading full screen add if  board is broken
+			if (!IsBoardBroken())   // adManager not loading full screen ad if  board is broken
 			{
 				Singleton<AdManager>.Instance.LoadInterstitial(m_currentLevelData.Height);
 			}

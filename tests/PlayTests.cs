@@ -295,7 +295,7 @@ namespace Tests
         public void UsedHintsParseMergeAndPrintPerWord()
         {
             var hints = new ParsedUsedHints("0,2,");
-            Assert.Equal(3, hints.Words);
+            Assert.Equal(3, hints.WordCount);
             Assert.Equal(2, hints.TotalCount);
             Assert.Equal("1,2,0,3", hints.Merge(new ParsedUsedHints("1,0,0,3")).ToString());
             Assert.Equal(0, hints.GetHintsForWordIndex(9));

@@ -13,7 +13,7 @@ namespace Syreza
 
 		private float currentValue;
 
-		#region Public Members
+		#region Lifecycle
 
 		private void Start()
 		{
@@ -36,9 +36,9 @@ namespace Syreza
 			StopAllCoroutines();
 		}
 
-		#endregion Public Members
+		#endregion Lifecycle
 
-		#region Private Members
+		#region Chart update
 
 		private void OnLocalizationChanged(Language _) {
 			SetPieValues();
@@ -95,6 +95,6 @@ namespace Syreza
 		public void OnUserStateRead(StateResponse response) {
 			Invoke(SetPieValues, 1.0f);
 		}
-		#endregion Private Members
+		#endregion Chart update
 	}
 }
