@@ -86,14 +86,14 @@ public class CampaignComeBackAlertView : ChoiceAlertViewNew
     {
         base.Init(data);
 
-        CampaignComeBackData _data = data as CampaignComeBackData;
-        if (_data != null)
+        CampaignComeBackData comeBackData = data as CampaignComeBackData;
+        if (comeBackData != null)
         {
-            titleText.text = _data.titleText;
-            bodyText.text = _data.bodyText;
-            m_followText.text = _data.FollowText;
-            m_shareText.text = _data.ShareText;
-            m_shareButtonText.text = _data.ShareButtonText;
+            titleText.text = comeBackData.titleText;
+            bodyText.text = comeBackData.bodyText;
+            m_followText.text = comeBackData.FollowText;
+            m_shareText.text = comeBackData.ShareText;
+            m_shareButtonText.text = comeBackData.ShareButtonText;
         }
 
         // Re-evaluated on every Init. The share-reward row needs both Twitter and bonus

@@ -36,11 +36,11 @@ public class CrossPromoAlertView : ChoiceAlertViewNew
 
             // The prefab path comes from server config; a missing resource makes Resources.Load
             // return null, and the alert shows with no ad content.
-            var adGameobject = Resources.Load<GameObject>(crossPromoData.adContainerPath);
-            if (adGameobject != null)
+            var adPrefab = Resources.Load<GameObject>(crossPromoData.adContainerPath);
+            if (adPrefab != null)
             {
-                var adParentItem = SpawningHelper.InstantiateUnderWithPrefabTransforms(adGameobject, this.adParentTransform);
-                var adTextController = adParentItem.GetComponent<AdTextController>();
+                var adInstance = SpawningHelper.InstantiateUnderWithPrefabTransforms(adPrefab, this.adParentTransform);
+                var adTextController = adInstance.GetComponent<AdTextController>();
                 // Ad prefabs without an AdTextController are allowed and simply show no body text.
                 if(adTextController != null)
                 {

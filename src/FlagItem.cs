@@ -60,8 +60,7 @@ public class FlagItem : MonoBehaviour
 			time += Time.deltaTime;
 			// Time may overshoot the duration on the last frame; the curve clamps at its end value
 			// of 1.
-			float alpha = animationCurve.Evaluate(time);
-			canvasGroup.alpha = alpha;
+			canvasGroup.alpha = animationCurve.Evaluate(time);
 			yield return null;
 		}
 	}

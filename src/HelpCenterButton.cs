@@ -14,7 +14,7 @@ public class HelpCenterButton : MonoBehaviour
 	private bool _disableGameObjects;
 	[SerializeField, Tooltip("GameObjects to be disabled when MagCenter is open (they'll be automatically enabled again)")]
 	private GameObject[] _gameObjectsToBeDisabled;
-	private bool[] _enabledIndexes;
+	private bool[] _wasActive;
 
 	private void Start()
 	{
@@ -30,13 +30,13 @@ public class HelpCenterButton : MonoBehaviour
 
 		// Remembers each object's own active state so close restores exactly what was visible.
 		int count = _gameObjectsToBeDisabled.Length;
-		_enabledIndexes = new bool[count];
+		_wasActive = new bool[count];
 
 		for (int i = 0; i < count; i++)
 		{
 			if (_gameObjectsToBeDisabled[i] != null)
 			{
-				_enabledIndexes[i] = _gameObjectsToBeDisabled[i].activeSelf;
+				_wasActive[i] = _gameObjectsToBeDisabled[i].activeSelf;
 				_gameObjectsToBeDisabled[i].SetActive(false);
 			}
 		}
@@ -51,9 +51,9 @@ public class HelpCenterButton : MonoBehaviour
 		{
 			if (_gameObjectsToBeDisabled[i] != null)
 			{
-				// Close must follow an open; otherwise _enabledIndexes is null, or sized for a
+				// Close must follow an open; otherwise _wasActive is null, or sized for a
 				// shorter array.
-				_gameObjectsToBeDisabled[i].SetActive(_enabledIndexes[i]);
+				_gameObjectsToBeDisabled[i].SetActive(_wasActive[i]);
 			}
 		}
 	}

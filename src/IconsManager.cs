@@ -19,10 +19,10 @@ public class IconsManager : Singleton<IconsManager> {
 	public Sprite[] GetIconsForCategory(string themeFullName) {
 		// A combined theme such as "animals + food" yields one entry per part, and an entry is
 		// null when no icon matches.
-		string[] splittedStrings = themeFullName.Split(new string[]{" + "}, System.StringSplitOptions.None);
-		Sprite[] sprites = new Sprite[splittedStrings.Length];
-		for (int i = 0; i < splittedStrings.Length; i++) {
-			sprites[i] = GetIconForCategory(splittedStrings[i]);
+		string[] themeParts = themeFullName.Split(new string[]{" + "}, System.StringSplitOptions.None);
+		Sprite[] sprites = new Sprite[themeParts.Length];
+		for (int i = 0; i < themeParts.Length; i++) {
+			sprites[i] = GetIconForCategory(themeParts[i]);
 		}
 		return sprites;
 	}

@@ -59,14 +59,14 @@ public class ImageDownloader : MonoBehaviour
 
     IEnumerator DownloadImage()
     {
-        WWW imageDownloader = new WWW(imageUrl);
-        yield return imageDownloader;
+        WWW request = new WWW(imageUrl);
+        yield return request;
 
         // On error, nothing is set and the callback does not fire. Only a later enable or Init
         // retries.
-        if (imageDownloader.error.IsNullOrEmpty())
+        if (request.error.IsNullOrEmpty())
         {
-            targetImage.texture = imageDownloader.texture;
+            targetImage.texture = request.texture;
             isDownloaded = true;
             TriggerDownloadedCallback();
         }

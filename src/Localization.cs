@@ -45,9 +45,6 @@ public class Localization : Singleton<Localization>, ILoadableSystem {
 			if (lookUp.ContainsKey(key)) {
 				return true;
 			}
-			if (lookUp.ContainsKey(key)) {
-				return true;
-			}
 			return false;
 		} else {
 			return false;

@@ -25,7 +25,7 @@ public class MasterCommander : MasterCommanderBase {
             m_serverSyncIndicator.Show();
         }, typeof(DavinciConnector.RequestLogin), typeof(DavinciConnector.RequestFacebookLogin), typeof(DavinciConnector.RequestDeviceLogin));
 
-        // This will hide server sync indicator whenever state RequestState is sent (read for new state or sync return state call)
+        // This will hide server sync indicator whenever a StateRequest or SyncUserStateRequest is answered (read for new state or sync return state call)
         Spitfire.QueueExecutor.ListenToRequests((request, response) => {
             Debug.Log("# Server sync complete with: " + request.ToString());
             m_serverSyncIndicator.Hide();

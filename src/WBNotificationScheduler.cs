@@ -35,7 +35,7 @@ public class WBNotificationScheduler : MonoBehaviour {
                 // Targets 10:00 tomorrow in local time. It is scheduled only when IsTimeToCollect
                 // is false for that time.
                 var triggerTime = DateTime.Today.AddDays(1).AddHours(10);
-                if (!Singleton<CampaignManager>.Instance.IsTimeToCollect(triggerTime)) {
+                if (!campaignManager.IsTimeToCollect(triggerTime)) {
                     string title = campaignManager.GetLocalizedString("notification_challenge_title", false);
                     string text = campaignManager.GetLocalizedString("notification_challenge_text", false);
                     // Do-not-disturb bounds are optional client properties. They stay null when

@@ -24,10 +24,10 @@ namespace Syreza
             var body = string.Format("U:{0}\n V:{1}\n D:{2}\n\n {3}\n\n", Spitfire.UserMethods.Player.userId, Application.version, device, "Please, describe your request (in English) below\n(type here):\n");
             body = Escape(body);
             var subject = Escape("WordBrain - Support request");
-            var email = string.Format("mailto:{0}?subject={1}&body={2}", environment.SupportEmail, subject, body);
+            var mailtoUrl = string.Format("mailto:{0}?subject={1}&body={2}", environment.SupportEmail, subject, body);
 
             Spitfire.DavinciEvents.LogEvent(DavinciEventType.GuiInteraction, "settings", "email_us");
-            Application.OpenURL(email);
+            Application.OpenURL(mailtoUrl);
         }
 
         private string Escape(string source)

@@ -7,7 +7,7 @@ namespace Syreza
 
 	public class FullScreenBlur : MonoBehaviour
 	{
-		// -- Public -- 
+		// -- Inspector --
 		[SerializeField]
 		private Material blurMaterialHorizontal = null;
 		[SerializeField]
