@@ -223,7 +223,7 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
             }
         }
 
-        TriggerOnRewardVideoDismissed();
+        TriggerOnRewardedVideoDismissed();
     }
 
     public bool IsRewardedVideoReady()
@@ -368,7 +368,7 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
         }
     }
 
-    void TriggerOnRewardVideoLoaded()
+    void TriggerOnRewardedVideoLoaded()
     {
         if (OnRewardedVideoLoaded != null)
         {
@@ -376,7 +376,7 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
         }
     }
 
-    void TriggerOnRewardVideoDismissed()
+    void TriggerOnRewardedVideoDismissed()
     {
         if (OnRewardedVideoDismissed != null)
         {
@@ -442,7 +442,7 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
     {
         Debug.Log("Rewarded video for placement <" + placement + "> closed");
 
-        TriggerOnRewardVideoDismissed();
+        TriggerOnRewardedVideoDismissed();
 
         LogRewardedVideoEvent("closed", placement);
 
@@ -453,7 +453,7 @@ public class AdManager : Singleton<AdManager>, ILoadableSystem
     void RewardedVideoLoaded(string placement)
     {
         Debug.Log("Rewarded video for placement <" + placement + "> loaded");
-        TriggerOnRewardVideoLoaded();
+        TriggerOnRewardedVideoLoaded();
 
         LogRewardedVideoEvent("loaded", placement);
     }

@@ -192,15 +192,15 @@ public class FacebookStore : IStore, IStoreExtension
 		// USD price. For example 1.99 USD with usdExchangeInverse 0.9 gives 1.791.
 		for (var i = 0; i < HintPackages.Length; i++)
 		{
-			double outLocalPrice;
+			double localPrice;
 			
-			if (HintPackages[i].Price.TryGetValue (currencyModel.currency, out outLocalPrice))
+			if (HintPackages[i].Price.TryGetValue (currencyModel.currency, out localPrice))
 			{
-				HintPackages[i].LocalPrice = outLocalPrice;
+				HintPackages[i].LocalPrice = localPrice;
 			}
-			else if (HintPackages[i].Price.TryGetValue ("USD", out outLocalPrice))
+			else if (HintPackages[i].Price.TryGetValue ("USD", out localPrice))
 			{
-				HintPackages[i].LocalPrice = outLocalPrice * currencyModel.usdExchangeInverse;
+				HintPackages[i].LocalPrice = localPrice * currencyModel.usdExchangeInverse;
 			}
 			else
 			{

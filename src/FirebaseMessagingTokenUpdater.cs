@@ -21,8 +21,8 @@ public class FirebaseMessagingTokenUpdater : MonoBehaviour {
         string firstToken = null;
         string lastToken = null;
         if (!token.IsNullOrEmpty()) {
-            string currentToken = PlayerPrefs.GetString("FirebaseToken", string.Empty);
-            if (currentToken.IsNullOrEmpty() || currentToken != token) {
+            string savedToken = PlayerPrefs.GetString("FirebaseToken", string.Empty);
+            if (savedToken.IsNullOrEmpty() || savedToken != token) {
                 lastToken = token;
                 PlayerPrefs.SetString("FirebaseToken", lastToken);
             }

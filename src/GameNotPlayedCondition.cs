@@ -15,12 +15,12 @@ public class GameNotPlayedCondition : IConditionEvaluator {
 
     if (user != null) {       
       if (user.applications != null) {
-        var intValue = System.Convert.ToInt32(value);
+        var applicationId = System.Convert.ToInt32(value);
         
         for (var i = 0; i < user.applications.Count; ++i) {
           var app = user.applications[i];
           
-          if (app == intValue) {
+          if (app == applicationId) {
             return false;
           }
         }

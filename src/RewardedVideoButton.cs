@@ -35,7 +35,7 @@ public class RewardedVideoButton : MonoBehaviour
 	Color32 m_readyToWatchColor = new Color32 (255, 255, 255, 255);
 	Color32 m_pendingColor = new Color32 (255, 255, 255, 75);
 
-	IDisposable m_timerObservable;
+	IDisposable m_timerSubscription;
 	WBViewController m_currentView;
 	StateMachine<ButtonState> m_stateMachine;
 
@@ -128,7 +128,7 @@ public class RewardedVideoButton : MonoBehaviour
 			!config.HasExceededMaxImpressions)
 		{
 			if (config.HasCountdownTime) {
-				int countdownTime	= RewardedVideoConfig.GetConfig ().CountdownTime;
+				int countdownTime	= config.CountdownTime;
 				// For example, a last impression at 10:00 with a countdown of 30 gives a due time
 				// of 10:30.
 				DateTime watchDueTime	= Singleton<AdManager>.Instance.LastImpression.AddMinutes (countdownTime);
@@ -166,8 +166,8 @@ public class RewardedVideoButton : MonoBehaviour
 	{
 		// Only one countdown runs at a time; a second call while one exists keeps the original due
 		// time.
-		if (m_timerObservable == null) {
-			m_timerObservable = CountdownTimerHelper.TimerFromDateTime (dueTime)
+		if (m_timerSubscription == null) {
+			m_timerSubscription = CountdownTimerHelper.TimerFromDateTime (dueTime)
 				.Do (secondsLeft => 
 				{
 					TimeSpan time = TimeSpan.FromSeconds (secondsLeft);
@@ -188,9 +188,9 @@ public class RewardedVideoButton : MonoBehaviour
 
 	void TryKillTimer()
 	{
-		if (m_timerObservable != null) {
-			m_timerObservable.Dispose ();
-			m_timerObservable = null;
+		if (m_timerSubscription != null) {
+			m_timerSubscription.Dispose ();
+			m_timerSubscription = null;
 		}
 	}
 

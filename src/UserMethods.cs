@@ -28,11 +28,11 @@ public class UserMethods {
 	public virtual void Init() {
         // State and sync responses both carry a StateResponse. Any other response type is ignored
         // by the type check.
-        Spitfire.QueueExecutor.ListenToRequests((type, iresponse) => {
-            StateResponse response = iresponse as StateResponse;
-            if (response != null)
+        Spitfire.QueueExecutor.ListenToRequests((type, response) => {
+            StateResponse stateResponse = response as StateResponse;
+            if (stateResponse != null)
             {
-                UpdateUserState(response.State);
+                UpdateUserState(stateResponse.State);
             }
         }, typeof(StateRequest), typeof(SyncUserStateRequest));
     }

@@ -273,7 +273,7 @@ namespace Tests
                 var spend = new GrossSpendUsdCondition();
                 Assert.True(spend.Evaluate(">=", 3.5) && spend.Evaluate("<", 4.0));
                 Assert.False(spend.Evaluate("==", 0.0) || spend.Evaluate("~", 3.5));
-                var days = new DaysSincefirstLaunchCondition();
+                var days = new DaysSinceFirstLaunchCondition();
                 Assert.True(days.Evaluate("==", 0.0) && days.Evaluate("<=", 1.0));
                 Assert.False(days.Evaluate(">", 0.0) || days.Evaluate("<>", 0.0));
             }

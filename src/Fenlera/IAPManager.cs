@@ -53,7 +53,7 @@ namespace Fenlera
 			// IsInitialized stays false.
 			if (products == null || products.Count == 0)
 			{
-				Debug.LogError($"{nameof(IAPManager)}: No CommerceProducts. Will not initilize IAP.");
+				Debug.LogError($"{nameof(IAPManager)}: No CommerceProducts. Will not initialize IAP.");
 				return;
 			}
 

@@ -3,7 +3,7 @@ using Fenlera;
 using UnityEngine;
 
 [ConditionIdentifier("DaysSinceFirstLaunch")]
-public class DaysSincefirstLaunchCondition : IConditionEvaluator
+public class DaysSinceFirstLaunchCondition : IConditionEvaluator
 {
     public bool Evaluate(string operatr, object val)
     {
