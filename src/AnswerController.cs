@@ -134,7 +134,6 @@ public class AnswerController : MonoBehaviour {
 			longestWordLength = Mathf.Max(longestWordLength, wordsArr[i].Length);
 		}
 
-		squareWidth = maxWidth/ 11f;
 		int rows = 1;
 
 		float squareSize = squareWidth;
@@ -191,10 +190,10 @@ public class AnswerController : MonoBehaviour {
 			bool tooManyLetters = false;
 			bool lastRowIsEmpty = false;
 			for (int i = 0; i < wordsMapped.Length; i++) {
-				var list = wordsMapped [i];
-				var stringWord =String.Join (" ", list.ToArray ());
+				var rowWords = wordsMapped [i];
+				var rowText =String.Join (" ", rowWords.ToArray ());
 
-				if (stringWord.Length > rowLength) {
+				if (rowText.Length > rowLength) {
 					tooManyLetters = true;
 					break;
 				} 
@@ -203,7 +202,7 @@ public class AnswerController : MonoBehaviour {
 				if (i == wordsMapped.Length - 1) {
 					// With fewer words than rows the last row stays empty and is dropped from the
 					// count.
-					lastRowIsEmpty =  stringWord.Length == 0;
+					lastRowIsEmpty =  rowText.Length == 0;
 				} 
 			}
 				
@@ -229,7 +228,7 @@ public class AnswerController : MonoBehaviour {
 		// Vertically centres the block of rows and moves to the centre of the first tile.
 		float posY = (maxHeight - (rowHeight * rows - rowPadding)) * -.5f - squareSize * .5f;
 
-		// start drawing the actual tiles dependend on the word mapping list
+		// start drawing the actual tiles depending on the word mapping list
 
 		float widthPadding = tilePadding / rows;
 		foreach (var row in wordsMapped) {
@@ -375,26 +374,26 @@ public class AnswerController : MonoBehaviour {
 	public bool HasWord (string guessedWord)
 	{
 		// When discovered words are shown, a shown word still counts once when it is guessed.
-		int cur = 0;
+		int wordIndex = 0;
 		foreach (var word in words) {
 			if(word.Equals(guessedWord, StringComparison.OrdinalIgnoreCase)) {
 				if (showDiscoveredWords) {
-					if (!wordCounted[cur]) {
-						wordCompleted[cur] = true;
-						wordCounted[cur] = true;
+					if (!wordCounted[wordIndex]) {
+						wordCompleted[wordIndex] = true;
+						wordCounted[wordIndex] = true;
 						wordsCompleted++;
 						return true;
 					}
 				} else {
-					if( !wordCompleted[cur]) {
-						wordCompleted[cur] = true;
-						wordCounted[cur] = true;
+					if( !wordCompleted[wordIndex]) {
+						wordCompleted[wordIndex] = true;
+						wordCounted[wordIndex] = true;
 						wordsCompleted++;
 						return true;
 					}
 				}
 			}
-			cur++;
+			wordIndex++;
 		}
 		return false;
 	}

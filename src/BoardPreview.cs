@@ -1,7 +1,6 @@
 using Fenlera;
 using UnityEngine;
 using UnityEngine.UI;
-using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 
 /**
@@ -146,7 +145,7 @@ public class BoardPreview : Singleton<BoardPreview>
         {
             // Children are detached before DestroyImmediate so that the loop below builds a fresh
             // grid under an empty parent.
-            go.transform.SetParent(null, false); // Deattach them as childs
+            go.transform.SetParent(null, false); // Detach them as children
         }
         oldTiles.ForEach(GameObject.DestroyImmediate); // Destroy them from Unity
         // Greek ("el") keeps its case; every other language shows its tiles in uppercase.

@@ -19,9 +19,9 @@ public static class CollectableExtensions
 	/// </summary>
 	public static int TotalValue(this List<Collectable> collectables)
 	{
-		var count = 0;
-		collectables.ForEach(coll => count += coll.m_value);
+		var total = 0;
+		collectables.ForEach(coll => total += coll.m_value);
 
-		return count;
+		return total;
 	}
 }

@@ -30,7 +30,7 @@ public class CollectableItem : MonoBehaviour
                  .SetEase(Ease.InExpo)
                  .OnComplete(() => {
                                         onComplete();
-                                        Destroy(this.gameObject);
+                                        Destroy(gameObject);
                                    });
     }
 }

@@ -50,7 +50,7 @@ public class HintButtonsSwapController : MonoBehaviourBase
     {
         // Re-requesting products brings back a commerce details response, which runs
         // OnServerResponseReceived and swaps the buttons again.
-        Spitfire.Commerce.RequestProducts(); //  - Re-download the products info
+        Spitfire.Commerce.RequestProducts();
     }
 
     public void ShowStandardHintButton()

@@ -158,8 +158,7 @@ public class LevelDataSource : MonoBehaviour, ITableViewDataSource, ITableViewRe
 	}
 
 	public static void Open(ILevelManager levelManager, int? packId = null) {
-		NavigationManager navigationManager = Singleton<NavigationManager>.Instance;
-		navigationManager.Push(viewController);
+		Singleton<NavigationManager>.Instance.Push(viewController);
 
 		if (packId.HasValue) {
 			Pack pack = levelManager.GetPack(packId);

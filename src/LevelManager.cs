@@ -36,8 +36,7 @@ public class LevelManager : Fenlera.Singleton<LevelManager>, ILevelManager, Fenl
     /// </summary>
     void Init()
     {
-        Language language = localization.language;
-        SetLanguage(language);
+        SetLanguage(localization.language);
         localization.LocalizationChanged += (newLanguage) =>
         {
             SetLanguage(newLanguage);
@@ -324,7 +323,7 @@ public class LevelManager : Fenlera.Singleton<LevelManager>, ILevelManager, Fenl
         {
             // Until this load finishes, currentLevelSet still holds the previous set or null.
             IObservable<AsyncOperation> levelSetLoader = GetSceneLoaderObservable(sceneName);
-            IDisposable subscription = levelSetLoader.Subscribe(sl => {
+            IDisposable subscription = levelSetLoader.Subscribe(loadOperation => {
                 currentLevelSet = GameObject.Find(levelSetName).GetComponent<LevelSetHolder>().LevelSet;
             });
 

@@ -31,8 +31,7 @@ public class LevelPreview : MonoBehaviour
 
     public void SetTexture(RenderTexture texture)
     {
-        MeshRenderer meshRenderer = GetComponent<MeshRenderer>();
-        meshRenderer.material.mainTexture = texture;
+        GetComponent<MeshRenderer>().material.mainTexture = texture;
     }
 
     public void InitializeLevelPreview(Level level = null, bool allowQuestionMark = false)

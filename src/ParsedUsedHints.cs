@@ -30,8 +30,8 @@ public class ParsedUsedHints{
     	public int TotalCount {
 		get {
 			int count = 0;
-			foreach (var i in usedHints) {
-	    			count += i;
+			foreach (var hintCount in usedHints) {
+	    			count += hintCount;
 			}
 			return count;
 		}
@@ -68,8 +68,8 @@ public class ParsedUsedHints{
 
     	public override string ToString () {
 		string encodedString = string.Empty;
-		foreach (var i in usedHints) {
-		    encodedString += i.ToString() + ",";
+		foreach (var hintCount in usedHints) {
+		    encodedString += hintCount.ToString() + ",";
 		}
 		return encodedString.TrimEnd(',');
     	}

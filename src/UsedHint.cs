@@ -32,7 +32,6 @@ public class UsedHint{
 		this.level = level;
 		this.usedHints = usedHints;
 
-		ParsedUsedHints parsedUsedHints = new ParsedUsedHints(usedHints);
-		count = parsedUsedHints.TotalCount;
+				count = new ParsedUsedHints(usedHints).TotalCount;
     }
 }

@@ -460,8 +460,7 @@ public class WBGameController : MonoBehaviourBase
 	protected int CalculateNewBrainSize()
 	{
         PlayerProgress progress = m_userProperties.playerProgress;
-		int brainSizeToAdd = CalculateRewardedBrainSize ();
-		progress.brainSize += brainSizeToAdd;
+		progress.brainSize += CalculateRewardedBrainSize ();
 		m_userProperties.Save ();
 
         return progress.brainSize;
@@ -657,12 +656,12 @@ public class WBGameController : MonoBehaviourBase
 			StartCoroutine (StartBrainSwipeWithDelay (1.6f));
 		}
 
-		Dictionary<string,System.Object> dict = new Dictionary<string,System.Object>();
-		dict["Level"] = CurrentLevelId;
+		Dictionary<string, object> customAttributes = new Dictionary<string, object>();
+		customAttributes["Level"] = CurrentLevelId;
 		// This is evaluated after the challenge level was marked complete above, so for challenges
 		// it can differ from the earlier check.
-		dict["IsFirstTime"] = IsFirstTimeLevelCompleted();
-		Answers.LogLevelEnd("Pack "+CurrentPackId, customAttributes: dict);
+		customAttributes["IsFirstTime"] = IsFirstTimeLevelCompleted();
+		Answers.LogLevelEnd("Pack "+CurrentPackId, customAttributes: customAttributes);
 	}
 
     private IEnumerator StartBrainSwipeWithDelay(float time)

@@ -58,8 +58,8 @@ public class PlayerProgress
     }
 
     /// <summary>
-    /// Builds progress from the old JSON save format; only hints, brainSize, hintShareRemaining and
-    /// tutorialShown are read, so the other flags stay at their defaults.
+    /// Builds progress from the old JSON save format; only hints, brainSize, hintShareRemaining,
+    /// tutorialShown and the progress and usedHints lists are read, so the other flags stay at their defaults.
     /// </summary>
     public PlayerProgress(JSONNode node)
         : this()
@@ -240,8 +240,8 @@ public class PlayerProgress
     }
 
     /// <summary>
-    /// The lookup entry may be new and not in usedHints, so filling in its string here changes
-    /// nothing saved.
+    /// The lookup entry may be new and not in usedHints; then filling in its string here
+    /// changes nothing saved.
     /// </summary>
     public ParsedUsedHints ParsedUsedHintsOnLevel(Level level)
     {
@@ -320,7 +320,7 @@ public class PlayerProgress
     }
 
     /// <summary>
-    /// The returned entry is only added to usedHints by UseHintOnLevel; other callers get a
+    /// A new entry is only added to usedHints by UseHintOnLevel; until then callers get a
     /// detached object.
     /// </summary>
     private UsedHint GetOrCreateUsedHint(Level level)
