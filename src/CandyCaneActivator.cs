@@ -23,7 +23,7 @@ public class CandyCaneActivator : CustomActivator
 
         // Slides right by the top rect's scaled width plus 1.1 times this object's width, so with
         // 100 and 200 the move is 320 units, clearing the screen with a margin.
-        Tween tween = transform.DOLocalMove(new Vector2(onScreenPosition.x + (topRect.sizeDelta.x * topRect.localScale.x + ((RectTransform)gameObject.transform).sizeDelta.x * 1.1f),
+        Tween tween = transform.DOLocalMove(new Vector2(onScreenPosition.x + (topRect.sizeDelta.x * topRect.localScale.x + ((RectTransform)transform).sizeDelta.x * 1.1f),
                                              onScreenPosition.y), duration).SetEase(Ease.InOutSine);
         if(delay.HasValue)
         {

@@ -7,12 +7,12 @@ public class FacebookConnectConfig
     public EnableConfig SettingsButton;
 
     /// <summary>
-    /// Wether we want to see the Settings button or not. 
+    /// Whether we want to see the Settings button or not.
     /// </summary>
     public bool CanShowSettingsButton{ get{ return SettingsButton != null && SettingsButton.IsEnabledAndHasMetConditions; } }
 
     /// <summary>
-    /// Wether we want to see the popup or not. 
+    /// Whether we want to see the popup or not.
     /// </summary>
     public bool CanShowPopup{ get {return Popup != null && Popup.IsEnabledAndHasMetConditions; } }
 }

@@ -38,9 +38,9 @@ public class IconsManager : Singleton<IconsManager> {
 		return null;
 	}
 
-	public Sprite GetIconForCategory(string themeFullName) {
+	public Sprite GetIconForCategory(string themeName) {
 		// Only the text before the first underscore is used, so "Animals_3" maps to "animals".
-		string baseName = themeFullName.Split(new string[]{"_"}, System.StringSplitOptions.None)[0];
+		string baseName = themeName.Split(new string[]{"_"}, System.StringSplitOptions.None)[0];
 		baseName = baseName.ToLower();
 		if (iconMapping.ContainsKey(baseName)) {
 			return iconMapping[baseName];

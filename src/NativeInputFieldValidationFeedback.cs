@@ -39,7 +39,7 @@ public class NativeInputFieldValidationFeedback : MonoBehaviour
 		{
 			// Stops a running punch tween and resets the scale, so repeated calls start from the
 			// base size.
-			m_validationGraphic.transform.DOKill(); // needed to take transform back to initial state in case we are doing DOShake
+			m_validationGraphic.transform.DOKill();
 			m_validationGraphic.transform.localScale = Vector3.one;
 
 			if (m_useColorFeedback)

@@ -7,7 +7,7 @@ namespace Fenlera
     {
         private Action OnShake;
 
-        [Tooltip("Minumum level of device 'shake' required to trigger callback")]
+        [Tooltip("Minimum level of device 'shake' required to trigger callback")]
         [SerializeField]
         private float accelerometerShakeThreshold = 3.2f;
 
