@@ -18,9 +18,7 @@ public class GameNotPlayedCondition : IConditionEvaluator {
         var applicationId = System.Convert.ToInt32(value);
         
         for (var i = 0; i < user.applications.Count; ++i) {
-          var app = user.applications[i];
-          
-          if (app == applicationId) {
+          if (user.applications[i] == applicationId) {
             return false;
           }
         }

@@ -24,7 +24,7 @@ public class ProductModel
         if (!productConfigManager.HasConfig(commerceProduct.name))
         {
             // With no config, the label is the amount followed by the localised hints word.
-            labelText = string.Format("{0} {1}", _commerceProduct.Amount.ToString(), Localization.Instance.GetUpperCaseString("main_stats_hints"));
+            labelText = string.Format("{0} {1}", _commerceProduct.Amount, Localization.Instance.GetUpperCaseString("main_stats_hints"));
         }
         else
         {

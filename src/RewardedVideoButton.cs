@@ -128,10 +128,9 @@ public class RewardedVideoButton : MonoBehaviour
 			!config.HasExceededMaxImpressions)
 		{
 			if (config.HasCountdownTime) {
-				int countdownTime	= config.CountdownTime;
 				// For example, a last impression at 10:00 with a countdown of 30 gives a due time
 				// of 10:30.
-				DateTime watchDueTime	= Singleton<AdManager>.Instance.LastImpression.AddMinutes (countdownTime);
+				DateTime watchDueTime	= Singleton<AdManager>.Instance.LastImpression.AddMinutes (config.CountdownTime);
 
 				if (DateTime.Now >= watchDueTime) {
 					m_stateMachine.ChangeState (ButtonState.ReadyToWatch);

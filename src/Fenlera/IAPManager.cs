@@ -291,8 +291,7 @@ namespace Fenlera
 
 		public List<CommerceProduct> GetCommerceProductsAvailableInStore()
 		{
-			IList<CommerceProduct> allCommerceProducts = GetAllCommerceProducts();
-			return allCommerceProducts.Where(commerceProduct => IsProductAvailableInStore(commerceProduct.name) || IsProductAvailableInStore(commerceProduct.foreignId)).ToList();
+			return GetAllCommerceProducts().Where(commerceProduct => IsProductAvailableInStore(commerceProduct.name) || IsProductAvailableInStore(commerceProduct.foreignId)).ToList();
 		}
 
 		protected CommerceProduct GetCommerceProduct(Product product)
