@@ -367,8 +367,7 @@ public class AnswerController : MonoBehaviour {
 
 	void ShowAnswerHintTile(Transform tile, float delay = 0f)
 	{
-		var controller = tile.GetComponent<AnswerTileController>();
-		controller.ShowAnswerHintTile(delay);
+		tile.GetComponent<AnswerTileController>().ShowAnswerHintTile(delay);
 	}
 
 	public bool HasWord (string guessedWord)
