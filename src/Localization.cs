@@ -206,7 +206,7 @@ public class Localization : Singleton<Localization>, ILoadableSystem {
 	private void LoadLanguageSetting() {
 		string settingLang = Singleton<UserProperties>.Instance.settings.language;
 		if (settingLang == null)
-			settingLang = GetLanguageFromLocale().Chars;
+			settingLang = GetLanguageFromLocale().value;
 		SetLanguage(settingLang, false); // We're loading the language from the saved setting.
 	}
 

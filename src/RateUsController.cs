@@ -50,7 +50,7 @@ public class RateUsController : MonoBehaviour
 		    var localization = Localization.Instance;
 
             // The later button shows how many offers remain, e.g. after the first showing "(2)".
-            string laterText = string.Format("{0} ({1})", localization.GetUpperCaseString("rate_popup_later_button"), (maxShowCount - shownCount).ToString());
+            string laterText = string.Format("{0} ({1})", localization.GetUpperCaseString("rate_popup_later_button"), maxShowCount - shownCount);
 
             MessageChoiceAlertData messageChoiceAlertData = new MessageChoiceAlertData
 			{

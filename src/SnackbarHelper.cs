@@ -73,7 +73,7 @@ public class SnackbarHelper {
 	public static void ShowPurchasePending(long hints, string sku) {
 		var message = Singleton<Localization>.Instance.GetUpperCaseString("hint_purchase_pending_toast");
 		var data = new SnackbarData(){ 
-			message = string.Format(message, hints.ToString()),
+			message = string.Format(message, hints),
        	            type = SnackbarType.Info
 		};
 		Singleton<SnackbarManager>.Instance.Show(data);

@@ -161,7 +161,7 @@ public class ThemeModel : ScriptableObject
         }
         else
         {
-            Debug.LogError(string.Format("ColorType: {0} not found in the current theme: {1}", colorType.ToString(), name));
+            Debug.LogError(string.Format("ColorType: {0} not found in the current theme: {1}", colorType, name));
         }
 
         return color;

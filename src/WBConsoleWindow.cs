@@ -99,7 +99,7 @@ public class WBConsoleWindow : ConsoleWindow {
     GUI.enabled = true;
 
     rect = new Rect(0, 3 * ButtonHeight, _buttonWidth, ButtonHeight);
-    if(GUI.Button(rect, $"({NotificationTriggerTimeSec.ToString()}s) LOCAL NOTIFICATION")) {
+    if(GUI.Button(rect, $"({NotificationTriggerTimeSec}s) LOCAL NOTIFICATION")) {
       DateTime triggerTime = DateTime.Now.AddSeconds(NotificationTriggerTimeSec);
       _notificationScheduler.ScheduleLocalNotification(triggerTime, "WordBrain", "I came from the console!");
     }
