@@ -257,7 +257,7 @@ public class StoreController : MonoBehaviourBase
 	{
 		_currentPurchaseProductId = string.Empty;
 		_hasMadePurchase = false;
-		shareText.text = string.Format(_localisation.GetUpperCaseString("purchase_desc"), HintRewardForSharing.ToString());
+		shareText.text = string.Format(_localisation.GetUpperCaseString("purchase_desc"), HintRewardForSharing);
 		TryRemoveShareButtons();
 		TryShowProducts();
 	}

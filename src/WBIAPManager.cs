@@ -25,7 +25,7 @@ public class WBIAPManager : IAPManager
 	protected override void FetchCommerceProducts(Action onReceivedCommerceProducts)
 	{
 		Spitfire.QueueExecutor.ListenToRequests(
-			(responseType, response) => onReceivedCommerceProducts(),
+			(requestType, response) => onReceivedCommerceProducts(),
 			typeof(RequestCommerceDetails)
 			);
 	}

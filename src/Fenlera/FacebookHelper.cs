@@ -11,7 +11,8 @@ namespace Fenlera
     /// <summary>
     /// The game's calls into the social network's SDK: init, login (with the business-scoped ids the
     /// server matches accounts by), logout, sharing, and the web store's products, currency and payments.
-    /// Every answer comes through a callback or observable, never during the call itself.
+    /// The SDK's answers come through a callback or observable; Init when already initialized and
+    /// any call made before init answer at once.
     /// </summary>
     public static class FacebookHelper
     {
